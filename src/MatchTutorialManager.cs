@@ -1,0 +1,7 @@
+using UnityEngine;
+using Parse;
+
+public class MatchTutorialManager : MonoBehaviour {
+
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty test component.
+/// </summary>
+public class TestUniWebView : MonoBehaviour
+{
+    void Start()
+    {
+	}
+}
