@@ -30,6 +30,7 @@ namespace UnityEngine
 		public static int LoadedLevel = -1;
 		public static string LoadedLevelName = "";
 		public static Action<string> Log = Console.WriteLine;
+		public static GameObject[] Objects { get { return objects.ToArray(); } }
 
 		public static void Init(string dataPath, int seed)
 		{

@@ -1,0 +1,155 @@
+// The start: plays the Unity player. Builds the scenes the code loads, runs frames and reads typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+public static class HostProgram
+{
+	public static JObject Settings;
+
+	public static int Main(string[] args)
+	{
+		string data = "./data";
+		int seed = -1;
+		for (int i = 0; i + 1 < args.Length; i++)
+		{
+			if (args[i] == "--data") data = args[++i];
+			else if (args[i] == "--seed") seed = int.Parse(args[++i]);
+		}
+		Boot(data, seed);
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string output = Execute(line);
+			if (output.Length > 0) Console.Write(output);
+		}
+		return 0;
+	}
+
+	/// Starts the program as the player does: settings, web stand-ins, scenes, then scene 0.
+	public static void Boot(string dataDir, int seed = -1)
+	{
+		Settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.json")));
+		Engine.Init(dataDir, seed >= 0 ? seed : (int)Settings["seed"]);
+		WWW.Hosts = Settings["hosts"].ToObject<Dictionary<string, string>>();
+		Engine.RegisterScene(0, "LoadingScene", () => new GameObject("LoadingScene").AddComponent<LoadingScene>());
+		Engine.RegisterScene(1, "Menu", MenuScene.Build);
+		Engine.RegisterScene(2, "UnloadAssets", () => new GameObject("UnloadAssets").AddComponent<UnloadAssets>());
+		Engine.Load(0);
+		Engine.Frame();
+	}
+
+	/// Runs one typed command and returns what it prints.
+	public static string Execute(string line)
+	{
+		line = line.Trim();
+		string verb = line.Split(' ')[0], rest = line.Substring(verb.Length).Trim();
+		try
+		{
+			switch (verb)
+			{
+				case "show": return Show();
+				case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return "";
+				case "call": Call(rest); Engine.Frame(); return "";
+				case "type": Type(rest); Engine.Frame(); return "";
+				case "quit": Engine.QuitRequested = true; return "";
+				case "": return "";
+			}
+			return "unknown command: " + verb + "\n";
+		}
+		catch (Exception e)
+		{
+			return "error: " + (e is TargetInvocationException ? e.InnerException : e).Message + "\n";
+		}
+	}
+
+	static IEnumerable<GameObject> Active() { return Engine.Objects.Where(g => g.activeInHierarchy); }
+
+	/// Runs a tap's handler: <GameObject name>.<Component>.<Method> [arguments].
+	public static void Call(string spec)
+	{
+		Match m = Regex.Match(spec, @"^(.*?)\.(\w+)\.(\w+)(?:\s+(.*))?$");
+		if (!m.Success) throw new ArgumentException("use: call <GameObject>.<Component>.<Method> [arguments]");
+		string goName = m.Groups[1].Value, compName = m.Groups[2].Value, method = m.Groups[3].Value;
+		Component target = Active().Where(g => g.name == goName).SelectMany(g => g.GetComponents<Component>())
+			.FirstOrDefault(c => c.GetType().Name == compName || c.GetType().BaseType.Name == compName);
+		if (target == null) throw new ArgumentException("no active " + goName + " with " + compName);
+		string[] args = m.Groups[4].Success ? m.Groups[4].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+		MethodInfo mi = null;
+		for (System.Type t = target.GetType(); t != null && mi == null; t = t.BaseType)
+			mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				.Where(x => x.Name == method).OrderBy(x => Math.Abs(x.GetParameters().Length - args.Length)).FirstOrDefault();
+		if (mi == null) throw new ArgumentException(compName + " has no " + method);
+		ParameterInfo[] ps = mi.GetParameters();
+		object[] values = new object[ps.Length];
+		for (int i = 0; i < ps.Length; i++)
+			values[i] = i < args.Length ? Convert(args[i], ps[i].ParameterType)
+				: ps[i].ParameterType == typeof(GameObject) ? target.gameObject : ps[i].HasDefaultValue ? ps[i].DefaultValue : null;
+		object r = mi.Invoke(target, values);
+		if (r is System.Collections.IEnumerator) ((MonoBehaviour)target).StartCoroutine((System.Collections.IEnumerator)r);
+	}
+
+	static object Convert(string s, System.Type t)
+	{
+		if (t == typeof(GameObject)) return Active().FirstOrDefault(g => g.name == s);
+		if (t.IsEnum) return Enum.Parse(t, s);
+		return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// Types into the UIInput on the named object; its onChange runs.
+	public static void Type(string rest)
+	{
+		foreach (GameObject g in Active().Where(g => rest.StartsWith(g.name + " ") && g.GetComponent<UIInput>() != null).OrderByDescending(g => g.name.Length))
+		{
+			g.GetComponent<UIInput>().value = rest.Substring(g.name.Length + 1);
+			return;
+		}
+		throw new ArgumentException("no active input in: " + rest);
+	}
+
+	/// The active panels and popups, with each active widget's text, value or sprite.
+	public static string Show()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (CustomPanel p in Active().Select(g => g.GetComponent<CustomPanel>()).Where(p => p != null))
+		{
+			sb.Append(p is CustomPopUp ? "popup " : "panel ").Append(p.name).Append('\n');
+			Widgets(p.transform, sb);
+		}
+		return sb.ToString();
+	}
+
+	static void Widgets(Transform t, StringBuilder sb)
+	{
+		foreach (Transform c in t)
+		{
+			if (!c.gameObject.activeInHierarchy || c.GetComponent<CustomPanel>() != null) continue;
+			string v = Describe(c.gameObject);
+			if (v != null) sb.Append("  ").Append(c.name).Append(": ").Append(v).Append('\n');
+			Widgets(c, sb);
+		}
+	}
+
+	static string Describe(GameObject g)
+	{
+		UIInput input = g.GetComponent<UIInput>();
+		if (input != null) return "input \"" + input.value + "\"";
+		UILabel label = g.GetComponent<UILabel>();
+		if (label != null) return "\"" + label.text + "\"";
+		UIToggle toggle = g.GetComponent<UIToggle>();
+		if (toggle != null) return "toggle " + toggle.value;
+		UIProgressBar bar = g.GetComponent<UIProgressBar>();
+		if (bar != null) return "value " + bar.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+		UIButton button = g.GetComponent<UIButton>();
+		if (button != null) return button.isEnabled ? "button" : "button (disabled)";
+		UISprite sprite = g.GetComponent<UISprite>();
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) return "sprite " + sprite.spriteName;
+		return null;
+	}
+}
