@@ -38,6 +38,7 @@ public static class HostProgram
 		Settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.json")));
 		Engine.Init(dataDir, seed >= 0 ? seed : (int)Settings["seed"]);
 		WWW.Hosts = Settings["hosts"].ToObject<Dictionary<string, string>>();
+		WebStandIns.Start((int)Settings["port"]);
 		Engine.RegisterScene(0, "LoadingScene", () => new GameObject("LoadingScene").AddComponent<LoadingScene>());
 		Engine.RegisterScene(1, "Menu", MenuScene.Build);
 		Engine.RegisterScene(2, "UnloadAssets", () => new GameObject("UnloadAssets").AddComponent<UnloadAssets>());

@@ -47,7 +47,6 @@ namespace UnityEngine
 				else
 				{
 					HttpRequestMessage request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, Route(url));
-					request.Headers.Host = new Uri(url).Host;
 					if (form != null) request.Content = new FormUrlEncodedContent(form.fields);
 					HttpResponseMessage response = client.SendAsync(request).GetAwaiter().GetResult();
 					result = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
