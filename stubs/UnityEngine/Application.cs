@@ -45,7 +45,7 @@ namespace UnityEngine
 		public static int frameCount { get { return Engine.FrameCount; } }
 	}
 
-	public enum SleepTimeout { NeverSleep = -1, SystemSetting = -2 }
+	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
 	public static class Screen
 	{

@@ -197,6 +197,9 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public void SetTrigger(string name) { triggers.Add(name); }
+		public void SetTrigger(int id) { triggers.Add(id.ToString()); }
+		public bool GetBool(int id) { return GetBool(id.ToString()); }
+		public void SetBool(int id, bool value) { SetBool(id.ToString(), value); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
 		public void Play(string state) { currentState = StringToHash(state); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { nameHash = currentState }; }

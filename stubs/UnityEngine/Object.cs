@@ -284,6 +284,7 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public void Rotate(Vector3 euler) { localEulerAngles += euler; }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 axis, float angle) { Rotate(axis * angle); }
 		public void Translate(Vector3 v) { localPosition += v; }
 		public Vector3 up { get { return Vector3.up; } }
 		public Vector3 right { get { return Vector3.right; } }
