@@ -108,7 +108,9 @@ public static class HostProgram
 	{
 		foreach (GameObject g in Active().Where(g => rest.StartsWith(g.name + " ") && g.GetComponent<UIInput>() != null).OrderByDescending(g => g.name.Length))
 		{
-			g.GetComponent<UIInput>().value = rest.Substring(g.name.Length + 1);
+			UIInput input = g.GetComponent<UIInput>();
+			input.value = "";
+			input.Insert(rest.Substring(g.name.Length + 1));
 			return;
 		}
 		throw new ArgumentException("no active input in: " + rest);

@@ -37,6 +37,11 @@ namespace UnityEngine
 		public Color[] GetPixels() { return pixels.Select(p => (Color)p).ToArray(); }
 		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { pixels = colors.Select(c => (Color32)c).ToArray(); }
+		public void SetPixels(int x, int y, int w, int h, Color[] colors)
+		{
+			for (int j = 0; j < h; j++)
+				for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
+		}
 		public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
