@@ -1,0 +1,41 @@
+// Stand-in for NGUI's UIInput and UIToggle: they hold the text or the tick; typed characters pass onValidate.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+	public delegate char OnValidate(string text, int charIndex, char addedChar);
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+	public OnValidate onValidate;
+	string mValue = "";
+
+	public string value
+	{
+		get { return mValue; }
+		set
+		{
+			if (value == null) value = "";
+			if (mValue == value) return;
+			mValue = value;
+			EventDelegate.Execute(onChange);
+		}
+	}
+
+	// Typing: each character goes through onValidate (a returned 0 drops it) and is added as its own edit.
+	public void Insert(string text)
+	{
+		foreach (char typed in text)
+		{
+			char c = onValidate != null ? onValidate(mValue, mValue.Length, typed) : typed;
+			if (c != 0) value = mValue + c;
+		}
+	}
+
+	public void Submit() { EventDelegate.Execute(onSubmit); }
+}
+
+public class UIToggle : MonoBehaviour
+{
+	public bool value;
+}

@@ -1,0 +1,59 @@
+// Stand-in for NGUI's UIScrollView, UIDragScrollView, UICenterOnChild and SpringPanel: scrolling moves the panel's transform at once.
+using UnityEngine;
+
+public class UIScrollView : MonoBehaviour
+{
+	public UIPanel panel;
+	Vector3 mStart;
+
+	public void Awake()
+	{
+		panel = GetComponent<UIPanel>();
+		mStart = transform.localPosition;
+	}
+
+	public void ResetPosition() { transform.localPosition = mStart; }
+
+	public void MoveRelative(Vector3 relative) { transform.localPosition += relative; }
+
+	public void MoveAbsolute(Vector3 absolute)
+	{
+		Vector3 s = transform.lossyScale;
+		MoveRelative(new Vector3(s.x == 0 ? 0 : absolute.x / s.x, s.y == 0 ? 0 : absolute.y / s.y, s.z == 0 ? 0 : absolute.z / s.z));
+	}
+}
+
+public class UIDragScrollView : MonoBehaviour
+{
+	public UIScrollView scrollView;
+}
+
+public class UICenterOnChild : MonoBehaviour
+{
+	public delegate void OnCenterCallback(GameObject centeredObject);
+	public OnCenterCallback onCenter;
+	GameObject mCentered;
+	public GameObject centeredObject { get { return mCentered; } }
+
+	public void CenterOn(Transform target)
+	{
+		mCentered = target.gameObject;
+		if (onCenter != null) onCenter(mCentered);
+	}
+}
+
+public class SpringPanel : MonoBehaviour
+{
+	public Vector3 target;
+	public float strength = 10f;
+
+	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+	{
+		SpringPanel sp = go.GetComponent<SpringPanel>();
+		if (sp == null) sp = go.AddComponent<SpringPanel>();
+		sp.target = pos;
+		sp.strength = strength;
+		go.transform.localPosition = pos;
+		return sp;
+	}
+}
