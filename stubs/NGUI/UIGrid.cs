@@ -38,7 +38,7 @@ public class UIGrid : MonoBehaviour
 		for (int i = 0; i < list.Count; i++)
 		{
 			int x = maxPerLine > 0 ? i % maxPerLine : i, y = maxPerLine > 0 ? i / maxPerLine : 0;
-			list[i].localPosition = new Vector3(cellWidth * x, -cellHeight * y, list[i].localPosition.z);
+			list[i].localPosition = new Vector3(cellWidth * x, cellHeight * -y, list[i].localPosition.z);
 			list[i].SetSiblingIndex(i);
 		}
 		if (onReposition != null) onReposition();
