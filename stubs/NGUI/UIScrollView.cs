@@ -6,9 +6,11 @@ public class UIScrollView : MonoBehaviour
 	public UIPanel panel;
 	Vector3 mStart;
 
+	// A scroll view always comes with its panel (NGUI requires one on the same object).
 	public void Awake()
 	{
 		panel = GetComponent<UIPanel>();
+		if (panel == null) panel = gameObject.AddComponent<UIPanel>();
 		mStart = transform.localPosition;
 	}
 
