@@ -83,7 +83,7 @@ public static class MenuScene
 		InviteFriendPopUp invite = Panel<InviteFriendPopUp>("Invite Friend PopUp", true);
 		NewVersionPopup newVersion = Panel<NewVersionPopup>("New Version PopUp", true);
 		FailedPurchasePopup failedPurchase = Panel<FailedPurchasePopup>("Failed Purchase PopUp", true);
-		Panel<AntihackPopup>("Antihack PopUp", true, true);
+		AntihackPopup antihack = Panel<AntihackPopup>("Antihack PopUp", true, true);
 		Panel<MessagePopup>("Message PopUp", true, true);
 		Panel<BuyConfirmation>("Buy Confirmation PopUp", true, true);
 		Panel<StartPvPMatchPopUp>("Start PvP Match PopUp", true, true);
@@ -120,7 +120,7 @@ public static class MenuScene
 
 		// Loading panel, with its looping background and ball.
 		loading.loginPanel = P(loginScreen); loading.homePanel = P(home); loading.singleplayerPanel = P(league); loading.multiplayerPanel = P(multiplayer);
-		loading.firstEnvelopPanel = P(firstEnvelop); loading.dailyRewardPanel = P(daily); loading.antihackPanel = ui.Find("Antihack PopUp").GetComponent<CustomPanel>();
+		loading.firstEnvelopPanel = P(firstEnvelop); loading.dailyRewardPanel = P(daily); loading.antihackPanel = P(antihack);
 		Parallax parallax = Add<Parallax>("Parallax", loading.transform);
 		parallax.speed_ = 20f;
 		for (int i = 0; i < 2; i++) Add<UITexture>("Texture - Background " + i, parallax.transform).mainTexture = new Texture2D(64, 4);
@@ -236,8 +236,6 @@ public static class MenuScene
 		string[] tiers = { "bronze", "silver", "gold", "platinum" };
 		GameObject[] drinks = tiers.Select(t => Item(t + "_isotonic", recover.transform, false).gameObject).ToArray();
 		recover.bronzeIsotonic = drinks[0]; recover.silverIsotonic = drinks[1]; recover.goldIsotonic = drinks[2]; recover.platinumIsotonic = drinks[3];
-		foreach (string b in new[] { "useButton", "buyButton", "changeButton", "requestButton" })
-			typeof(RecoverEnergyPopup).GetField(b).SetValue(recover, Add<UIButton>(b, recover.transform).gameObject);
 		funds.recommendedStoreItem = Item("Recommended Pack", funds.transform, false);
 		funds.shopPanel = P(shop);
 
@@ -253,8 +251,7 @@ public static class MenuScene
 		shop.panelImproves = Tiles("Improves", shop.transform, "boost_attack boost_defense boost_goalkeeper boost_attack_team boost_defense_team boost_all_team bronze_isotonic silver_isotonic gold_isotonic platinum_isotonic".Split(' '));
 		shop.panelCurrencies = Tiles("Currencies", shop.transform, new[] { "llppack01", "llppack02", "llppack04", "billpack01", "billpack02" }.Select(p => "com.eldalix.laligapuzzle." + p).Concat(new[] { "pack10coins_withBills" }));
 		shop.panelCodes = Make("Codes", shop.transform);
-		shop.scrollviewCodes = Add<UIScrollView>("Scroll View - Codes", shop.panelCodes.transform);
-		shop.scrollviewCodes.gameObject.AddComponent<UIPanel>();
+		shop.scrollviewCodes = Scroll("Scroll View - Codes", shop.panelCodes.transform);
 		shop.gridRedeemCode = Add<UIGrid>("Grid - Codes", shop.scrollviewCodes.transform).gameObject;
 		for (int i = 1; i <= 20; i++)
 		{
@@ -310,8 +307,7 @@ public static class MenuScene
 
 		// News: rows made from a prefab whose delete button is a direct child.
 		news.prefabNews = Prefab("News Item", typeof(UISprite), typeof(NewsItem));
-		news.scrollView = Add<UIScrollView>("Scroll View", news.transform);
-		news.scrollView.gameObject.AddComponent<UIPanel>();
+		news.scrollView = Scroll("Scroll View", news.transform);
 		news.gridGameObject = Add<UIGrid>("Grid", news.scrollView.transform).gameObject;
 		news.poolGameObject = Make("Pool", news.transform, false);
 
@@ -447,8 +443,7 @@ public static class MenuScene
 		album.isSelectionAlbum = selection;
 		album.playerDetailScreen = detail; album.loadingPopup = loadingPopup;
 		album.menuTutorial = Add<MenuTutorialsPopup>("Menu Tutorial", album.transform, false);
-		album.scrollview = Add<UIScrollView>("Scroll View", album.transform);
-		album.scrollview.gameObject.AddComponent<UIPanel>();
+		album.scrollview = Scroll("Scroll View", album.transform);
 		album.infinite_grid_ = album.scrollview.gameObject.AddComponent<InfiniteGrid>();
 		album.infinite_grid_.item_prefab_ = CardPrefab();
 		album.teamFilterSelector = Make("Team Filter", album.transform, false);
@@ -496,10 +491,17 @@ public static class MenuScene
 		return item.gameObject;
 	}
 
+	/// A scroll view with its panel, which the code reads before the scroll view wakes.
+	static UIScrollView Scroll(string name, Transform parent)
+	{
+		UIScrollView scroll = Add<UIScrollView>(name, parent);
+		scroll.panel = scroll.gameObject.AddComponent<UIPanel>();
+		return scroll;
+	}
+
 	static GameObject RankingList(string name, Transform parent)
 	{
-		GameObject list = Add<UIScrollView>(name, parent).gameObject;
-		list.AddComponent<UIPanel>();
+		GameObject list = Scroll(name, parent).gameObject;
 		Add<UIGrid>("Grid", list.transform);
 		return list;
 	}
@@ -509,7 +511,7 @@ public static class MenuScene
 	{
 		T picker = Add<T>(name, parent);
 		Add<UILabel>("Label - Title", picker.transform);
-		GameObject grid = Make("Grid", Add<UIScrollView>("Scroll View", picker.transform).transform);
+		GameObject grid = Make("Grid", Scroll("Scroll View", picker.transform).transform);
 		grid.AddComponent<UIGrid>();
 		grid.AddComponent<UICenterOnChild>();
 		return picker;
@@ -544,7 +546,7 @@ public static class MenuScene
 
 	static GameObject ScrollGrid(string name, Transform parent)
 	{
-		GameObject scroll = Add<UIScrollView>(name, parent).gameObject;
+		GameObject scroll = Scroll(name, parent).gameObject;
 		GameObject grid = Make("Grid", scroll.transform);
 		grid.AddComponent<UIGrid>();
 		grid.AddComponent<UICenterOnChild>();
