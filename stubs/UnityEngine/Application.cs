@@ -72,7 +72,7 @@ namespace UnityEngine
 		static string File { get { return Path.Combine(Engine.DataPath, "playerprefs.json"); } }
 		internal static void Load()
 		{
-			prefs = System.IO.File.Exists(File) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, object>();
+			prefs = System.IO.File.Exists(File) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) : new Dictionary<string, object>();
 		}
 		public static void Save() { System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(prefs)); }
 		static void Set(string key, object value) { prefs[key] = value; Save(); }
