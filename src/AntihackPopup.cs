@@ -4,15 +4,14 @@ using UnityEngine;
 
 /// <summary>
 /// Start-up guard against turning the device clock back (daily rewards, energy recovery and turn
-/// timers all read it). The last start's time is kept in "lastDateConnected", the date the version
-/// check also sends to the server; a start that finds the clock before it shows this popup and
-/// goes no further.
+/// timers all read it). Each start that passes keeps its time; a start that finds the clock before
+/// the last one shows this popup and goes no further.
 /// </summary>
 public class AntihackPopup : MonoBehaviour
 {
 	public static AntihackPopup instance;
 
-	const string lastDateKey = "lastDateConnected";
+	const string lastDateKey = "lastDateStarted";
 	// Small backward steps happen when the clock is synchronised; the check ignores them.
 	static readonly TimeSpan tolerance = TimeSpan.FromMinutes(5);
 
