@@ -7,7 +7,6 @@ using UnityEngine;
 public class PlayWithFriendPopUp : MonoBehaviour
 {
 	public FriendItem friendItem;
-	public CustomPanel panelPrematch;
 	public CustomPanel panelFriendProfile;
 
 	private Friend friend;
@@ -22,7 +21,7 @@ public class PlayWithFriendPopUp : MonoBehaviour
 	{
 		StartPvPMatchPopUp.instance.invitedFriend = friend;
 		PrematchScreen.instance.currentState = PrematchScreen.State.FriendInvitePvPMatch;
-		MenuManager.instance.MoveToPanel(panelPrematch);
+		MenuManager.instance.MoveToPanel(PrematchScreen.instance.GetComponent<CustomPanel>());
 	}
 
 	public void OnProfileClicked()

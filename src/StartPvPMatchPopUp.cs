@@ -22,7 +22,6 @@ public class StartPvPMatchPopUp : MonoBehaviour
 	public GameObject buttonSelectAlignment;
 	public GameObject buttonClose;
 	public GameObject loadingGizmo;
-	public CustomPanel panelPrematch;
 
 	public int matchTurnSecondsDuration = 86400;
 	public Friend invitedFriend;
@@ -47,7 +46,7 @@ public class StartPvPMatchPopUp : MonoBehaviour
 	public void OnSelectAlignmentClicked()
 	{
 		PrematchScreen.instance.currentState = PrematchScreen.State.SearchPvpMatch;
-		MenuManager.instance.MoveToPanel(panelPrematch);
+		MenuManager.instance.MoveToPanel(PrematchScreen.instance.GetComponent<CustomPanel>());
 	}
 
 	public void OnCloseClicked()
