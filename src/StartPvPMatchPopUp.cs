@@ -96,7 +96,7 @@ public class StartPvPMatchPopUp : MonoBehaviour
 			yield break;
 		}
 		ParseObject request = new ParseObject("FriendMatchRequest");
-		request["invitedTeam"] = teams[0];
+		request["invitedTeam"] = ParseObject.CreateWithoutData("Team", teams[0].ObjectId);
 		yield return StartCoroutine(_SendRequest(request, "requesterAlignment", alignment));
 	}
 
@@ -123,7 +123,7 @@ public class StartPvPMatchPopUp : MonoBehaviour
 			objectsToSave.Add(player.parseObject);
 		}
 
-		request["requesterTeam"] = PlayerManager.instance.userTeam.parseObject;
+		request["requesterTeam"] = ParseObject.CreateWithoutData("Team", PlayerManager.instance.userTeam.ObjectId);
 		request[alignmentKey] = lineUp;
 		request[alignmentKey + "PT"] = lineUpPT;
 		request["powerUps"] = alignment["powerUps"];
