@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Start-up guard against turning the device clock back (daily rewards, energy recovery and turn
-/// timers all read it). Each start that passes keeps its time; a start that finds the clock before
+/// timers all read it). Each start that passes keeps its UTC time (in ticks); a start that finds the clock before
 /// the last one shows this popup and goes no further.
 /// </summary>
 public class AntihackPopup : MonoBehaviour
@@ -30,7 +30,7 @@ public class AntihackPopup : MonoBehaviour
 		onCheckPassed = callback;
 		if (IsDeviceTimeValid())
 		{
-			PlayerPrefs.SetString(lastDateKey, DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture));
+			PlayerPrefs.SetString(lastDateKey, DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture));
 			onCheckPassed();
 		}
 		else
@@ -58,11 +58,11 @@ public class AntihackPopup : MonoBehaviour
 		{
 			return true;
 		}
-		DateTime lastDate;
-		if (!DateTime.TryParse(PlayerPrefs.GetString(lastDateKey), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out lastDate))
+		long lastTicks;
+		if (!long.TryParse(PlayerPrefs.GetString(lastDateKey), NumberStyles.None, CultureInfo.InvariantCulture, out lastTicks))
 		{
 			return false;
 		}
-		return DateTime.UtcNow >= lastDate - tolerance;
+		return DateTime.UtcNow.Ticks >= lastTicks - tolerance.Ticks;
 	}
 }
