@@ -50,6 +50,6 @@ namespace Parse
 		public string applicationID;
 		public string dotnetKey;
 
-		void Awake() { ServerStore.Open(); }
+		void Awake() { ServerStore.Load(); }
 	}
 }

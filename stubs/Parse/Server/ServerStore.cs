@@ -237,12 +237,13 @@ namespace Parse.Server
 
 		// The data file: {"Class": [row, ...]}; a row is {"objectId", "createdAt", "updatedAt", fields...}.
 		// The seed file may also give a class as {"columns": [...], "rows": [[...], ...]}.
-		static void Load()
+		// Reads the data folder's file (the seed at first start); the session ends only when the folder changes.
+		internal static void Load()
 		{
+			if (loadedPath != Engine.DataPath) ParseUser.CurrentUser = null;
 			loadedPath = Engine.DataPath;
 			classes.Clear(); index.Clear();
 			random = new System.Random(1);
-			ParseUser.CurrentUser = null;
 			string file = Path.Combine(loadedPath, FileName);
 			bool seed = !File.Exists(file);
 			JsonTextReader reader = new JsonTextReader(new StringReader(File.ReadAllText(seed ? Path.Combine(AppContext.BaseDirectory, "Parse", "Server", "seed.json") : file)));
