@@ -20,6 +20,7 @@ namespace Parse.Server
 		static Dictionary<string, List<ParseObject>> classes = new Dictionary<string, List<ParseObject>>();
 		static Dictionary<string, ParseObject> index = new Dictionary<string, ParseObject>();
 		static System.Random random;
+		static readonly DateTime SeedDate = new DateTime(2015, 8, 1, 0, 0, 0, DateTimeKind.Utc);
 
 		/// The calling user ("me"): the server's row of the session's user, or null when nobody is logged in.
 		public static ParseUser CurrentUser
@@ -236,7 +237,7 @@ namespace Parse.Server
 		}
 
 		// The data file: {"Class": [row, ...]}; a row is {"objectId", "createdAt", "updatedAt", fields...}.
-		// The seed file may also give a class as {"columns": [...], "rows": [[...], ...]}.
+		// The seed file may also give a class as {"columns": [...], "rows": [[...], ...]}; its rows date from SeedDate.
 		// Reads the data folder's file (the seed at first start); the session ends only when the folder changes.
 		internal static void Load()
 		{
@@ -265,7 +266,7 @@ namespace Parse.Server
 						else o.fields[f.Name] = v;
 					}
 					if (o.ObjectId == null) o.ObjectId = NewId();
-					o.CreatedAt = o.CreatedAt ?? DateTime.UtcNow;
+					o.CreatedAt = o.CreatedAt ?? SeedDate;
 					o.UpdatedAt = o.UpdatedAt ?? o.CreatedAt;
 					Rows(c.Name).Add(o);
 					index[c.Name + "/" + o.ObjectId] = o;
