@@ -37,6 +37,11 @@ namespace UnityEngine
 		public Color[] GetPixels() { return pixels.Select(p => (Color)p).ToArray(); }
 		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { pixels = colors.Select(c => (Color32)c).ToArray(); }
+		public void SetPixels(int x, int y, int w, int h, Color[] colors)
+		{
+			for (int j = 0; j < h; j++)
+				for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
+		}
 		public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
@@ -197,6 +202,9 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		public void SetTrigger(string name) { triggers.Add(name); }
+		public void SetTrigger(int id) { triggers.Add(id.ToString()); }
+		public bool GetBool(int id) { return GetBool(id.ToString()); }
+		public void SetBool(int id, bool value) { SetBool(id.ToString(), value); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
 		public void Play(string state) { currentState = StringToHash(state); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { nameHash = currentState }; }
