@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Parse;
 using UnityEngine;
 
 public class UpgardePlayerScreen : MonoBehaviour
