@@ -135,7 +135,7 @@ public class AlbumCardItem : InfiniteGridItem
 
 		// Goalkeepers show one value block and field players the other; exactly one of the two is
 		// active.
-		if (card.player.position == PlayerMasterParseClass.PlayerPosition.PORTERO)
+		if (card.player.position == PlayerMasterParseClass.Position.Portero)
 		{
 			this.normalPlayerValuesGO.SetActive(false);
 			this.goalkeeperValuesGO.SetActive(true);
@@ -421,7 +421,7 @@ public class AlbumCardItem : InfiniteGridItem
 		if (this.tiredBars != null)
 			this.tiredBars.gameObject.SetActive(false);
 		
-		if (card.player.position == PlayerMasterParseClass.PlayerPosition.PORTERO)
+		if (card.player.position == PlayerMasterParseClass.Position.Portero)
 		{
 			this.normalPlayerValuesGO.SetActive(false);
 			this.goalkeeperValuesGO.SetActive(true);

@@ -127,6 +127,44 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
         working = false;
     }
 
+    /// <summary>
+    /// Copies each PlayerMasterTemp row onto the PlayerMaster with its playerID (a new PlayerMaster
+    /// when there is none) and marks the discharged masters; finalPlayerMasters gets them all. Run
+    /// after GetPlayerMasters, GetPlayerMasterTemp and CheckDifferences.
+    /// </summary>
+    private System.Collections.IEnumerator Merge()
+    {
+        working = true;
+        finalPlayerMasters = new List<ParseObject>();
+        foreach( ParseObject temp in playerMastersTemp )
+        {
+            ParseObject master = playerMasters.Find( x => x.Get<string>("playerID") == temp.Get<string>("playerID") ) ?? ParseObject.Create("PlayerMaster");
+            foreach( string key in temp.Keys )
+            {
+                master[key] = temp[key];
+            }
+            master["discharged"] = false;
+            finalPlayerMasters.Add( master );
+            Save( master );
+        }
+        foreach( ParseObject discharged in dischargedPlayerMasters )
+        {
+            discharged["discharged"] = true;
+            finalPlayerMasters.Add( discharged );
+            Save( discharged );
+        }
+
+        // The last batch, under 50 objects, is sent here and waited for.
+        Task t = ParseObject.SaveAllAsync( objectsToSave );
+        objectsToSave = new List<ParseObject>();
+        while( t.IsCompleted == false )
+        {
+            yield return null;
+        }
+        Debug.Log("Merged " + playerMastersTemp.Count + " masters, " + dischargedPlayerMasters.Count + " discharged");
+        working = false;
+    }
+
 
 
     private System.Collections.IEnumerator RemovePlayerOffers()

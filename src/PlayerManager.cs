@@ -41,6 +41,7 @@ public class PlayerManager : MonoBehaviour {
 
 	public List<PlayerMasterParseClass> playerMasters = new List<PlayerMasterParseClass>();
 	public List<TeamMasterParseClass> teamMasters = new List<TeamMasterParseClass>();
+	public Dictionary<string, object> pveTeamPlayersPT;
 
 	private System.Action UpdateCallback;
 	private System.Action SuccessCallback;
@@ -337,7 +338,7 @@ public class PlayerManager : MonoBehaviour {
 		StartCoroutine( _UpdatePlayers( callback ) );
 	}
 
-	public IEnumerator _UpdatePlayers(System.Action callback)
+	public IEnumerator _UpdatePlayers(System.Action callback = null)
 	{
 		yield return StartCoroutine(CheckTeamAndPlayerTeams());
 		playersChanged = false;

@@ -6,7 +6,7 @@ using I2.Loc;
 
 public class PreMatchMultiplayerScreen : MonoBehaviour {
 	public enum State {
-		FRIEND_REQUEST, FRIEND_INVITE, MATCHMAKING, START_MATCH
+		FRIEND_REQUEST, FRIEND_INVITE, MATCHMAKING, START_MATCH, ACTIVE_MATCH, PENDING_MATCH
 	}
 
 	public UILabel labelMyTeamName;

@@ -123,4 +123,54 @@ public partial class ShieldTextureGenerator : Singleton<ShieldTextureGenerator>
         generatedTexture.Apply();
         return generatedTexture;
     }
+    /// <summary>
+    /// Reads the shield's textures from Resources/Shield at the sizes GenerateShield lays out (each
+    /// half shieldWidth x shieldHeight/2, top symbol 142x52, mid symbol 70x70) and its colours.
+    /// </summary>
+    void LoadValuesFromShieldData(Dictionary<string,object> shieldData, out Color[] topPatternBase, out Color[] topOutline, out Color[] topPattern,
+                                  out Color[] botPatternBase, out Color[] botOutline, out Color[] botPattern, out Color[] midSymbol, out Color[] topSymbol,
+                                  out Color topColor1, out Color topColor2, out Color botColor1, out Color botColor2)
+    {
+        int half = shieldHeight / 2;
+        topPatternBase = LoadPixels(Shield.TopShapePath, shieldData[Shield.keys[0]], shieldWidth, half);
+        topPattern = LoadPixels(Shield.TopPatternPath, shieldData[Shield.keys[1]], shieldWidth, half);
+        botPatternBase = LoadPixels(Shield.BotShapePath, shieldData[Shield.keys[2]], shieldWidth, half);
+        botPattern = LoadPixels(Shield.BotPatternPath, shieldData[Shield.keys[3]], shieldWidth, half);
+        topOutline = LoadPixels(Shield.TopOutlinePath, shieldData[Shield.keys[4]], shieldWidth, half);
+        botOutline = LoadPixels(Shield.BotOutlinePath, shieldData[Shield.keys[5]], shieldWidth, half);
+        topSymbol = LoadPixels(Shield.TopSymbolPath, shieldData[Shield.keys[6]], 142, 52);
+        midSymbol = LoadPixels(Shield.MidSymbolPath, shieldData[Shield.keys[7]], 70, 70);
+
+        topColor1 = LoadColor(shieldData, 8);
+        topColor2 = LoadColor(shieldData, 12);
+        botColor1 = LoadColor(shieldData, 16);
+        botColor2 = LoadColor(shieldData, 20);
+    }
+
+    /// <summary>
+    /// The texture's pixels, sampled to width x height when it has another size.
+    /// </summary>
+    Color[] LoadPixels(string path, object textureName, int width, int height)
+    {
+        Texture2D texture = (Texture2D)Resources.Load(Shield.ShieldPath + path + textureName.ToString());
+        if (texture.width == width && texture.height == height)
+        {
+            return texture.GetPixels();
+        }
+        Color[] pixels = new Color[width * height];
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                pixels[y * width + x] = texture.GetPixel(x * texture.width / width, y * texture.height / height);
+            }
+        }
+        return pixels;
+    }
+
+    Color LoadColor(Dictionary<string,object> shieldData, int firstKey)
+    {
+        return new Color(float.Parse(shieldData[Shield.keys[firstKey]].ToString()), float.Parse(shieldData[Shield.keys[firstKey + 1]].ToString()),
+                         float.Parse(shieldData[Shield.keys[firstKey + 2]].ToString()), float.Parse(shieldData[Shield.keys[firstKey + 3]].ToString()));
+    }
 }

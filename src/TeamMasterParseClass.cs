@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Parse;
 using UnityEngine;
 
@@ -8,6 +9,7 @@ using UnityEngine;
 public class TeamMasterParseClass : ParseClass{
 
 	public TeamMasterParseClass (ParseObject parseObject) : base(parseObject){}
+	public List<PlayerMasterParseClass> playerMasters = new List<PlayerMasterParseClass>();
 	
 	// ids que se corresponden con el id del campo teamID en Parse
 	public string id{

@@ -1,0 +1,83 @@
+// Stand-in for the game's cloud functions of friends (class Friendship, both ways: user, friend) and of gifts redeemed from Facebook friends.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Parse.Server
+{
+	public static partial class CloudFunctions
+	{
+		/// The users the caller is friends with, whoever added whom.
+		public static List<ParseObject> FriendsOf(ParseObject user)
+		{
+			return ServerStore.All("Friendship").Where(f => Points(f, "user", user) || Points(f, "friend", user))
+				.Select(f => Points(f, "user", user) ? f.Get<ParseObject>("friend") : f.Get<ParseObject>("user")).ToList();
+		}
+
+		static ParseObject Friendship(ParseObject a, ParseObject b)
+		{
+			return ServerStore.All("Friendship").FirstOrDefault(f => (Points(f, "user", a) && Points(f, "friend", b)) || (Points(f, "user", b) && Points(f, "friend", a)));
+		}
+
+		static ParseUser UserByNickname(IDictionary<string, object> parameters)
+		{
+			string nickname = Param<string>(parameters, "friendNickname");
+			return (ParseUser)ServerStore.All("_User").FirstOrDefault(u => u.ContainsKey("nickname") && u["nickname"] as string == nickname);
+		}
+
+		public static object AddFriend(IDictionary<string, object> parameters)
+		{
+			ParseUser me = Me(), friend = UserByNickname(parameters);
+			string refused = friend == null ? "No existe ningún mánager con ese nombre" : friend == me ? "No puedes añadirte a ti mismo"
+				: Friendship(me, friend) != null ? "Ya sois amigos" : null;
+			if (refused == null)
+			{
+				ParseObject friendship = new ParseObject("Friendship");
+				friendship["user"] = me;
+				friendship["friend"] = friend;
+				ServerStore.Save(friendship);
+			}
+			return new Dictionary<string, object> { { "friendAdded", refused == null }, { "description", refused ?? "Amigo añadido" } };
+		}
+
+		/// The friends' teams (with their users), by nickname.
+		public static object GetFriendsList(IDictionary<string, object> parameters)
+		{
+			List<ParseObject> friends = FriendsOf(Me());
+			return new Dictionary<string, object> { { "friendsList", ServerStore.All("Team").Where(t => friends.Any(f => Points(t, "user", f)))
+				.OrderBy(t => t.Get<ParseObject>("user").Get<string>("nickname"), StringComparer.OrdinalIgnoreCase).Cast<object>().ToList() } };
+		}
+
+		public static object GetFriendInfo(IDictionary<string, object> parameters)
+		{
+			ParseUser friend = UserByNickname(parameters);
+			if (friend == null || Friendship(Me(), friend) == null) throw new ArgumentException("not a friend");
+			return new Dictionary<string, object> { { "friendInfo", ServerStore.All("Team").First(t => Points(t, "user", friend)) } };
+		}
+
+		public static object DeleteFriend(IDictionary<string, object> parameters)
+		{
+			ParseUser friend = UserByNickname(parameters);
+			ParseObject friendship = friend == null ? null : Friendship(Me(), friend);
+			if (friendship != null) ServerStore.Delete(friendship);
+			return new Dictionary<string, object> { { "description", friendship != null ? "Amigo eliminado" : "No era tu amigo" } };
+		}
+
+		/// Adds an energy drink a friend sent through Facebook to the inventory, within the gifts left for today (Team.todayRemainingFBReplies).
+		public static object RedeemFacebookReply(IDictionary<string, object> parameters)
+		{
+			ParseObject team = MyTeam();
+			string item = Param<string>(parameters, "itemId");
+			int amount = Param<int>(parameters, "amount");
+			if (amount != 1 || !ServerStore.All("VirtualStoreElementMaster").Any(e => e["itemId"] as string == item && e["itemType"] as string == "EnergyDrink"))
+				throw new ArgumentException("not a gift");
+			if (!team.ContainsKey("todayRemainingFBReplies") || team.Get<int>("todayRemainingFBReplies") <= 0) throw new InvalidOperationException("no more gifts today");
+			Dictionary<string, object> inventory = team.ContainsKey("inventory") ? new Dictionary<string, object>(team.Get<Dictionary<string, object>>("inventory")) : new Dictionary<string, object>();
+			inventory[item] = (inventory.ContainsKey(item) ? Convert.ToInt32(inventory[item]) : 0) + amount;
+			team["inventory"] = inventory;
+			team["todayRemainingFBReplies"] = team.Get<int>("todayRemainingFBReplies") - 1;
+			ServerStore.Save(team);
+			return new Dictionary<string, object> { { "userTeam", team } };
+		}
+	}
+}
