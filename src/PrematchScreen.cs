@@ -321,7 +321,7 @@ public class PrematchScreen : MonoBehaviour {
         if (ParseClass.loadedParseObjects.ContainsKey(currentId))
         {
             PlayerTeamParseClass currentPTPC = ParseClass.loadedParseObjects[currentId] as PlayerTeamParseClass;
-            if (currentPTPC != null && currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
+            if (currentPTPC != null && (FieldPosition)currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
                 selectedRed = new PlayerAlbumCard(currentPTPC);
                 red.UpdateValuesWithPlayer(selectedRed);
                 red.transform.Find("PlayerAlbumCard").gameObject.SetActive(true);
@@ -336,7 +336,7 @@ public class PrematchScreen : MonoBehaviour {
         if (ParseClass.loadedParseObjects.ContainsKey(currentId))
         {
             PlayerTeamParseClass currentPTPC = ParseClass.loadedParseObjects[currentId] as PlayerTeamParseClass;
-            if (currentPTPC != null && currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
+            if (currentPTPC != null && (FieldPosition)currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
                 selectedBlue = new PlayerAlbumCard(currentPTPC);
                 blue.UpdateValuesWithPlayer(selectedBlue);
                 blue.transform.Find("PlayerAlbumCard").gameObject.SetActive(true);
@@ -347,7 +347,7 @@ public class PrematchScreen : MonoBehaviour {
         if (ParseClass.loadedParseObjects.ContainsKey(currentId))
         {
             PlayerTeamParseClass currentPTPC = ParseClass.loadedParseObjects[currentId] as PlayerTeamParseClass;
-            if (currentPTPC != null && currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
+            if (currentPTPC != null && (FieldPosition)currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
                 selectedPurple = new PlayerAlbumCard(currentPTPC);
                 purple.UpdateValuesWithPlayer(selectedPurple);
                 purple.transform.Find("PlayerAlbumCard").gameObject.SetActive(true);
@@ -358,7 +358,7 @@ public class PrematchScreen : MonoBehaviour {
         if (ParseClass.loadedParseObjects.ContainsKey(currentId))
         {
             PlayerTeamParseClass currentPTPC = ParseClass.loadedParseObjects[currentId] as PlayerTeamParseClass;
-            if (currentPTPC != null && currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
+            if (currentPTPC != null && (FieldPosition)currentPTPC.player.position != FieldPosition.Goalkeeper && !currentPTPC.inUse) {
                 selectedYellow = new PlayerAlbumCard(currentPTPC);
                 yellow.UpdateValuesWithPlayer(selectedYellow);
                 yellow.transform.Find("PlayerAlbumCard").gameObject.SetActive(true);
@@ -369,7 +369,7 @@ public class PrematchScreen : MonoBehaviour {
         if (ParseClass.loadedParseObjects.ContainsKey(currentId))
         {
             PlayerTeamParseClass currentPTPC = ParseClass.loadedParseObjects[currentId] as PlayerTeamParseClass;
-            if (currentPTPC != null && currentPTPC.player.position == FieldPosition.Goalkeeper && !currentPTPC.inUse) {
+            if (currentPTPC != null && (FieldPosition)currentPTPC.player.position == FieldPosition.Goalkeeper && !currentPTPC.inUse) {
                 selectedGreen = new PlayerAlbumCard(currentPTPC);
                 green.UpdateValuesWithPlayer(selectedGreen);
                 green.transform.Find("PlayerAlbumCard").gameObject.SetActive(true);
