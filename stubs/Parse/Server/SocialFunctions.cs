@@ -11,7 +11,7 @@ namespace Parse.Server
 		public static List<ParseObject> FriendsOf(ParseObject user)
 		{
 			return ServerStore.All("Friendship").Where(f => Points(f, "user", user) || Points(f, "friend", user))
-				.Select(f => Points(f, "user", user) ? f.Get<ParseObject>("friend") : f.Get<ParseObject>("user")).ToList();
+				.Select(f => ServerStore.Get("_User", f.Get<ParseObject>(Points(f, "user", user) ? "friend" : "user").ObjectId)).ToList();
 		}
 
 		static ParseObject Friendship(ParseObject a, ParseObject b)
@@ -43,9 +43,8 @@ namespace Parse.Server
 		/// The friends' teams (with their users), by nickname.
 		public static object GetFriendsList(IDictionary<string, object> parameters)
 		{
-			List<ParseObject> friends = FriendsOf(Me());
-			return new Dictionary<string, object> { { "friendsList", ServerStore.All("Team").Where(t => friends.Any(f => Points(t, "user", f)))
-				.OrderBy(t => t.Get<ParseObject>("user").Get<string>("nickname"), StringComparer.OrdinalIgnoreCase).Cast<object>().ToList() } };
+			return new Dictionary<string, object> { { "friendsList", FriendsOf(Me()).OrderBy(u => u["nickname"] as string, StringComparer.OrdinalIgnoreCase)
+				.Select(u => ServerStore.All("Team").FirstOrDefault(t => Points(t, "user", u))).Where(t => t != null).Cast<object>().ToList() } };
 		}
 
 		public static object GetFriendInfo(IDictionary<string, object> parameters)
