@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Lays out both teams' match cards on the pitch and toggles which team is shown as inactive;
@@ -127,8 +128,17 @@ public class AlignmentsHudManager : MonoBehaviour
         return null;
     }
 
+    /// <summary>
+    /// Hides the combo score of every card, leaving it at 0 for the next count-up.
+    /// </summary>
     public void ClearAllLabels()
     {
+        foreach (var item in myTeamPlayers.Concat(opponentTeamPlayers))
+        {
+            PlayerMatchCard card = item.GetComponent<PlayerMatchCard>();
+            card.SetPlayerScore(0);
+            card.playerScore.alpha = 0f;
+        }
     }
 
     /// <summary>

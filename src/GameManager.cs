@@ -211,7 +211,22 @@ public partial class GameManager : MonoBehaviour {
 
 	private IEnumerator InitiatePvPMatch()
 	{
-		yield return null;
+		GlobalManager.instance.isPlayingMultiplayer = true;
+		GlobalManager.instance.isPlayingSingleplayer = false;
+		GlobalManager.instance.isPlayingTutorial = false;
+
+		if(MatchManager.instance.currentPvPMatch == null)
+		{
+			MatchManager.instance.currentPvPMatch = new Dictionary<string, object>();
+		}
+		MatchManager.instance.currentPvPMatch["match"] = new PvPMatchParseClass(MatchManager.instance.parseObjectMatch);
+		SetMultiPlayerMatch(MatchManager.instance.currentPvPMatch);
+
+		StartCoroutine(LevelManager.Instance.GenerateLevel());
+
+		yield return new WaitForSeconds(0.1f);
+
+		yield return StartCoroutine(FirstTurn());
 	}
 
 	private void StartSinglePlayerMatch(Match m)
@@ -222,7 +237,16 @@ public partial class GameManager : MonoBehaviour {
 
 	public void SetSinglePlayerMatch(Match m)
 	{ 
-		
+		currentMatch = m;
+
+		if(m.comboNumberProbabilities != null)
+		{
+			AIComboNumberProbabilities = m.comboNumberProbabilities;
+			AIComboSizeProbabilities = m.comboSizeProbabilities;
+			AIPowerUpProbability = m.comboBonusProbability;
+		}
+
+		leftMatchTurns = m.turn;
 	}
 
 	public void SetShieldTextures()
@@ -264,8 +288,33 @@ public partial class GameManager : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// d["match"] is the PvP_Match record; fast matches read the same record through their own
+	/// wrapper.
+	/// </summary>
 	public void SetMultiPlayerMatch(Dictionary<string, object> d)
 	{
+		PvPMatchParseClass match = d["match"] as PvPMatchParseClass;
+
+		if(MatchManager.instance.matchType == MatchManager.MatchType.multiplayer_fast_friendly ||
+		   MatchManager.instance.matchType == MatchManager.MatchType.multiplayer_fast_official)
+		{
+			PvpFastMatch fastMatch = new PvpFastMatch();
+			fastMatch.Init(new PvPFastMatchParseClass(match.parseObject));
+			fastMatch.type = MatchManager.instance.matchType == MatchManager.MatchType.multiplayer_fast_official ? GenericMatch.MatchType.PvpFastRanked : GenericMatch.MatchType.PvpFast;
+			expirationTurnDate = fastMatch.lastTurnDate.AddSeconds(fastMatch.totalTurnSeconds);
+			currentMatch = fastMatch;
+		}
+		else
+		{
+			PvpMatch pvpMatch = new PvpMatch();
+			pvpMatch.Init(match);
+			expirationTurnDate = pvpMatch.lastTurnDate.AddSeconds(pvpMatch.totalSeconds - pvpMatch.myElapsedTime);
+			currentMatch = pvpMatch;
+		}
+
+		currentMatch.objectId = match.ObjectId;
+		leftMatchTurns = currentMatch.turn;
 	}
 
 	public IEnumerator ShowCombinePowerUpTV(Combine combine)
@@ -290,14 +339,108 @@ public partial class GameManager : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Goalkeeper combines charge the shield; the others push the ball toward the rival goal.
+	/// </summary>
 	public IEnumerator GiveCombinePoints(Combine combine, bool myTeam)
 	{
 		yield return StartCoroutine(MatchAnimationManager.instance.PlayCombineAnimationCoroutine(combine, myTeam));
+
+		int points = GetComboValue(combine.GetScoringPlayer(myTeam), combine, myTeam);
+
+		if(combine.typeOfScore == Combine.TypeOfScore.goalkeeper)
+		{
+			AddPointAndUpdateGoalKeeper(myTeam, points);
+		}
+		else
+		{
+			UpdateScoreAndBallPosition(myTeam, points);
+		}
+
+		if(myTeam)
+		{
+			currentMatch.CheckCombineAchievements(combine);
+		}
+
+		SaveCombine(myTeam, combine);
+
+		ScoreHudManager.Instance.UpdatePoints();
+		ScoreHudManager.Instance.UpdateBallBarPosition(true, currentMatch.ballPosition, currentMatch.fieldLength);
 	}
 
+	/// <summary>
+	/// Replays the opponent's last PvP turn from its saved combines, then its shot, then calls each
+	/// callback. Started by name so that EndMatch can stop it.
+	/// </summary>
 	private IEnumerator GivePvPOpponentCombines(List<Action<Dictionary<string, object>>> callbackList)
 	{
-		yield return null;
+		givingOpponentPoints = true;
+		currentState = GameState.OpponentTurn;
+
+		List<Combine> combines;
+		bool shoot, scored, bonus;
+		int bonusPoints;
+		PvpMatch pvpMatch = currentMatch as PvpMatch;
+		if(pvpMatch != null)
+		{
+			combines = pvpMatch.lastTurnOpponentCombines;
+			shoot = pvpMatch.lastTurnOpponentShoot && pvpMatch.hasToRead;
+			scored = pvpMatch.lastTurnOpponentScored;
+			bonus = pvpMatch.lastTurnOpponentQuickShootBonus;
+			bonusPoints = pvpMatch.lastTurnOpponentQuickShootBonusPoints;
+		}
+		else
+		{
+			PvpFastMatch fastMatch = (PvpFastMatch)currentMatch;
+			combines = fastMatch.lastTurnOpponentCombines;
+			shoot = fastMatch.lastTurnOpponentShoot && fastMatch.hasToRead;
+			scored = fastMatch.lastTurnOpponentScored;
+			bonus = fastMatch.lastTurnOpponentQuickShootBonus;
+			bonusPoints = fastMatch.lastTurnOpponentQuickShootBonusPoints;
+		}
+
+		SetPvPCamera(false);
+		AlignmentsHudManager.Instance.EnableTeam(false);
+		AlignmentsHudManager.Instance.DisableTeam(true);
+
+		for(int i = 0; i < combines.Count; i++)
+		{
+			ScoreHudManager.Instance.UpdateTurnLights(false, combines.Count - i);
+			yield return StartCoroutine(GiveCombinePoints(combines[i], false));
+		}
+		ScoreHudManager.Instance.UpdateTurnLights(false, 0);
+
+		if(shoot)
+		{
+			hasScored = scored;
+			if(scored && LevelManager.Instance.lastCombine != null)
+			{
+				yield return StartCoroutine(ScoreGoal(false));
+			}
+			else
+			{
+				if(scored)
+				{
+					currentMatch.opponentTeamGoals++;
+				}
+				yield return StartCoroutine(MatchAnimationManager.instance.PlayScoredCoroutine(scored, currentMatch.opponentTeam.name.ToUpper(), currentMatch.myTeamAlignment.GetGoalkeeper().nickname));
+				ScoreHudManager.Instance.UpdateGoalLabels();
+			}
+
+			ResetAfterShoot(false);
+
+			if(bonus)
+			{
+				AddBonusPoints(false, bonusPoints);
+			}
+		}
+
+		givingOpponentPoints = false;
+
+		foreach(Action<Dictionary<string, object>> callback in callbackList)
+		{
+			callback(new Dictionary<string, object> { { "faulted", false }, { "completed", true } });
+		}
 	}
 
 	/// <summary>
@@ -388,9 +531,26 @@ public partial class GameManager : MonoBehaviour {
 		ScoreHudManager.Instance.UpdatePoints();
 	}
 
+	/// <summary>
+	/// Sets up the HUD for the current match and plays the kick-off; the match managers take over
+	/// afterwards (MatchEventManager.OnMatchStarted).
+	/// </summary>
 	public IEnumerator FirstTurn()
 	{
-		yield return null;
+		currentState = GameState.Starting;
+		leftMatchTurns = currentMatch.turn;
+
+		SetShieldTextures();
+		AlignmentsHudManager.Instance.InitiateHUDs();
+		AlignmentsHudManager.Instance.CreateAllPlayerIcons();
+		ScoreHudManager.Instance.UpdateAllGenericLabels();
+
+		SetLoadingPopUpVisibility(false);
+
+		bool kickOff = currentMatch.myTeamPoints == 0 && currentMatch.opponentTeamPoints == 0 && currentMatch.myTeamGoals == 0 && currentMatch.opponentTeamGoals == 0;
+		yield return StartCoroutine(MatchAnimationManager.instance.PlayInitCoroutine(kickOff));
+
+		MatchEventManager.ThrowOnMatchStarted();
 	}
 
 	public void SetPvPCamera(bool myTeam)
@@ -398,28 +558,66 @@ public partial class GameManager : MonoBehaviour {
 		Camera3DManager.Instance.MoveCameraToSideOfTeam(myTeam);
 	}
 
+	/// <summary>
+	/// Whose turn the match says it is; a PvP replay of the opponent's turn counts as theirs.
+	/// </summary>
 	public bool GetMyTurn()
 	{
-		return false;
+		PvpMatch pvpMatch = currentMatch as PvpMatch;
+		if(pvpMatch != null)
+		{
+			return pvpMatch.isMyTurn && !givingOpponentPoints;
+		}
+
+		PvpFastMatch fastMatch = currentMatch as PvpFastMatch;
+		if(fastMatch != null)
+		{
+			return fastMatch.isMyTurn && !givingOpponentPoints;
+		}
+
+		return currentState == GameState.MyTurn || currentState == GameState.Shooting;
 	}
 
 	public bool HaveInfoToRead()
 	{
-		return false;
+		PvpMatch pvpMatch = currentMatch as PvpMatch;
+		if(pvpMatch != null)
+		{
+			return pvpMatch.hasToRead;
+		}
+
+		PvpFastMatch fastMatch = currentMatch as PvpFastMatch;
+		return fastMatch != null && fastMatch.hasToRead;
 	}
 
+	/// <summary>
+	/// Runs after the server answers a PvP save, end or refresh: the PvP manager picks the next
+	/// state from the updated match.
+	/// </summary>
 	public void CheckPlayerTurn()
 	{
+		refreshingMatchLock = false;
+
+		ScoreHudManager.Instance.UpdatePendingTurns(currentMatch.myLeftMatchTurns, currentMatch.opponentLeftMatchTurns);
+
+		PvPMatchManager manager = GetComponent<PvPMatchManager>();
+		if(manager != null)
+		{
+			manager.CheckTurn();
+		}
 	}
 
+	/// <summary>
+	/// True while the user may move on the board.
+	/// </summary>
 	public bool IsMyTurn()
 	{ 	
-		return false;
+		return currentState == GameState.MyTurn;
 	}
 	
 	public bool IsOpponentTurn()
 	{ 
-		return false;
+		return currentState == GameState.OpponentTurn;
 	}
 
 	public void EndMatch()
@@ -867,8 +1065,22 @@ public partial class GameManager : MonoBehaviour {
 		MatchManager.instance.RefreshCurrentPvPMatch(CheckPlayerTurn);
 	}
 
+	/// <summary>
+	/// Takes a refreshed PvP_Match record ("match") as the current match and checks whose turn it
+	/// is.
+	/// </summary>
 	private void RefreshMatch(Dictionary<string, object> content)
     {
+		if(content.ContainsKey("match"))
+		{
+			PvPMatchParseClass match = content["match"] as PvPMatchParseClass;
+			MatchManager.instance.currentPvPMatch["match"] = match != null ? match : new PvPMatchParseClass(content["match"] as Parse.ParseObject);
+		}
+
+		SetMultiPlayerMatch(MatchManager.instance.currentPvPMatch);
+		ScoreHudManager.Instance.UpdateAllGenericLabels();
+
+		CheckPlayerTurn();
 	}
 
 	private void OnPuzzleSaved(Dictionary<string, object> t)
@@ -884,8 +1096,16 @@ public partial class GameManager : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// The opponent's turn has been replayed: the record no longer has info to read, and the match
+	/// takes the record's current values.
+	/// </summary>
 	private void OnResetLastTurnInfo(Dictionary<string, object> t)
 	{
+		PvPMatchParseClass match = MatchManager.instance.currentPvPMatch["match"] as PvPMatchParseClass;
+		match.parseObject["lastInfoReady"] = false;
+
+		RefreshMatch(t);
 	}
 
 	public void GoToMainMenu()

@@ -83,12 +83,13 @@ public class MatchManager : MonoBehaviour {
 
 		Dictionary<string, object> playersForLastMatch = BotManager.Instance.GenerateNextMatch(6);
 		Dictionary<string,object> cloudResults = new Dictionary<string, object>();
-		yield return StartCoroutine(ParseManager.instance.CallTaskCoroutine("GetOrCreatePvEMatch", null, cloudResults));
+		yield return StartCoroutine(ParseManager.instance.CallTaskCoroutine("GetOrCreatePvEMatch", param, cloudResults));
 
 		// Every cloud result carries a "faulted" flag as a string-convertible value. If that key
 		// is missing, this lookup throws KeyNotFoundException.
 		if(!bool.Parse(cloudResults["faulted"].ToString())) {
 			MatchParseClass newMatch = new MatchParseClass(cloudResults["ongoingMatch"] as ParseObject);
+			match = newMatch;
 			GameManager.Instance.currentMatch = new Match(newMatch);
 
 		} else {
@@ -97,8 +98,6 @@ public class MatchManager : MonoBehaviour {
 		}
 
 		if(callback != null) {
-			// The callback is built from the field "match", not from newMatch. It reflects
-			// whatever GetMatchCallback or OnGoalScored last stored there.
 			callback(new Match(match));
 		}
 

@@ -33,6 +33,11 @@ public class PlayerMatchCard : MonoBehaviour
         playerOnDetail = !playerOnDetail;
 
         Debug.Log("Matchcard clicked");
+
+        if (playerOnDetail)
+            PlayerDetailIn();
+        else
+            PlayerDetailOut();
     }
 
     /// <summary>
@@ -329,12 +334,19 @@ public class PlayerMatchCard : MonoBehaviour
         iTween.RotateBy(gameObject, iTween.Hash("delay", .05f, "time", .45f, "amount", new Vector3(0, -1), "islocal", false, "easetype", iTween.EaseType.easeInOutSine));
     }
 
+    /// <summary>
+    /// Brings the card over the others to the detail point; PlayerDetailOut sends it back.
+    /// </summary>
     public void PlayerDetailIn()
     {
+        ChangeDepth(10);
+        ZoomIn();
     }
 
     public void PlayerDetailOut()
     {
+        ZoomOut(.5f);
+        ChangeDepth(-10);
     }
 
     /// <summary>
