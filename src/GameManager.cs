@@ -1054,4 +1054,27 @@ public partial class GameManager : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(0.1f);
 	}
+
+	#region Board
+	public Camera cameraGame;
+	/// <summary>
+	/// The board's input area.
+	/// </summary>
+	public GameObject input;
+
+	/// <summary>
+	/// Builds the computer's combine on the board in a random colour and keeps it in
+	/// LevelManager.lastCombine, for MakeAIMovement to apply. A power-up gives the goalkeeper's power
+	/// to a green combine and attack and defence power to the others; the three flags force one.
+	/// </summary>
+	public void GenerateCombine(Combine.CombineType type, int size, bool containsPowerUp, bool attackPower, bool defensePower, bool goalkeeperPower)
+	{
+		ItemColor color = (ItemColor)UnityEngine.Random.Range(0, 5);
+		Combine combine = new Combine(type, color, LevelManager.Instance.BuildCombineOnBoard(type, size, color));
+		combine.hasAttackPower = attackPower || (containsPowerUp && color != ItemColor.green);
+		combine.hasDefensePower = defensePower || (containsPowerUp && color != ItemColor.green);
+		combine.hasGoalkeeperPower = goalkeeperPower || (containsPowerUp && color == ItemColor.green);
+		LevelManager.Instance.lastCombine = combine;
+	}
+	#endregion
 }

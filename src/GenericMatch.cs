@@ -15,6 +15,7 @@ public class GenericMatch {
 	public enum MatchType { Pve, Tutorial, Pvp, PvpRanked, PvpFast, PvpFastRanked };
 
 	public ParseObject parseObject;
+	public string objectId;
 	public MatchType type;
 	public Team myTeam;
 	public Team opponentTeam;

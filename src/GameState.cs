@@ -1,0 +1,8 @@
+public enum GameState
+{
+	Starting,
+	MyTurn,
+	OpponentTurn,
+	Shooting,
+	Ended
+}
