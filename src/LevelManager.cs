@@ -7,11 +7,11 @@ using System.Collections.Generic;
 /// The match's puzzle board: 6 columns by 5 rows of coloured balls (cell index = row * 6 +
 /// column, row 0 on top). The user picks a ball and drags it through neighbouring cells within the
 /// drag time; on release every line of 3 or more, square, L or T of one colour becomes a Combine.
-/// A move that makes none is undone. Combines are scored through MatchAnimationManager, the cells
-/// refill from the top, and new combines made by the fall count for the same move.
-/// Events: MatchEventManager.OnItemSwap per step of a drag, OnCombineMade per scored combine,
-/// OnCombinesChecked per wave, OnItemDragEnded once a move (with its falls) is over and the board
-/// is idle again.
+/// A move that makes none is undone. Each combine is scored with GameManager.GiveCombinePoints, the
+/// cells refill from the top, and new combines made by the fall count for the same move. The user
+/// moves only while GameManager.IsMyTurn(). Events: MatchEventManager.OnItemSwap per step of a
+/// drag; once a move (with its falls) is over and the board is idle again, OnCombinesChecked with
+/// all its combines, then OnItemDragEnded.
 /// </summary>
 public class LevelManager : MonoBehaviour
 {
@@ -23,10 +23,6 @@ public class LevelManager : MonoBehaviour
 	public enum BoardState { Generating, Idle, Dragging, Resolving }
 
 	public BoardState state = BoardState.Generating;
-	/// <summary>
-	/// Off while it is not the user's move (opponent's turn, shot, animations).
-	/// </summary>
-	public bool inputEnabled = true;
 
 	public float itemSize = 100f;
 	public float dragTime = 5f;
@@ -42,6 +38,10 @@ public class LevelManager : MonoBehaviour
 	/// Colours the refill takes first, in order, before random ones (the tutorial's scripted falls).
 	/// </summary>
 	public List<int> nextItems = new List<int>();
+	/// <summary>
+	/// When it holds a whole board, only the cells marked true can be dragged (tutorial phases).
+	/// </summary>
+	public List<bool> activatedItems = new List<bool>();
 
 	public Item[] items;
 	public Item selectedItem;
@@ -177,7 +177,7 @@ public class LevelManager : MonoBehaviour
 
 	public void PickItem(Item item)
 	{
-		if(!inputEnabled || state != BoardState.Idle || item == null)
+		if(state != BoardState.Idle || item == null || !GameManager.Instance.IsMyTurn() || !IsActivated(item))
 		{
 			Debug.Log("LevelManager - the board is not waiting for a move");
 			return;
@@ -204,7 +204,7 @@ public class LevelManager : MonoBehaviour
 			return;
 
 		swapTargetItem = target;
-		if(Mathf.Abs(target.x - selectedItem.x) + Mathf.Abs(target.y - selectedItem.y) != 1)
+		if(!IsActivated(target) || Mathf.Abs(target.x - selectedItem.x) + Mathf.Abs(target.y - selectedItem.y) != 1)
 		{
 			swapTargetItem = null;
 			return;
@@ -218,6 +218,11 @@ public class LevelManager : MonoBehaviour
 
 		AudioManager.instance.swapBall.FXPlay();
 		MatchEventManager.ThrowOnItemSwap();
+	}
+
+	bool IsActivated(Item item)
+	{
+		return activatedItems == null || activatedItems.Count != items.Length || activatedItems[item.y * columns + item.x];
 	}
 
 	/// <summary>
@@ -261,19 +266,14 @@ public class LevelManager : MonoBehaviour
 		while(combines.Count > 0)
 		{
 			lastMoveCombines.AddRange(combines);
-			if(myTeam)
+			foreach(Combine c in combines)
 			{
-				yield return StartCoroutine(MatchAnimationManager.instance.PlayCombinesAnimationsCoroutine(combines, true));
-				foreach(Combine c in combines)
-					pointsInTurn += c.value * c.baseValueBeforeMultiply * (c.hasPowerUpActive ? 2 : 1);
-			}
-			else
-			{
-				foreach(Combine c in combines)
-				{
+				// The user's combines collapse in their animation, the computer's here.
+				if(!myTeam)
 					yield return StartCoroutine(c.Collapse(0.4f));
-					yield return StartCoroutine(GameManager.Instance.GiveCombinePoints(c, false));
-				}
+				yield return StartCoroutine(GameManager.Instance.GiveCombinePoints(c, myTeam));
+				if(myTeam)
+					pointsInTurn += c.value * c.baseValueBeforeMultiply * (c.hasPowerUpActive ? 2 : 1);
 			}
 
 			yield return StartCoroutine(Refill(combines));
@@ -283,6 +283,7 @@ public class LevelManager : MonoBehaviour
 		if(myTeam)
 		{
 			OnIdleState();
+			MatchEventManager.ThrowOnCombinesChecked(lastMoveCombines);
 			MatchEventManager.ThrowOnItemDragEnded();
 		}
 	}
