@@ -222,6 +222,9 @@ public partial class GameManager : MonoBehaviour {
 		MatchManager.instance.currentPvPMatch["match"] = new PvPMatchParseClass(MatchManager.instance.parseObjectMatch);
 		SetMultiPlayerMatch(MatchManager.instance.currentPvPMatch);
 
+		// The board is laid out as this team left it at the end of its last turn.
+		PvpMatch pvpMatch = currentMatch as PvpMatch;
+		LevelManager.Instance.puzzle = pvpMatch != null ? pvpMatch.myTeamPuzzle : ((PvpFastMatch)currentMatch).myTeamPuzzle;
 		StartCoroutine(LevelManager.Instance.GenerateLevel());
 
 		yield return new WaitForSeconds(0.1f);

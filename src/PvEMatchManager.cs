@@ -19,7 +19,6 @@ public class PvEMatchManager : MonoBehaviour {
 	/// </summary>
 	public int movementsLeft;
 
-	protected bool moveDone;
 	protected bool shotTaken;
 	protected bool hasShoot;
 
@@ -166,6 +165,10 @@ public class PvEMatchManager : MonoBehaviour {
 	{
 		game.currentState = myTeam ? GameState.MyTurn : GameState.OpponentTurn;
 		movementsLeft = movements;
+		if(myTeam)
+		{
+			LevelManager.Instance.pointsInTurn = 0;
+		}
 		hasShoot = false;
 		game.hasScored = false;
 		game.hasGotBonus = false;
@@ -180,18 +183,20 @@ public class PvEMatchManager : MonoBehaviour {
 
 	/// <summary>
 	/// The user's part of a turn: moves on the board until none are left or the ball reaches the
-	/// rival goal.
+	/// rival goal; a move under way is played out first.
 	/// </summary>
 	protected IEnumerator PlayMoves_Coroutine(int movements)
 	{
 		BeginTurn(true, movements);
+		yield return StartCoroutine(WaitMoves_Coroutine(0));
+	}
 
-		while(movementsLeft > 0 && !ReachedGoal(true) && !TurnTimedOut())
+	protected IEnumerator WaitMoves_Coroutine(int left)
+	{
+		while((game.currentState == GameState.MyTurn && movementsLeft > left && !TurnTimedOut()) || LevelManager.Instance.state != LevelManager.BoardState.Idle)
 		{
 			yield return null;
 		}
-
-		game.currentState = GameState.OpponentTurn;
 	}
 
 	protected virtual bool TurnTimedOut()
@@ -212,8 +217,12 @@ public class PvEMatchManager : MonoBehaviour {
 		}
 
 		movementsLeft--;
-		moveDone = true;
 		ScoreHudManager.Instance.UpdateTurnLights(true, movementsLeft);
+
+		if(movementsLeft <= 0 || ReachedGoal(true))
+		{
+			game.currentState = GameState.OpponentTurn;
+		}
 	}
 
 	/// <summary>
