@@ -253,7 +253,8 @@ public class PvEMatchManager : MonoBehaviour {
 			yield return null;
 		}
 
-		float aim = Mathf.PingPong((Time.time - start) * 120f, 180f);
+		float aim = ((Time.time - start) * 120f) % 360f;
+		aim = aim < 180f ? aim : 360f - aim;
 		bool isGoal = shotTaken && Mathf.Abs(aim - 90f) <= opening * 0.5f;
 
 		game.isUserShooting = false;
