@@ -37,7 +37,7 @@ namespace Parse.Server
 					{ "probComboAmount_0", 15 - d }, { "probComboAmount_1", 45 }, { "probComboAmount_2", 25 + d }, { "probComboAmount_3", 10 + d },
 					{ "probComboAmount_4", 4 }, { "probComboAmount_5", 1 },
 					{ "probComboSize_x3", 60 - 2 * d }, { "probComboSize_x4", 20 }, { "probComboSize_x5", 10 + d }, { "probComboSize_x7", 6 + d },
-					{ "probComboSize_x10", 3 }, { "probComboSize_x15", 1 }, { "probComboBonus", 0.05 + 0.01 * d } };
+					{ "probComboSize_x10", 3 }, { "probComboSize_x15", 1 }, { "probComboBonus", Math.Round(0.05 + 0.01 * d, 2) } };
 				ServerStore.Save(match);
 			}
 			return new Dictionary<string, object> { { "ongoingMatch", match } };
@@ -187,8 +187,11 @@ namespace Parse.Server
 				int turnSide = MatchServer.Int(match, "status");
 				double spent = MatchServer.Int(match, "elapsedTimeTeam" + turnSide)
 					+ (match.ContainsKey("lastTurnDate") ? (DateTime.UtcNow - match.Get<DateTime>("lastTurnDate")).TotalSeconds : 0);
+				// A fast match also ends when its whole time is up, against the side on turn.
+				bool matchTimeout = match.ContainsKey("matchTimeoutSecondsDuration") && match.ContainsKey("startDate")
+					&& (DateTime.UtcNow - match.Get<DateTime>("startDate")).TotalSeconds > match.Get<float>("matchTimeoutSecondsDuration");
 				if (MatchServer.Int(match, "turn") <= 0) { MatchServer.Finish(match, 0); ended = true; }
-				else if ((turnSide == 1 || turnSide == 2) && spent > budget) { MatchServer.Finish(match, 2 + turnSide); ended = true; }
+				else if ((turnSide == 1 || turnSide == 2) && (spent > budget || matchTimeout)) { MatchServer.Finish(match, 2 + turnSide); ended = true; }
 			}
 			return new Dictionary<string, object> { { "ended", ended }, { "match", match } };
 		}
