@@ -88,6 +88,7 @@ public class PvEMatchManager : MonoBehaviour {
 
 		game.currentState = GameState.Starting;
 		game.SetLoadingPopUpVisibility(true);
+		MatchManager.instance.combines.Clear();
 
 		Match match = null;
 		MatchManager.instance.CreateNewPvEMatch(null, m => match = m);

@@ -50,6 +50,10 @@ public class PvPMatchManager : PvEMatchManager {
 			game.StartCoroutine("GivePvPOpponentCombines", callbacks);
 			break;
 		case PvpState.MyTurn:
+			// The turn sends only what is scored in it.
+			MatchManager.instance.combines.Clear();
+			MatchManager.instance.pvpPoints = 0;
+			MatchManager.instance.goalkeeperPvPShield = 0;
 			yield return StartCoroutine(PlayMoves_Coroutine(MovementsOfTurn()));
 			ChangeState(ReachedGoal(true) ? PvpState.Shooting : PvpState.SavingTurn, true, 0f);
 			break;
