@@ -535,8 +535,8 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Sets up the HUD for the current match and plays the kick-off; the match managers take over
-	/// afterwards (MatchEventManager.OnMatchStarted).
+	/// Sets up the HUD for the current match and plays the kick-off; the match manager that started
+	/// it runs the turns afterwards.
 	/// </summary>
 	public IEnumerator FirstTurn()
 	{
