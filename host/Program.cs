@@ -75,7 +75,7 @@ public static class HostProgram
 	/// Runs a tap's handler: <GameObject name>.<Component>.<Method> [arguments].
 	public static void Call(string spec)
 	{
-		Match m = Regex.Match(spec, @"^(.*?)\.(\w+)\.(\w+)(?:\s+(.*))?$");
+		var m = Regex.Match(spec, @"^(.*?)\.(\w+)\.(\w+)(?:\s+(.*))?$");
 		if (!m.Success) throw new ArgumentException("use: call <GameObject>.<Component>.<Method> [arguments]");
 		string goName = m.Groups[1].Value, compName = m.Groups[2].Value, method = m.Groups[3].Value;
 		Component target = Active().Where(g => g.name == goName).SelectMany(g => g.GetComponents<Component>())
