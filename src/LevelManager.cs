@@ -52,11 +52,13 @@ public class LevelManager : MonoBehaviour
 	/// </summary>
 	public List<Combine> lastMoveCombines = new List<Combine>();
 	/// <summary>
-	/// Points of the user's combines; whoever starts a turn sets it back to 0.
+	/// Points of the user's combines in the current match turn; back to 0 at the first move of the
+	/// next one.
 	/// </summary>
 	public int pointsInTurn;
 
 	int[] boardBeforeMove;
+	int turnOfPoints = int.MinValue;
 
 	void Awake()
 	{
@@ -181,6 +183,12 @@ public class LevelManager : MonoBehaviour
 		{
 			Debug.Log("LevelManager - the board is not waiting for a move");
 			return;
+		}
+
+		if(GameManager.Instance.currentMatch.turn != turnOfPoints)
+		{
+			turnOfPoints = GameManager.Instance.currentMatch.turn;
+			pointsInTurn = 0;
 		}
 
 		state = BoardState.Dragging;
