@@ -203,8 +203,8 @@ public class LevelManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The dragged ball enters a neighbouring cell and the ball there moves back into the cell it
-	/// left. GridBorder clears swapTargetItem when the ball touches the border, which skips the step.
+	/// The dragged ball enters a neighbouring cell (swapTargetItem) and the ball there moves back
+	/// into the cell it left.
 	/// </summary>
 	public void DragOver(Item target)
 	{
