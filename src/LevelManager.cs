@@ -52,11 +52,13 @@ public class LevelManager : MonoBehaviour
 	/// </summary>
 	public List<Combine> lastMoveCombines = new List<Combine>();
 	/// <summary>
-	/// Points of the user's combines; whoever starts a turn sets it back to 0.
+	/// Points of the user's combines in the current match turn; back to 0 at the first move of the
+	/// next one.
 	/// </summary>
 	public int pointsInTurn;
 
 	int[] boardBeforeMove;
+	int turnOfPoints = int.MinValue;
 
 	void Awake()
 	{
@@ -183,6 +185,12 @@ public class LevelManager : MonoBehaviour
 			return;
 		}
 
+		if(GameManager.Instance.currentMatch.turn != turnOfPoints)
+		{
+			turnOfPoints = GameManager.Instance.currentMatch.turn;
+			pointsInTurn = 0;
+		}
+
 		state = BoardState.Dragging;
 		selectedItem = item;
 		boardBeforeMove = new int[items.Length];
@@ -195,8 +203,8 @@ public class LevelManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The dragged ball enters a neighbouring cell and the ball there moves back into the cell it
-	/// left. GridBorder clears swapTargetItem when the ball touches the border, which skips the step.
+	/// The dragged ball enters a neighbouring cell (swapTargetItem) and the ball there moves back
+	/// into the cell it left.
 	/// </summary>
 	public void DragOver(Item target)
 	{
