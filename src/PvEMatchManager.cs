@@ -166,10 +166,6 @@ public class PvEMatchManager : MonoBehaviour {
 	{
 		game.currentState = myTeam ? GameState.MyTurn : GameState.OpponentTurn;
 		movementsLeft = movements;
-		if(myTeam)
-		{
-			LevelManager.Instance.pointsInTurn = 0;
-		}
 		hasShoot = false;
 		game.hasScored = false;
 		game.hasGotBonus = false;
