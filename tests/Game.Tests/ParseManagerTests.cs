@@ -7,7 +7,6 @@ using Parse.Server;
 using UnityEngine;
 
 // The backend rules the game rests on, driven through ParseManager as the game calls it.
-[Collection("Engine")]
 public class ParseManagerTests : IDisposable
 {
 	string dir = Path.Combine(Path.GetTempPath(), "parse-tests-" + Guid.NewGuid().ToString("N"));
