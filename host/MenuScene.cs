@@ -22,7 +22,7 @@ public static class MenuScene
 		// Persistent managers, one root each; on a return to the menu the copies built here destroy themselves in Awake.
 		Keep<GlobalManager>(); Keep<PlayerManager>(); Keep<MatchManager>(); Keep<DailyRewardManager>(); Keep<AchievementManager>();
 		Keep<NewsManager>(); Keep<FacebookRequestsManager>(); Keep<LeagueManager>(); Keep<FacebookManager>(); Keep<FriendManager>();
-		Keep<HomePlayersManager>(); Keep<GoogleAnalyticsManager>(); Keep<AdMobManager>(); Keep<BotManager>(); Keep<LogManager>();
+		Keep<AdMobManager>(); Keep<LogManager>();
 		Keep<PushNotificationsAndroid>("PushManager").gameObject.AddComponent<PushManager>();
 		LoginManager login = Keep<LoginManager>();
 		GenericStoreManager store = Keep<GenericStoreManager>();
@@ -39,6 +39,7 @@ public static class MenuScene
 		GameObject root = Root("UI Root");
 		ui = root.transform;
 		MenuManager menu = root.AddComponent<MenuManager>();
+		HomePlayersManager homePlayers = Root("HomePlayersManager").AddComponent<HomePlayersManager>();
 		Make("Screen Background", ui).AddComponent<UISprite>();
 		GameObject bars = Make("Top Bottom Bars", ui);
 		panels.Add(bars.AddComponent<CustomPanel>());
@@ -154,10 +155,11 @@ public static class MenuScene
 
 		// Customize shield: the shield being edited and its pickers; each picker's child 1 holds the scroll view whose child 0 is the grid.
 		customize.customizeShield = Add<Shield>("Shield", customize.transform);
-		Picker<ShapeTopPopUp>("Shape Top PopUp", customize.transform);
-		Picker<ShapeBotPopUp>("Shape Bot PopUp", customize.transform);
-		Picker<SymbolTopPopUp>("Symbol Top PopUp", customize.transform);
-		Picker<SymbolMidPopUp>("Symbol Mid PopUp", customize.transform);
+		customize.firstEnvelopPanel = P(firstEnvelop);
+		Elements(Picker<ShapeTopPopUp>("Shape Top PopUp", customize.transform), Shield.TopShapePath, "ShapeUp", Shield.TopOutlinePath, "OutlineUp");
+		Elements(Picker<ShapeBotPopUp>("Shape Bot PopUp", customize.transform), Shield.BotShapePath, "ShapeDown", Shield.BotOutlinePath, "OutlineDown");
+		Elements(Picker<SymbolTopPopUp>("Symbol Top PopUp", customize.transform), Shield.TopSymbolPath, "Crown");
+		Elements(Picker<SymbolMidPopUp>("Symbol Mid PopUp", customize.transform), Shield.MidSymbolPath, "Detail");
 		PatternPopUp("Pattern Top PopUp", customize.transform, true);
 		PatternPopUp("Pattern Bot PopUp", customize.transform, false);
 
@@ -172,7 +174,18 @@ public static class MenuScene
 		Promotion(home.christmasNewUserPromotionPopUp, "userChristmasGift", loadingPopupGO);
 		home.christmasOffersPromotionPopUp = Add<OffersChristmasPromotionPopUp>("Offers Christmas PopUp", home.transform, false).gameObject;
 		Promotion(home.christmasOffersPromotionPopUp, "offersChristmas", loadingPopupGO);
-		home.facebookRequestsPopUp = Add<FacebookRequestPopup>("Facebook Requests PopUp", home.transform, false).gameObject;
+		home.christmasOffersPromotionPopUp.GetComponent<OffersChristmasPromotionPopUp>().shopPanel = P(shop);
+		FacebookAccess.FacebookRequestPopup requests = Add<FacebookAccess.FacebookRequestPopup>("Facebook Requests PopUp", home.transform, false);
+		home.facebookRequestsPopUp = requests.gameObject;
+		requests.requestItemPrefab = Prefab("FB Request Item", typeof(UISprite), typeof(FBRequestItem));
+		FBRequestItem requestItem = requests.requestItemPrefab.GetComponent<FBRequestItem>();
+		requestItem.requestButtons = Make("Request Buttons", requestItem.transform);
+		Add<UIButton>("Button - Accept", requestItem.requestButtons.transform);
+		Add<UIButton>("Button - Delete", requestItem.requestButtons.transform);
+		requestItem.replyButtons = Make("Reply Buttons", requestItem.transform);
+		Add<UIButton>("Button - Reply", requestItem.replyButtons.transform);
+		for (int i = 1; i <= 3; i++) homePlayers.playerTextures.Add(Add<UITexture>("Texture - Player " + i, home.transform));
+		home.menuTutorial.menuSteps = Steps(home.menuTutorial, 4);
 		home.fbRequestsAmountGO = Make("FB Requests Amount", home.transform, false);
 		home.fbRequestsAmountLabel = Add<UILabel>("Label - FB Requests Amount", home.fbRequestsAmountGO.transform);
 
@@ -208,6 +221,7 @@ public static class MenuScene
 		prematch.selectionPopUp.SetActive(false);
 		prematch.recoverPopUp = recover.gameObject;
 		prematch.menuTutorial = Add<MenuTutorialsPopup>("Menu Tutorial", prematch.transform, false);
+		prematch.menuTutorial.alignmentSteps = Steps(prematch.menuTutorial, 3);
 		PlayerMatchCard[] slots = Colors.Select(c => Slot(c, prematch.transform)).ToArray();
 		prematch.red = slots[0]; prematch.blue = slots[1]; prematch.yellow = slots[2]; prematch.purple = slots[3]; prematch.green = slots[4];
 		UsePowerUpPopUp usePowerUp = Add<UsePowerUpPopUp>("Use PowerUp PopUp", prematch.transform, false);
@@ -256,7 +270,7 @@ public static class MenuScene
 		for (int i = 1; i <= 20; i++)
 		{
 			RedeemCodeItem code = Add<RedeemCodeItem>("Code " + i, shop.gridRedeemCode.transform);
-			Add<UIButton>("Button - Redeem", Make("Container", code.transform).transform);
+			code.buttonRedeem = Add<UIButton>("Button - Redeem", Make("Container", code.transform).transform);
 		}
 		shop.panelRedeemCode = Make("Redeem Code", shop.transform, false);
 		shop.inputCode = Add<UIInput>("Input - Code", shop.panelRedeemCode.transform);
@@ -292,11 +306,10 @@ public static class MenuScene
 			foreach (string c in Colors)
 				typeof(PreMatchMultiplayerScreen).GetField(side + c + "Player").SetValue(prematchMulti, Card(side + c + "Player", prematchMulti.transform));
 		prematchMulti.labelCount = Add<UILabel>("Label - Count", Make("Count", prematchMulti.transform, false).transform);
-		GameObject friendPrefab = Prefab("Friend Item", typeof(UISprite), typeof(UIButton), typeof(ModifyUISpriteSizePerScreen), typeof(FriendItem));
-		FriendItem friendItem = friendPrefab.GetComponent<FriendItem>();
-		friendItem.sprite_division = Add<UISprite>("Sprite - Division", friendPrefab.transform);
-		Add<UILabel>("DivisionLabel", friendItem.sprite_division.transform);
+		GameObject friendPrefab = FriendRow(Prefab("Friend Item", typeof(UISprite), typeof(UIButton), typeof(ModifyUISpriteSizePerScreen))).gameObject;
 		friends.friend_prefab = friendPrefab;
+		playFriend.friendItem = FriendRow(Make("Friend", playFriend.transform));
+		playFriend.panelFriendProfile = P(friendProfile);
 		friends.friend_grid = Add<UIGrid>("Grid", friends.transform).gameObject;
 		friends.playWithFriendPopUp = Pop(playFriend); friends.scriptPlayWithFriendPopUp = playFriend;
 		friends.inviteFriendPopup = Pop(invite); friends.loadingPopUp = loadingPopup;
@@ -396,6 +409,21 @@ public static class MenuScene
 		return card;
 	}
 
+	/// A friend row: FriendItem with the division sprite and its "DivisionLabel" child.
+	static FriendItem FriendRow(GameObject go)
+	{
+		FriendItem item = go.AddComponent<FriendItem>();
+		item.sprite_division = Add<UISprite>("Sprite - Division", go.transform);
+		Add<UILabel>("DivisionLabel", item.sprite_division.transform);
+		return item;
+	}
+
+	/// The steps of a tutorial overlay, shown one at a time.
+	static GameObject[] Steps(MenuTutorialsPopup tutorial, int count)
+	{
+		return Enumerable.Range(1, count).Select(i => Add<UILabel>("Step " + i, tutorial.transform, false).gameObject).ToArray();
+	}
+
 	static GameObject CardPrefab()
 	{
 		GameObject go = Card("Album Card Item", null).gameObject;
@@ -445,7 +473,7 @@ public static class MenuScene
 		album.menuTutorial = Add<MenuTutorialsPopup>("Menu Tutorial", album.transform, false);
 		album.scrollview = Scroll("Scroll View", album.transform);
 		album.infinite_grid_ = album.scrollview.gameObject.AddComponent<InfiniteGrid>();
-		album.infinite_grid_.item_prefab_ = CardPrefab();
+		album.infinite_grid_.item_prefab = CardPrefab();
 		album.teamFilterSelector = Make("Team Filter", album.transform, false);
 		album.teamGrid = Add<UIGrid>("Grid - Teams", album.teamFilterSelector.transform);
 		foreach (string team in Teams.Concat(new[] { "all" }))
@@ -506,15 +534,23 @@ public static class MenuScene
 		return list;
 	}
 
-	/// A shield picker: child 0 the title, child 1 the scroll view whose child 0 is the centring grid.
-	static T Picker<T>(string name, Transform parent) where T : Component
+	/// A shield picker: child 0 the title, child 1 the scroll view whose child 0 is the centring grid; returns the grid.
+	static Transform Picker<T>(string name, Transform parent) where T : Component
 	{
 		T picker = Add<T>(name, parent);
 		Add<UILabel>("Label - Title", picker.transform);
-		GameObject grid = Make("Grid", Scroll("Scroll View", picker.transform).transform);
-		grid.AddComponent<UIGrid>();
-		grid.AddComponent<UICenterOnChild>();
-		return picker;
+		return ScrollGrid("Scroll View", picker.transform).transform.GetChild(0);
+	}
+
+	/// The elements of a shield grid: a texture each, named as the Resources texture the shield loads (with its outline for shapes).
+	static void Elements(Transform grid, string path, string prefix, string outlinePath = null, string outlinePrefix = null)
+	{
+		for (int i = 1; i <= 4; i++)
+		{
+			UITexture element = Add<UITexture>(prefix + i, grid);
+			element.mainTexture = Resources.Load<Texture2D>(Shield.ShieldPath + path + prefix + i);
+			if (outlinePath != null) Add<UITexture>("Outline", element.transform).mainTexture = Resources.Load<Texture2D>(Shield.ShieldPath + outlinePath + outlinePrefix + i);
+		}
 	}
 
 	/// A pattern popup: the patterns scroll view (PatternPicker) and two colour scroll views (ColorPicker), each grid as child 0, with their buttons.
@@ -523,6 +559,7 @@ public static class MenuScene
 		PatternPopup popup = Add<PatternPopup>(name, parent);
 		popup.isTop = top;
 		popup.patternsScrollView = ScrollGrid("Patterns", popup.transform);
+		Elements(popup.patternsScrollView.transform.GetChild(0), top ? Shield.TopPatternPath : Shield.BotPatternPath, top ? "PatternUp" : "PatternDown");
 		popup.patternsScrollView.AddComponent<PatternPicker>().patternPosition = top ? PatternPicker.PatternPosition.Top : PatternPicker.PatternPosition.Bottom;
 		GameObject[] pickers = new GameObject[2];
 		for (int i = 0; i < 2; i++)
@@ -530,7 +567,7 @@ public static class MenuScene
 			GameObject scroll = pickers[i] = ScrollGrid("Color Picker " + (i + 1), popup.transform);
 			ColorPicker picker = scroll.AddComponent<ColorPicker>();
 			picker.colorPosition = (ColorPicker.ColorPosition)((top ? 0 : 2) + i);
-			foreach (Color c in new[] { Color.white, Color.black, Color.red, Color.blue, Color.green, Color.yellow, Color.cyan, Color.magenta })
+			foreach (Color c in new[] { Color.white, Color.black, Color.red, new Color(0.1f, 0.3f, 0.8f, 1f), Color.green, Color.yellow, new Color(1f, 0.5f, 0f, 1f), new Color(0.5f, 0f, 0.5f, 1f) })
 			{
 				UISprite swatch = Add<UISprite>("Color", scroll.transform.GetChild(0));
 				swatch.color = c;
