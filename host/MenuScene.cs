@@ -209,11 +209,12 @@ public static class MenuScene
 		endLeague.albumCardAll = Card("albumCardAll", endLeague.transform);
 		Transform map = Make("Map", league.transform).transform;
 		for (int division = 3, order = 1; division >= 1; division--)
-			for (int level = 1; level <= 4; level++, order++)
+			for (int level = 1; level <= 4; level++)
 			{
-				MapPlace place = Add<MapPlace>("Place " + division + "-" + level, map);
+				if (order > 1) Add<UISprite>("Road " + order, map).gameObject.AddComponent<MapChunk>().order = order++;
+				MapPlace place = Add<UISprite>("Place " + division + "-" + level, map).gameObject.AddComponent<MapPlace>();
 				place.divisionCode = division * 10 + level;
-				place.order = order;
+				place.order = order++;
 			}
 
 		// Prematch: the selection album is a direct child; five colour slots with their match cards; power-up slots and pickers.
