@@ -42,7 +42,7 @@ public static class MenuScene
 		HomePlayersManager homePlayers = Root("HomePlayersManager").AddComponent<HomePlayersManager>();
 		Make("Screen Background", ui).AddComponent<UISprite>();
 		GameObject bars = Make("Top Bottom Bars", ui);
-		panels.Add(bars.AddComponent<CustomPanel>());
+		bars.AddComponent<CustomPanel>();
 		TopPanelHandler top = bars.AddComponent<TopPanelHandler>();
 		BottomTopBarsPanel barsPanel = bars.AddComponent<BottomTopBarsPanel>();
 		Add<RewardTopPanelHandler>("Reward Top Panel", bars.transform);
@@ -141,6 +141,9 @@ public static class MenuScene
 		loginScreen.labelProgress = Add<UILabel>("Label - Progress", loginScreen.autoLogin.transform);
 		emailPopup.registerUserPopup = Pop(registerPopup); emailPopup.loadingPanel = loadingPopup;
 		emailPopup.buttonSignUp = Transition("buttonSignUp", emailPopup.transform, Pop(registerPopup));
+		registerPopup.inputUsername = Add<UIInput>("Register - Username", registerPopup.transform);
+		registerPopup.inputPassword = Add<UIInput>("Register - Password", registerPopup.transform);
+		registerPopup.inputPasswordConfirmation = Add<UIInput>("Register - Password Confirmation", registerPopup.transform);
 		registerPopup.loadingPopup = loadingPopup; registerPopup.termsAndConditionsPopup = Pop(terms); registerPopup.managerCreationPopup = Pop(nickname);
 		facebookPopup.termsAndConditionsPopup = Pop(terms); facebookPopup.managerCreationPopup = Pop(nickname);
 		terms.termsFilename = "TermsAndConditions";
