@@ -20,9 +20,9 @@ public static class MenuScene
 		panels = new List<CustomPanel>();
 
 		// Persistent managers, one root each; on a return to the menu the copies built here destroy themselves in Awake.
-		Keep<GlobalManager>(); Keep<PlayerManager>(); Keep<MatchManager>(); Keep<DailyRewardManager>(); Keep<AchievementManager>();
+		Keep<GlobalManager>().gameObject.AddComponent<GlobalEventHandler>(); Keep<PlayerManager>(); Keep<MatchManager>(); Keep<DailyRewardManager>(); Keep<AchievementManager>();
 		Keep<NewsManager>(); Keep<FacebookRequestsManager>(); Keep<LeagueManager>(); Keep<FacebookManager>(); Keep<FriendManager>();
-		Keep<AdMobManager>(); Keep<LogManager>();
+		Keep<AdMobManager>().gameObject.AddComponent<AdquotaManager>(); Keep<LogManager>();
 		Keep<PushNotificationsAndroid>("PushManager").gameObject.AddComponent<PushManager>();
 		LoginManager login = Keep<LoginManager>();
 		GenericStoreManager store = Keep<GenericStoreManager>();
@@ -104,8 +104,7 @@ public static class MenuScene
 		// Bars: six main menu buttons (home, single, multi, album, store, news), each with its underline.
 		foreach (string b in new[] { "Home", "Singleplayer", "Multiplayer", "Album", "Store", "News" })
 		{
-			GameObject button = Make("Button - " + b, bars.transform);
-			button.AddComponent<UIButton>();
+			GameObject button = Button("Button - " + b, bars.transform, barsPanel, "GoTo" + b + "Panel").gameObject;
 			Make("Sprite - Line", button.transform).AddComponent<UISprite>();
 			barsPanel.mainMenuButtons.Add(button);
 		}
@@ -200,6 +199,7 @@ public static class MenuScene
 		// League: start screen with three reward cards, and the single-player panel with its map, week bar, table and popups.
 		startLeague.panelContinueLeague = P(league); startLeague.loadingPopup = loadingPopup;
 		startLeague.items = Enumerable.Range(1, 3).Select(i => RewardCard("Reward " + i, startLeague.transform)).ToList();
+		foreach (AlbumCardItem item in startLeague.items) item.GetComponent<UIButton>().onClick.Add(new EventDelegate(startLeague, "SelectReward"));
 		WeekBarHandler weeks = Add<WeekBarHandler>("Week Bar", league.transform);
 		for (int i = 1; i <= 8; i++) weeks.weekNumbers.Add(Add<UILabel>("Label - Week " + i, weeks.transform));
 		Add<TopBarDivisionCircle>("Division Circle", league.transform);
@@ -253,6 +253,10 @@ public static class MenuScene
 		market.invalidOperationPanel = invalidExchange; market.helpPopUp = helpMarket; market.insufficientFunds = Pop(funds);
 		string[] tiers = { "bronze", "silver", "gold", "platinum" };
 		GameObject[] drinks = tiers.Select(t => Item(t + "_isotonic", recover.transform, false).gameObject).ToArray();
+		recover.useButton = Button("useButton", recover.transform, recover, "UseEnergyDrink").gameObject;
+		recover.buyButton = Button("buyButton", recover.transform, recover, "BuyEnergyDrink").gameObject;
+		recover.changeButton = Button("changeButton", recover.transform, recover, "ChangePlayer").gameObject;
+		recover.requestButton = Button("requestButton", recover.transform, recover, "FBRechargeRequest").gameObject;
 		recover.bronzeIsotonic = drinks[0]; recover.silverIsotonic = drinks[1]; recover.goldIsotonic = drinks[2]; recover.platinumIsotonic = drinks[3];
 		funds.recommendedStoreItem = Item("Recommended Pack", funds.transform, false);
 		funds.shopPanel = P(shop);
@@ -274,7 +278,7 @@ public static class MenuScene
 		for (int i = 1; i <= 20; i++)
 		{
 			RedeemCodeItem code = Add<RedeemCodeItem>("Code " + i, shop.gridRedeemCode.transform);
-			code.buttonRedeem = Add<UIButton>("Button - Redeem", Make("Container", code.transform).transform);
+			code.buttonRedeem = Button("Button - Redeem", Make("Container", code.transform).transform, shop, "ShowRedeemCodePopUp");
 		}
 		shop.panelRedeemCode = Make("Redeem Code", shop.transform, false);
 		shop.inputCode = Add<UIInput>("Input - Code", shop.panelRedeemCode.transform);
@@ -289,7 +293,7 @@ public static class MenuScene
 		shop.panelError = Make("Error", shop.transform, false);
 
 		// Multiplayer, ranking, the multiplayer prematch, friends.
-		multiplayer.multiplayerItemPrefab = Prefab("Multiplayer Match Item", typeof(UISprite), typeof(UIButton), typeof(MultiplayerActiveMatchItem));
+		multiplayer.multiplayerItemPrefab = Prefab("Multiplayer Match Item", typeof(UISprite), typeof(UIButton), typeof(MultiplayerActiveMatchItem), typeof(ActiveMatchItem));
 		multiplayer.grid = Add<UIGrid>("Grid", multiplayer.transform);
 		multiplayer.pool = Make("Pool", multiplayer.transform, false);
 		multiplayer.panelPrematchMultiplayer = P(prematchMulti); multiplayer.rankingPanel = P(ranking); multiplayer.playWithFriendsPanel = P(friends);
@@ -398,13 +402,14 @@ public static class MenuScene
 		return go;
 	}
 
-	/// An album card: widget, button, four stars and the tiredness bars.
+	/// An album card: widget, button, the units label inside its badge, four stars and the tiredness bars.
 	static AlbumCardItem Card(string name, Transform parent)
 	{
 		GameObject go = Make(name, parent);
 		go.AddComponent<UISprite>();
 		go.AddComponent<UIButton>();
 		AlbumCardItem card = go.AddComponent<AlbumCardItem>();
+		card.labelUnits = Add<UILabel>("labelUnits", Add<UISprite>("Units", go.transform).transform);
 		card.starsParent = Make("Stars", go.transform).transform;
 		for (int i = 1; i <= 4; i++) Add<UISprite>("Star " + i, card.starsParent);
 		card.tiredBars = Add<TiredBarHandler>("Tired Bars", go.transform);
@@ -446,7 +451,7 @@ public static class MenuScene
 	/// A prematch slot button named after its colour, with the match card (and its album card) and the empty-slot sprite.
 	static PlayerMatchCard Slot(string color, Transform parent)
 	{
-		GameObject button = Add<UIButton>("Button - " + color, parent).gameObject;
+		GameObject button = Button("Button - " + color, parent, parent.GetComponent<PrematchScreen>(), "OnPlayerSelectionClicked").gameObject;
 		PlayerMatchCard card = Add<PlayerMatchCard>("NewMatchCard", button.transform);
 		Card("PlayerAlbumCard", card.transform).gameObject.SetActive(false);
 		Add<UISprite>("Sprite - NoPlayer", button.transform);
@@ -607,6 +612,14 @@ public static class MenuScene
 		CustomButton button = Add<CustomButton>("Button - Back", popup);
 		button.buttonType = CustomButton.Type.Back;
 		Add<UISprite>("Sprite", button.transform).gameObject.AddComponent<ButtonState>();
+	}
+
+	/// A button whose inspector onClick calls method on target (the handlers that read UIButton.current need it).
+	static UIButton Button(string name, Transform parent, MonoBehaviour target, string method)
+	{
+		UIButton button = Add<UIButton>(name, parent);
+		button.onClick.Add(new EventDelegate(target, method));
+		return button;
 	}
 
 	/// A button that opens target (CustomButton of type Transition).
