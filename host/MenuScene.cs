@@ -10,6 +10,7 @@ public static class MenuScene
 	static List<GameObject> roots;
 	static List<CustomPanel> panels;
 	static Transform ui;
+	static GameObject cardPrefab;
 
 	static readonly string[] Colors = { "Red", "Blue", "Yellow", "Purple", "Green" };
 	static readonly string[] Teams = "almeria athletic atmadrid barcelona celta cordoba deportivo eibar elche espanyol getafe granada levante malaga rayo realmadrid realsociedad sevilla valencia villarreal betis laspalmas sporting".Split(' ');
@@ -18,6 +19,7 @@ public static class MenuScene
 	{
 		roots = new List<GameObject>();
 		panels = new List<CustomPanel>();
+		cardPrefab = null;
 
 		// Persistent managers, one root each; on a return to the menu the copies built here destroy themselves in Awake.
 		Keep<GlobalManager>().gameObject.AddComponent<GlobalEventHandler>(); Keep<PlayerManager>(); Keep<MatchManager>(); Keep<DailyRewardManager>(); Keep<AchievementManager>();
@@ -315,6 +317,8 @@ public static class MenuScene
 				typeof(PreMatchMultiplayerScreen).GetField(side + c + "Player").SetValue(prematchMulti, Card(side + c + "Player", prematchMulti.transform));
 		prematchMulti.labelCount = Add<UILabel>("Label - Count", Make("Count", prematchMulti.transform, false).transform);
 		GameObject friendPrefab = FriendRow(Prefab("Friend Item", typeof(UISprite), typeof(UIButton), typeof(ModifyUISpriteSizePerScreen))).gameObject;
+		ModifyUISpriteSizePerScreen size = friendPrefab.GetComponent<ModifyUISpriteSizePerScreen>();
+		size.width16_9 = size.width16_10 = size.width4_3 = size.width3_2 = 600;
 		friends.friend_prefab = friendPrefab;
 		playFriend.friendItem = FriendRow(Make("Friend", playFriend.transform));
 		playFriend.panelFriendProfile = P(friendProfile);
@@ -433,11 +437,13 @@ public static class MenuScene
 		return Enumerable.Range(1, count).Select(i => Add<UILabel>("Step " + i, tutorial.transform, false).gameObject).ToArray();
 	}
 
+	/// The album card prefab the grids clone, made once per build.
 	static GameObject CardPrefab()
 	{
-		GameObject go = Card("Album Card Item", null).gameObject;
-		roots.Add(go);
-		return Engine.Prefab(go);
+		if (cardPrefab != null) return cardPrefab;
+		cardPrefab = Card("Album Card Item", null).gameObject;
+		roots.Add(cardPrefab);
+		return Engine.Prefab(cardPrefab);
 	}
 
 	static AlbumCardItem RewardCard(string name, Transform parent)
