@@ -42,6 +42,7 @@ public static class HostProgram
 		Engine.RegisterScene(0, "LoadingScene", () => new GameObject("LoadingScene").AddComponent<LoadingScene>());
 		Engine.RegisterScene(1, "Menu", MenuScene.Build);
 		Engine.RegisterScene(2, "UnloadAssets", () => new GameObject("UnloadAssets").AddComponent<UnloadAssets>());
+		Engine.RegisterScene(3, "Match", MatchScene.Build);
 		Engine.Load(0);
 		Engine.Frame();
 	}
