@@ -71,8 +71,8 @@ public static class MatchScene
 		score.infoPanel = SceneTools.Fill(SceneTools.Add<InfoPanel>("InfoPanel", score.transform));
 		SceneTools.Fill(score);
 
-		// Line-ups: five slots a side, one per colour
-		AlignmentsHudManager alignments = SceneTools.Add<AlignmentsHudManager>("Alignments", hud.transform);
+		// Line-ups: five slots a side, one per colour (outside the HUD panel, so show leaves the cards out)
+		AlignmentsHudManager alignments = SceneTools.Add<AlignmentsHudManager>("Alignments", root.transform);
 		alignments.myTeamPlayers = new List<GameObject>();
 		alignments.opponentTeamPlayers = new List<GameObject>();
 		foreach (bool myTeam in new bool[] { true, false })
