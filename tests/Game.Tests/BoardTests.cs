@@ -55,6 +55,8 @@ public class BoardTests
 		Assert.Equal(3, combine.size);
 		Assert.Equal(new[] { 9, 10, 11 }, combine.myCombine.Select(i => i.y * 6 + i.x).OrderBy(i => i));
 		Assert.Same(board.lastMoveCombines, checkedCombines);
+		// A green combine is the goalkeeper's: 3 tiles times his defence of 8.
+		Assert.Equal(24, board.pointsInTurn);
 		Assert.Equal(LevelManager.BoardState.Idle, board.state);
 		MatchEventManager.ClearAllMatchEvents();
 	}
