@@ -42,7 +42,7 @@ public static class MenuScene
 		ui = root.transform;
 		MenuManager menu = root.AddComponent<MenuManager>();
 		HomePlayersManager homePlayers = Root("HomePlayersManager").AddComponent<HomePlayersManager>();
-		Make("Screen Background", ui).AddComponent<UISprite>();
+		GameObject background = Add<UISprite>("Screen Background", ui).gameObject;
 		GameObject bars = Make("Top Bottom Bars", ui);
 		bars.AddComponent<CustomPanel>();
 		TopPanelHandler top = bars.AddComponent<TopPanelHandler>();
@@ -115,7 +115,7 @@ public static class MenuScene
 		barsPanel.sectionNameLabel = Add<UILabel>("Label - Section Name", barsPanel.sectionName.transform);
 		barsPanel.helpButton = Add<UIButton>("Button - Help", bars.transform).gameObject;
 		Add<UISprite>("Sprite - Help", barsPanel.helpButton.transform);
-		barsPanel.screenBackground = ui.Find("Screen Background").gameObject;
+		barsPanel.screenBackground = background;
 		barsPanel.homePanel = P(home); barsPanel.singleplayerPanel = P(league); barsPanel.multiplayerPanel = P(multiplayer);
 		barsPanel.albumPanel = P(album); barsPanel.storePanel = P(shop); barsPanel.newsPanel = P(news);
 		top.profilePanel = profile; top.shopPanel = P(shop);
@@ -135,9 +135,9 @@ public static class MenuScene
 		// Login panel and the sign-in popups.
 		loginScreen.panelManagerCreation = Pop(nickname); loginScreen.loadingPopUp = loadingPopup; loginScreen.emailLoginPopup = Pop(emailPopup);
 		loginScreen.loginOptions = Make("Login Options", loginScreen.transform);
-		loginScreen.guestButton = Add<UIButton>("Button - Guest", loginScreen.loginOptions.transform).gameObject;
-		Add<UIButton>("Button - Email", loginScreen.loginOptions.transform);
-		Add<UIButton>("Button - Facebook", loginScreen.loginOptions.transform);
+		loginScreen.guestButton = Button("Button - Guest", loginScreen.loginOptions.transform, loginScreen, "GuestLogin").gameObject;
+		Button("Button - Email", loginScreen.loginOptions.transform, loginScreen, "EmailLogin");
+		Button("Button - Facebook", loginScreen.loginOptions.transform, loginScreen, "FacebookLogin");
 		loginScreen.autoLogin = Make("Auto Login", loginScreen.transform);
 		loginScreen.labelProgress = Add<UILabel>("Label - Progress", loginScreen.autoLogin.transform);
 		emailPopup.registerUserPopup = Pop(registerPopup); emailPopup.loadingPanel = loadingPopup;
@@ -274,7 +274,7 @@ public static class MenuScene
 		shop.panelShields = Tiles("Shields", shop.transform, Teams.Select(t => "shield_" + t));
 		shop.panelImproves = Tiles("Improves", shop.transform, "boost_attack boost_defense boost_goalkeeper boost_attack_team boost_defense_team boost_all_team bronze_isotonic silver_isotonic gold_isotonic platinum_isotonic".Split(' '));
 		shop.panelCurrencies = Tiles("Currencies", shop.transform, new[] { "llppack01", "llppack02", "llppack04", "billpack01", "billpack02" }.Select(p => "com.eldalix.laligapuzzle." + p).Concat(new[] { "pack10coins_withBills" }));
-		shop.panelCodes = Make("Codes", shop.transform);
+		shop.panelCodes = Make("Codes", shop.transform, false);
 		shop.scrollviewCodes = Scroll("Scroll View - Codes", shop.panelCodes.transform);
 		shop.gridRedeemCode = Add<UIGrid>("Grid - Codes", shop.scrollviewCodes.transform).gameObject;
 		for (int i = 1; i <= 20; i++)
