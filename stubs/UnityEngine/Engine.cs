@@ -143,6 +143,8 @@ namespace UnityEngine
 			Build(scenes[index].Value);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.enabledState && !mb.destroyed) Call(mb, "OnLevelWasLoaded", index);
+			foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
+			destroyQueue.Clear();
 		}
 
 		internal static void Added(Component c)
