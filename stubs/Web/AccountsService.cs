@@ -35,13 +35,6 @@ static class AccountsService
 			Account user = Find(Get("User")), byEmail = Find(Get("Email"));
 			switch (Get("ID"))
 			{
-			case "1":
-				return user != null && user.Hash != null && user.Hash == PassHash(Md5(Get("Pass")), user.Salt) ? "18 Usuario verificado" : "0 Usuario/password incorrecto";
-			case "2":
-				if (user == null) return "0 Usuario no encontrado";
-				SetPass(user, Get("Pass"));
-				Save();
-				return "1 La contrasena se ha cambiado";
 			case "4":
 				if (Get("AceptaCondicionesGenerales") != "1") return "2 Debe aceptar las condiciones";
 				if (!Get("Email").Contains('@') || Get("Password") == "") return "3 Datos no validos";
@@ -51,9 +44,6 @@ static class AccountsService
 				all.Add(n);
 				Save();
 				return "0 Usuario registrado";
-			case "5":
-			case "6":
-				return byEmail != null ? "0 Email enviado" : "1 Usuario no encontrado";
 			case "9":
 				string fb = Get("IDFacebook");
 				if (fb == "") return "3 Datos no validos";
@@ -66,8 +56,6 @@ static class AccountsService
 				return byEmail != null ? "1 Usuario existente" : "0 Usuario registrado";
 			case "11":
 				return user?.Hash != null ? "1 Usuario sin datos personales" : "2 Usuario no encontrado";
-			case "12":
-				return user != null ? "0 " + user.Email : "1 Usuario no encontrado";
 			}
 			return "-2 Servicio desconocido";
 		}
@@ -77,7 +65,7 @@ static class AccountsService
 	static string Md5(string s) => Hex(MD5.HashData(Encoding.UTF8.GetBytes(s)));
 	static string PassHash(string md5, string salt) => Hex(Rfc2898DeriveBytes.Pbkdf2(md5, System.Convert.FromBase64String(salt), 10000, HashAlgorithmName.SHA256, 32));
 
-	// Passwords arrive plain (register, check) or as MD5 hex (change); the MD5 is stored salted and stretched.
+	// The password's MD5 is stored salted and stretched.
 	static void SetPass(Account a, string md5)
 	{
 		a.Salt = System.Convert.ToBase64String(RandomNumberGenerator.GetBytes(16));
