@@ -344,6 +344,7 @@ public static class MenuScene
 		envelop.ui_root_3d_ = Make("UI Root 3D", envelopRoot.transform);
 		Transform scene3d = envelop.ui_root_3d_.transform;
 		envelop.envelop_animator_ = Add<Animator>("Envelop", scene3d);
+		envelop.envelop_animator_.currentState = Animator.StringToHash("Base Layer.Idle");
 		envelop.envelop_animator_.gameObject.AddComponent<OpenEnvelopAudioHandler>();
 		envelop.envelop_camara_ = Add<Camera>("Envelop Camera", scene3d);
 		envelop.open_button_ = Add<UIButton>("Button - Open", scene3d).gameObject;

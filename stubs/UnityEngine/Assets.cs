@@ -201,8 +201,9 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public void SetTrigger(string name) { triggers.Add(name); }
-		public void SetTrigger(int id) { triggers.Add(id.ToString()); }
+		// No controller: a trigger takes the Animator out of its state (the scene sets the entry state) on the next frame.
+		public void SetTrigger(string name) { triggers.Add(name); Engine.Post(() => currentState = 0); }
+		public void SetTrigger(int id) { SetTrigger(id.ToString()); }
 		public bool GetBool(int id) { return GetBool(id.ToString()); }
 		public void SetBool(int id, bool value) { SetBool(id.ToString(), value); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }

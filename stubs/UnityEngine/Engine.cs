@@ -207,7 +207,14 @@ namespace UnityEngine
 			GameObject go = o as GameObject;
 			if (go != null)
 			{
-				foreach (GameObject g in Tree(go).Reverse().ToArray())
+				GameObject[] tree = Tree(go).Reverse().ToArray();
+				// As Unity: every behaviour of the tree gets OnDestroy while its siblings still exist.
+				foreach (MonoBehaviour b in tree.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray())
+				{
+					Disable(b);
+					if (b.awoken) { b.awoken = false; Call(b, "OnDestroy"); }
+				}
+				foreach (GameObject g in tree)
 				{
 					foreach (Component c in g.components.ToArray()) DestroyNow(c);
 					g.destroyed = true;
