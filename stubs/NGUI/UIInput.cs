@@ -38,4 +38,7 @@ public class UIInput : MonoBehaviour
 public class UIToggle : MonoBehaviour
 {
 	public bool value;
+
+	// A tap flips the tick.
+	void OnClick() { value = !value; }
 }

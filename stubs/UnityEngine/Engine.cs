@@ -326,7 +326,7 @@ namespace UnityEngine
 			foreach (Component c in src.components)
 				if (!(c is Transform) && !c.destroyed)
 				{
-					Component copy = (Component)Activator.CreateInstance(c.GetType());
+					Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
 					copy.Attach(go);
 					go.components.Add(copy);
 					if (c is Behaviour) ((Behaviour)copy).enabledFlag = ((Behaviour)c).enabledFlag;

@@ -110,7 +110,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type t)
 		{
-			Component c = (Component)Activator.CreateInstance(t);
+			Component c = (Component)Activator.CreateInstance(t, true);
 			c.Attach(this);
 			components.Add(c);
 			Engine.Added(c);
