@@ -125,6 +125,9 @@ public class LoginManager : MonoBehaviour
 			onParseSignUpCallback = callback;
 		}
 
+		username = email;
+		this.password = password;
+
 		ParseManager.instance.ParseSignUp(email, password, email, OnEmailSignUp);
 	}
 
