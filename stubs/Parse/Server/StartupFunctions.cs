@@ -1,4 +1,4 @@
-// Stand-in for the game's cloud functions of the start-up and the log-in: version, device, nickname, team, squad, fatigue, login date, matches, inventory, news.
+// Stand-in for the game's cloud functions of the start-up and the log-in: version, device, nickname, team, squad, fatigue, login date, daily reward, matches, inventory, news.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,6 +139,24 @@ namespace Parse.Server
 			me["lastLoginDate"] = now;
 			ServerStore.Save(me);
 			return new Dictionary<string, object> { { "completed", true }, { "rewards", DailyRewards(me) }, { "user", me }, { "team", team }, { "showRate", newDay && me.Get<int>("loginDays") == 3 } };
+		}
+
+		/// Credits today's reward of the calendar (type 0 money, 1 ligaPoints) to my team and marks the day collected.
+		public static object GetDailyReward(IDictionary<string, object> parameters)
+		{
+			ParseUser me = Me();
+			ParseObject team = MyTeam();
+			Dictionary<string, object> calendar = DailyRewards(me);
+			if (!(bool)calendar["hasDailyRewardToCollect"]) throw new InvalidOperationException("today's reward is already collected");
+			int collected = (int)calendar["rewardsCollected"];
+			Dictionary<string, object> day = (Dictionary<string, object>)((List<object>)calendar["rewards"])[collected];
+			string field = Convert.ToInt32(day["type"]) == 0 ? "money" : "ligaPoints";
+			team[field] = team.Get<int>(field) + Convert.ToInt32(day["amount"]);
+			me["dailyRewardsCollected"] = collected + 1;
+			me["lastDailyRewardDate"] = DateTime.UtcNow;
+			ServerStore.Save(team);
+			ServerStore.Save(me);
+			return new Dictionary<string, object> { { "completed", true }, { "user", me }, { "team", team } };
 		}
 
 		/// The caller's daily-reward calendar (Parameters.dailyRewards): days collected in a row are _User.dailyRewardsCollected,
