@@ -287,7 +287,7 @@ namespace Parse.Server
 
 		public static ParseObject PvPMatch(string id)
 		{
-			ParseObject match = ServerStore.Get("PvP_Match", id);
+			ParseObject match = ServerStore.Get("PvP_Match", id) ?? ServerStore.Get("PvP_FastMatch", id);
 			if (match == null) throw new ArgumentException("no such match");
 			return match;
 		}
