@@ -543,10 +543,10 @@ public partial class GameManager : MonoBehaviour {
 		currentState = GameState.Starting;
 		leftMatchTurns = currentMatch.turn;
 
-		SetShieldTextures();
 		AlignmentsHudManager.Instance.InitiateHUDs();
 		AlignmentsHudManager.Instance.CreateAllPlayerIcons();
 		ScoreHudManager.Instance.UpdateAllGenericLabels();
+		SetShieldTextures();
 
 		SetLoadingPopUpVisibility(false);
 
