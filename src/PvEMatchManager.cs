@@ -27,12 +27,17 @@ public class PvEMatchManager : MonoBehaviour {
 		get { return GameManager.Instance; }
 	}
 
-	protected virtual void OnEnable()
+	/// <summary>
+	/// The match events are static: a new match drops the listeners of the last one and counts the
+	/// user's moves.
+	/// </summary>
+	protected void ListenToMatch()
 	{
+		MatchEventManager.ClearAllMatchEvents();
 		MatchEventManager.OnCombinesChecked += OnCombinesChecked;
 	}
 
-	protected virtual void OnDisable()
+	void OnDisable()
 	{
 		MatchEventManager.OnCombinesChecked -= OnCombinesChecked;
 	}
@@ -89,6 +94,7 @@ public class PvEMatchManager : MonoBehaviour {
 		game.currentState = GameState.Starting;
 		game.SetLoadingPopUpVisibility(true);
 		MatchManager.instance.combines.Clear();
+		ListenToMatch();
 
 		Match match = null;
 		MatchManager.instance.CreateNewPvEMatch(null, m => match = m);

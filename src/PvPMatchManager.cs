@@ -41,6 +41,7 @@ public class PvPMatchManager : PvEMatchManager {
 		case PvpState.Starting:
 			game.currentState = GameState.Starting;
 			game.SetLoadingPopUpVisibility(true);
+			ListenToMatch();
 			yield return game.StartCoroutine("InitiatePvPMatch");
 			CheckTurn();
 			break;

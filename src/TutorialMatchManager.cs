@@ -77,6 +77,7 @@ public class TutorialMatchManager : PvEMatchManager {
 		GlobalManager.instance.isPlayingTutorial = true;
 
 		game.currentState = GameState.Starting;
+		ListenToMatch();
 
 		tutorial = new TutorialMatch();
 		game.currentMatch = tutorial;
