@@ -90,7 +90,10 @@ public class MatchManager : MonoBehaviour {
 		if(!bool.Parse(cloudResults["faulted"].ToString())) {
 			MatchParseClass newMatch = new MatchParseClass(cloudResults["ongoingMatch"] as ParseObject);
 			match = newMatch;
-			GameManager.Instance.currentMatch = new Match(newMatch);
+			// The menu starts the match too, before the match scene (and its GameManager) exists.
+			if(GameManager.Instance != null) {
+				GameManager.Instance.currentMatch = new Match(newMatch);
+			}
 
 		} else {
 			LogManager.Instance.SendError(cloudResults);
@@ -103,12 +106,14 @@ public class MatchManager : MonoBehaviour {
 
 		// The camera size and input offset are applied each time this runs. The input offset is
 		// added to the current y, so calling this twice moves the input up by 179.6 in total.
-		GameManager.Instance.cameraGame.orthographicSize = 211.5f;
-		GameManager.Instance.input.transform.position = new Vector3(
-			GameManager.Instance.input.transform.position.x,
-			GameManager.Instance.input.transform.position.y + 89.8f,
-			GameManager.Instance.input.transform.position.z
-		);
+		if(GameManager.Instance != null) {
+			GameManager.Instance.cameraGame.orthographicSize = 211.5f;
+			GameManager.Instance.input.transform.position = new Vector3(
+				GameManager.Instance.input.transform.position.x,
+				GameManager.Instance.input.transform.position.y + 89.8f,
+				GameManager.Instance.input.transform.position.z
+			);
+		}
 
 		points = 0;
 		IApoints = 0;
@@ -124,9 +129,7 @@ public class MatchManager : MonoBehaviour {
 		Dictionary<string, object> playersParams = new Dictionary<string, object>();
 		playersParams.Add("objectIDs", playersForLastMatch);
 
-		// This reads currentMatch, so it depends on the successful branch above having replaced it
-		// with the new match.
-		playersParams.Add("matchId", GameManager.Instance.currentMatch.objectId);
+		playersParams.Add("matchId", match.ObjectId);
 
 		Dictionary <string, object> playersResult = new Dictionary<string, object>();
 
