@@ -546,6 +546,8 @@ public partial class GameManager : MonoBehaviour {
 		AlignmentsHudManager.Instance.InitiateHUDs();
 		AlignmentsHudManager.Instance.CreateAllPlayerIcons();
 		ScoreHudManager.Instance.UpdateAllGenericLabels();
+		ScoreHudManager.Instance.UpdateGoalKeeperBar(true);
+		ScoreHudManager.Instance.UpdateGoalKeeperBar(false);
 		SetShieldTextures();
 
 		SetLoadingPopUpVisibility(false);

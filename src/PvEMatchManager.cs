@@ -42,6 +42,35 @@ public class PvEMatchManager : MonoBehaviour {
 		MatchEventManager.OnCombinesChecked -= OnCombinesChecked;
 	}
 
+	bool quitting;
+
+	void OnApplicationQuit()
+	{
+		quitting = true;
+		if(game.currentState != GameState.Ended)
+		{
+			OnMatchLeft(true);
+		}
+	}
+
+	void OnDestroy()
+	{
+		// GameManager.GoToMainMenu keeps the loading popup up while the menu loads.
+		if(!quitting && GameManager.Instance != null && !GameManager.Instance.canDisableLoadingPopUp && GameManager.Instance.currentState != GameState.Ended)
+		{
+			OnMatchLeft(false);
+		}
+	}
+
+	/// <summary>
+	/// The user left the running match for the menu, or quit the game in it: a single-player match
+	/// is lost 3-0.
+	/// </summary>
+	protected virtual void OnMatchLeft(bool quitting)
+	{
+		MatchManager.instance.EndPvELeftMatch();
+	}
+
 	public void ChangeState(PveState state, bool force, float delay)
 	{
 		if(!force && state == currentState)

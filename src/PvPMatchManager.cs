@@ -133,6 +133,13 @@ public class PvPMatchManager : PvEMatchManager {
 		}
 	}
 
+	/// <summary>
+	/// A PvP match goes on without the user; giving up is LeavePvPMatch.
+	/// </summary>
+	protected override void OnMatchLeft(bool quitting)
+	{
+	}
+
 	protected virtual bool IsOver()
 	{
 		PvpMatch match = (PvpMatch)game.currentMatch;

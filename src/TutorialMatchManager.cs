@@ -128,10 +128,12 @@ public class TutorialMatchManager : PvEMatchManager {
 		game.EndMatch();
 	}
 
-	void OnDestroy()
+	/// <summary>
+	/// Going back to the menu skips the rest of the tutorial; quitting the game shows it again.
+	/// </summary>
+	protected override void OnMatchLeft(bool quitting)
 	{
-		// Going back to the menu (GameManager.GoToMainMenu) skips the rest of the tutorial.
-		if(GameManager.Instance != null && !GameManager.Instance.canDisableLoadingPopUp)
+		if(!quitting)
 		{
 			RecordTutorialMade();
 		}
