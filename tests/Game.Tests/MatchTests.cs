@@ -11,8 +11,8 @@ public class MatchTests
 {
 	string data;
 
-	/// A guest signs up through the login screens and makes a team; the shield editor is another
-	/// job, so the team's shield goes straight into the store. Returns the guest's log-in.
+	/// A guest signs up through the login screens, makes a team and saves its shield. A guest who has
+	/// made the tutorial has it marked in the store. Returns the guest's log-in.
 	string[] NewGuest(string nickname, bool tutorialMade)
 	{
 		if (data == null) data = TestHost.Boot();
@@ -34,13 +34,13 @@ public class MatchTests
 		Engine.Run(1f);
 		team.Accept();
 		Engine.Run(3f);
+		UnityEngine.Object.FindObjectOfType<CustomizeShieldScreen>().SaveShield();
+		Engine.Run(3f);
+		Assert.True(CloudFunctions.FindMyTeam().ContainsKey("shield"));
 
-		ParseUser user = ServerStore.Get("_User", ParseUser.CurrentUser.ObjectId) as ParseUser;
-		ParseObject row = CloudFunctions.FindMyTeam();
-		row["shield"] = new Dictionary<string, object>(Team.CreateTestTeam().shield);
-		ServerStore.Save(row);
 		if (tutorialMade)
 		{
+			ParseUser user = CloudFunctions.Me();
 			user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
 			ServerStore.Save(user);
 		}
@@ -121,8 +121,7 @@ public class MatchTests
 		}
 		Play(() => EndMatchPopup.instance.gameObject.activeSelf);
 
-		ParseUser user = ServerStore.Get("_User", ParseUser.CurrentUser.ObjectId) as ParseUser;
-		Assert.True(user.Get<Dictionary<string, object>>("tutorialFlags")["matchTutorialMade"] is true);
+		Assert.True(CloudFunctions.Me().Get<Dictionary<string, object>>("tutorialFlags")["matchTutorialMade"] is true);
 		Assert.True(GlobalManager.instance.isPlayingTutorial);
 
 		LogIn(guest);
