@@ -44,10 +44,15 @@ public class PvEMatchManager : MonoBehaviour {
 
 	bool quitting;
 
+	bool Running()
+	{
+		return GameManager.Instance != null && GameManager.Instance.currentState != GameState.Ended;
+	}
+
 	void OnApplicationQuit()
 	{
 		quitting = true;
-		if(game.currentState != GameState.Ended)
+		if(Running())
 		{
 			OnMatchLeft(true);
 		}
@@ -56,7 +61,7 @@ public class PvEMatchManager : MonoBehaviour {
 	void OnDestroy()
 	{
 		// GameManager.GoToMainMenu keeps the loading popup up while the menu loads.
-		if(!quitting && GameManager.Instance != null && !GameManager.Instance.canDisableLoadingPopUp && GameManager.Instance.currentState != GameState.Ended)
+		if(!quitting && Running() && !GameManager.Instance.canDisableLoadingPopUp)
 		{
 			OnMatchLeft(false);
 		}
