@@ -543,10 +543,12 @@ public partial class GameManager : MonoBehaviour {
 		currentState = GameState.Starting;
 		leftMatchTurns = currentMatch.turn;
 
-		SetShieldTextures();
 		AlignmentsHudManager.Instance.InitiateHUDs();
 		AlignmentsHudManager.Instance.CreateAllPlayerIcons();
 		ScoreHudManager.Instance.UpdateAllGenericLabels();
+		ScoreHudManager.Instance.UpdateGoalKeeperBar(true);
+		ScoreHudManager.Instance.UpdateGoalKeeperBar(false);
+		SetShieldTextures();
 
 		SetLoadingPopUpVisibility(false);
 

@@ -27,14 +27,53 @@ public class PvEMatchManager : MonoBehaviour {
 		get { return GameManager.Instance; }
 	}
 
-	protected virtual void OnEnable()
+	/// <summary>
+	/// The match events are static: a new match drops the listeners of the last one and counts the
+	/// user's moves.
+	/// </summary>
+	protected void ListenToMatch()
 	{
+		MatchEventManager.ClearAllMatchEvents();
 		MatchEventManager.OnCombinesChecked += OnCombinesChecked;
 	}
 
-	protected virtual void OnDisable()
+	void OnDisable()
 	{
 		MatchEventManager.OnCombinesChecked -= OnCombinesChecked;
+	}
+
+	bool quitting;
+
+	bool Running()
+	{
+		return GameManager.Instance != null && GameManager.Instance.currentState != GameState.Ended;
+	}
+
+	void OnApplicationQuit()
+	{
+		quitting = true;
+		if(Running())
+		{
+			OnMatchLeft(true);
+		}
+	}
+
+	void OnDestroy()
+	{
+		// GameManager.GoToMainMenu keeps the loading popup up while the menu loads.
+		if(!quitting && Running() && !GameManager.Instance.canDisableLoadingPopUp)
+		{
+			OnMatchLeft(false);
+		}
+	}
+
+	/// <summary>
+	/// The user left the running match for the menu, or quit the game in it: a single-player match
+	/// is lost 3-0.
+	/// </summary>
+	protected virtual void OnMatchLeft(bool quitting)
+	{
+		MatchManager.instance.EndPvELeftMatch();
 	}
 
 	public void ChangeState(PveState state, bool force, float delay)
@@ -89,6 +128,7 @@ public class PvEMatchManager : MonoBehaviour {
 		game.currentState = GameState.Starting;
 		game.SetLoadingPopUpVisibility(true);
 		MatchManager.instance.combines.Clear();
+		ListenToMatch();
 
 		Match match = null;
 		MatchManager.instance.CreateNewPvEMatch(null, m => match = m);

@@ -41,6 +41,7 @@ public class PvPMatchManager : PvEMatchManager {
 		case PvpState.Starting:
 			game.currentState = GameState.Starting;
 			game.SetLoadingPopUpVisibility(true);
+			ListenToMatch();
 			yield return game.StartCoroutine("InitiatePvPMatch");
 			CheckTurn();
 			break;
@@ -130,6 +131,13 @@ public class PvPMatchManager : PvEMatchManager {
 		{
 			ChangeState(game.GetMyTurn() ? PvpState.MyTurn : PvpState.OpponentTurn, true, 0f);
 		}
+	}
+
+	/// <summary>
+	/// A PvP match goes on without the user; giving up is LeavePvPMatch.
+	/// </summary>
+	protected override void OnMatchLeft(bool quitting)
+	{
 	}
 
 	protected virtual bool IsOver()
