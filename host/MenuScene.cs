@@ -205,6 +205,7 @@ public static class MenuScene
 		WeekBarHandler weeks = Add<WeekBarHandler>("Week Bar", league.transform);
 		for (int i = 1; i <= 8; i++) weeks.weekNumbers.Add(Add<UILabel>("Label - Week " + i, weeks.transform));
 		Add<TopBarDivisionCircle>("Division Circle", league.transform);
+		Transition("Button - Play", league.transform, P(prematch));
 		Transform table = Add<UIGrid>("Table", league.transform).transform;
 		for (int i = 1; i <= 8; i++) Add<TeamItem>("Team " + i, table);
 		CheckRewardPopUp checkReward = Add<CheckRewardPopUp>("Check Reward PopUp", league.transform, false);
@@ -225,6 +226,7 @@ public static class MenuScene
 		// Prematch: the selection album is a direct child; five colour slots with their match cards; power-up slots and pickers.
 		prematch.selectionPopUp = Album("Selection Album", prematch.transform, true, detail, loadingPopup).gameObject;
 		prematch.selectionPopUp.SetActive(false);
+		prematch.buttonStart = Button("buttonStart", prematch.transform, prematch, "OnStartMatchClicked");
 		prematch.recoverPopUp = recover.gameObject;
 		prematch.menuTutorial = Add<MenuTutorialsPopup>("Menu Tutorial", prematch.transform, false);
 		prematch.menuTutorial.alignmentSteps = Steps(prematch.menuTutorial, 3);
