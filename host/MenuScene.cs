@@ -298,6 +298,13 @@ public static class MenuScene
 
 		// Multiplayer, ranking, the multiplayer prematch, friends.
 		multiplayer.multiplayerItemPrefab = Prefab("Multiplayer Match Item", typeof(UISprite), typeof(UIButton), typeof(MultiplayerActiveMatchItem), typeof(ActiveMatchItem));
+		MultiplayerActiveMatchItem matchItem = multiplayer.multiplayerItemPrefab.GetComponent<MultiplayerActiveMatchItem>();
+		foreach (string side in new[] { "My", "Other" })
+		{
+			UISlider slider = Add<UISlider>("slider" + side + "TimeLeft", matchItem.transform);
+			slider.foregroundWidget = Add<UISprite>("Foreground", slider.transform);
+			typeof(MultiplayerActiveMatchItem).GetField("slider" + side + "TimeLeft").SetValue(matchItem, slider);
+		}
 		multiplayer.grid = Add<UIGrid>("Grid", multiplayer.transform);
 		multiplayer.pool = Make("Pool", multiplayer.transform, false);
 		multiplayer.panelPrematchMultiplayer = P(prematchMulti); multiplayer.rankingPanel = P(ranking); multiplayer.playWithFriendsPanel = P(friends);
@@ -328,6 +335,9 @@ public static class MenuScene
 		friends.playWithFriendPopUp = Pop(playFriend); friends.scriptPlayWithFriendPopUp = playFriend;
 		friends.inviteFriendPopup = Pop(invite); friends.loadingPopUp = loadingPopup;
 		invite.friendPrefab = friendPrefab;
+		invite.inputFriendName = Add<UIInput>("inputFriendName", invite.transform);
+		invite.inputFriendName.onChange.Add(new EventDelegate(invite, "OnInputChange"));
+		invite.buttonInvite = Button("buttonInvite", invite.transform, invite, "OnSearchButtonClicked");
 		invite.transformGrid = Add<UIGrid>("Grid", invite.transform).transform;
 		invite.width = 600;
 		friendProfile.cardItemPrefab = CardPrefab();
