@@ -4,12 +4,9 @@ using System.Collections.Generic;
 /// A single-player match: built from the server's Match row, or locally for testing and the
 /// tutorial. The AI's combo chances travel with it.
 /// </summary>
-public class Match : GenericMatch
+public class Match : PveMatch
 {
 	public int reward;
-	public WeightedList comboNumberProbabilities;
-	public WeightedList comboSizeProbabilities;
-	public float comboBonusProbability;
 
 	public Match() {}
 
@@ -22,30 +19,15 @@ public class Match : GenericMatch
 		if(match == null)
 			return;
 
-		parseObject = match.parseObject;
-		objectId = match.ObjectId;
 		myTeam = new Team();
 		opponentTeam = new Team();
-		myTeam.objectId = PlayerManager.instance.userTeam.ObjectId;
-		myTeam.name = PlayerManager.instance.userTeam.teamName;
-		myTeam.shield = PlayerManager.instance.userTeam.shield;
-		myTeam.equippedShield = PlayerManager.instance.userTeam.equippedShield;
-		opponentTeam.name = match.team2["name"].ToString();
-		opponentTeam.shield = match.team2["shield"] as Dictionary<string, object>;
-		opponentTeam.equippedShield = "custom";
 		myTeamAlignment = new TeamAlignment(match.alignmentTeam1, true, false);
 		opponentTeamAlignment = new TeamAlignment(match.alignmentTeam2, false, false);
-		myTeamGoals = match.goalsTeam1;
-		opponentTeamGoals = match.goalsTeam2;
-		myTeamPoints = match.pointsTeam1;
-		opponentTeamPoints = match.pointsTeam2;
-		fieldLength = match.fieldLength;
-		ballPosition = match.ballPosition;
+		Init(match);
+		objectId = match.ObjectId;
+		myTeam.objectId = PlayerManager.instance.userTeam.ObjectId;
 		turn = match.turn;
-		reward = moneyReward = match.reward;
-		comboNumberProbabilities = match.comboNumberProbabilities;
-		comboSizeProbabilities = match.comboSizeProbabilities;
-		comboBonusProbability = match.comboBonusProbability;
+		reward = moneyReward;
 	}
 
 	public static Match CreateTestMatch()
