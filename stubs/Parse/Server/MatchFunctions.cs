@@ -287,7 +287,7 @@ namespace Parse.Server
 			}
 		}
 
-		/// Closes a PvP match; endingType 0 played out, 1/2 team1/team2 gave up, 3/4 team1/team2 out of time. Money for both sides
+		/// Closes a PvP match, left for the other side to read; endingType 0 played out, 1/2 team1/team2 gave up, 3/4 team1/team2 out of time. Money for both sides
 		/// (the winner's pvpReward), elo for an official match.
 		static void Finish(ParseObject match, int endingType)
 		{
@@ -295,7 +295,8 @@ namespace Parse.Server
 			int result = goals != 0 ? goals : match.Get<int>("pointsTeam1").CompareTo(match.Get<int>("pointsTeam2"));
 			int reward = Math.Max(match.ContainsKey("pvpReward") ? match.Get<int>("pvpReward") : 0, 1000);
 			bool official = match.Get<int>("matchType") == 2 || match.Get<int>("matchType") == 5;
-			match["status"] = 3; match["endDate"] = DateTime.UtcNow; match["endingType"] = endingType; match["teamToRead"] = "";
+			match["status"] = 3; match["endDate"] = DateTime.UtcNow; match["endingType"] = endingType;
+			match["teamToRead"] = match.Get<ParseObject>("team" + (3 - Side(match, MyTeam()))).ObjectId;
 			for (int side = 1; side <= 2; side++)
 			{
 				ParseObject team = match.Get<ParseObject>("team" + side);
