@@ -7,29 +7,21 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, OSXEditor }
-	public enum SystemLanguage { English, Spanish, Unknown }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { Android }
+	public enum SystemLanguage { English, Spanish }
 
 	public static class Application
 	{
 		public static int targetFrameRate;
-		public static bool runInBackground;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage = SystemLanguage.Spanish;
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string persistentDataPath { get { return Engine.DataPath; } }
 		public static string version = "1.51";
 		public static int loadedLevel { get { return Engine.LoadedLevel; } }
-		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
-		public static List<string> openedUrls = new List<string>();
 		public static void LoadLevel(int index) { Engine.LoadLevel(index); }
-		public static void LoadLevel(string name) { Engine.LoadLevel(Engine.SceneIndex(name)); }
 		public static AsyncOperation LoadLevelAsync(int index) { return Engine.LoadLevel(index); }
-		public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadLevel(Engine.SceneIndex(name)); }
-		public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
 	}
 
@@ -40,12 +32,9 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static float realtimeSinceStartup { get { return time; } }
-		public static float unscaledTime { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static int frameCount { get { return Engine.FrameCount; } }
 	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 
 	public static class Screen
 	{
@@ -63,7 +52,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Log(message); }
 		public static void LogError(object message) { Log(message); }
 		public static void LogError(object message, Object context) { Log(message); }
-		public static void LogException(Exception e) { Log(e); }
 	}
 
 	public static class PlayerPrefs
@@ -78,12 +66,9 @@ namespace UnityEngine
 		static void Set(string key, object value) { prefs[key] = value; Save(); }
 		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { prefs.Clear(); Save(); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0) { object v; return prefs.TryGetValue(key, out v) && !(v is string) ? Convert.ToInt32(v) : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return prefs.TryGetValue(key, out v) && !(v is string) ? Convert.ToSingle(v) : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 	}
 
@@ -118,9 +103,8 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] LoadAll(string path, Type type)
+		static Object[] LoadAll(string path, Type type)
 		{
 			string dir = Path.Combine(Root, path);
 			if (!Directory.Exists(dir)) return new Object[0];
@@ -131,14 +115,9 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-	[AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 }
 
 namespace UnityEngine.UI { class Namespace { } }

@@ -8,43 +8,34 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; protected set; }
 		public virtual int height { get; protected set; }
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
 	}
 
 	public class Texture2D : Texture
 	{
 		Color32[] pixels;
-		public TextureFormat format;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height, format, mipmap, false) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			pixels = new Color32[width * height];
 		}
-		public void Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; }
+		void Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; }
 		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
 		public Color[] GetPixels() { return pixels.Select(p => (Color)p).ToArray(); }
-		public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-		public void SetPixels(Color[] colors) { pixels = colors.Select(c => (Color32)c).ToArray(); }
 		public void SetPixels(int x, int y, int w, int h, Color[] colors)
 		{
 			for (int j = 0; j < h; j++)
 				for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
 		}
-		public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 
 		/// PNG, 8-bit RGBA, rows bottom-up as Unity stores them.
 		public byte[] EncodeToPNG()
@@ -164,7 +155,6 @@ namespace UnityEngine
 		public void SetTexture(string name, Texture t) { values[name] = t; }
 		public Color GetColor(string name) { object v; return values.TryGetValue(name, out v) ? (Color)v : Color.white; }
 		public void SetColor(string name, Color c) { values[name] = c; }
-		public float GetFloat(string name) { object v; return values.TryGetValue(name, out v) ? (float)v : 0f; }
 		public void SetFloat(string name, float f) { values[name] = f; }
 	}
 
@@ -186,28 +176,19 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public int nameHash;
-		public int fullPathHash { get { return nameHash; } }
-		public bool IsName(string name) { return nameHash == Animator.StringToHash(name); }
 	}
 
 	public class Animator : Behaviour
 	{
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
-		public List<string> triggers = new List<string>();
-		public float speed = 1f;
 		public int currentState;
 		public static int StringToHash(string name) { int h = 0; foreach (char c in name) h = h * 31 + c; return h; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 		// No controller: a trigger takes the Animator out of its state (the scene sets the entry state) on the next frame.
-		public void SetTrigger(string name) { triggers.Add(name); Engine.Post(() => currentState = 0); }
+		public void SetTrigger(string name) { Engine.Post(() => currentState = 0); }
 		public void SetTrigger(int id) { SetTrigger(id.ToString()); }
-		public bool GetBool(int id) { return GetBool(id.ToString()); }
-		public void SetBool(int id, bool value) { SetBool(id.ToString(), value); }
-		public void ResetTrigger(string name) { triggers.Remove(name); }
-		public void Play(string state) { currentState = StringToHash(state); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { nameHash = currentState }; }
 	}
 
@@ -216,31 +197,23 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, mute, playOnAwake;
-		public float volume = 1f, pitch = 1f;
+		public bool loop;
+		public float volume = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
-		public void PlayOneShot(AudioClip c) { }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 
 	public class Camera : Behaviour
 	{
-		public float orthographicSize = 1f, depth, fieldOfView = 60f;
-		public bool orthographic;
+		public float orthographicSize = 1f, depth;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? Object.FindObjectOfType<Camera>(); } }
 	}
 
-	public class Collider : Component { public bool enabled = true, isTrigger; }
-	public class BoxCollider : Collider { public Vector3 size, center; }
-	public class Collider2D : Behaviour { public bool isTrigger; }
-	public class BoxCollider2D : Collider2D { public Vector2 size; }
-	public class Rigidbody : Component { }
+	public class Collider2D : Behaviour { }
 	public class Collision { public GameObject gameObject; }
 
-	public class GUIStyle { }
 	public static class GUI
 	{
 		public static bool enabled = true;
@@ -256,7 +229,5 @@ namespace UnityEngine
 		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
-		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
 	}
 }

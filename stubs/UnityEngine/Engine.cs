@@ -131,7 +131,6 @@ namespace UnityEngine
 			pendingLoad = new AsyncOperation { level = index };
 			return pendingLoad;
 		}
-		internal static int SceneIndex(string name) { return scenes.Where(s => s.Value.Key == name).Select(s => s.Key).DefaultIfEmpty(-1).First(); }
 
 		/// Loads a scene now: destroys what was not kept, builds the new one and tells everyone.
 		public static void Load(int index)

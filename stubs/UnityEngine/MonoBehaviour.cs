@@ -8,10 +8,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, enabledState;
-		public bool useGUILayout = true;
-
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) return null;
@@ -25,7 +21,6 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
@@ -34,19 +29,14 @@ namespace UnityEngine
 			if (c != null) c.methodName = methodName;
 			return c;
 		}
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Engine.coroutines.Where(c => c.routine == routine)) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this && c.methodName == methodName)) c.done = true; }
-		public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this)) c.done = true; }
 
 		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + Math.Max(time, 0f) }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + Math.Max(time, 0f), repeat = repeatRate });
 		}
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking() { return Engine.invokes.Any(i => i.owner == this); }
 		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
 	}
 
@@ -59,14 +49,6 @@ namespace UnityEngine
 	}
 	public class WaitForEndOfFrame : YieldInstruction { }
 	public class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
 
 	public class Coroutine : YieldInstruction
 	{
@@ -89,7 +71,7 @@ namespace UnityEngine
 			if (!more) { done = true; return; }
 			wait = routine.Current;
 			if (wait is WaitForSeconds) resumeAt = Time.time + ((WaitForSeconds)wait).seconds;
-			else if (wait is IEnumerator && !(wait is CustomYieldInstruction)) wait = owner.StartCoroutine((IEnumerator)wait);
+			else if (wait is IEnumerator) wait = owner.StartCoroutine((IEnumerator)wait);
 		}
 
 		internal bool Ready(bool endOfFrame)
@@ -100,7 +82,6 @@ namespace UnityEngine
 			if (wait is Coroutine) return ((Coroutine)wait).done;
 			if (wait is WWW) return ((WWW)wait).isDone;
 			if (wait is AsyncOperation) return ((AsyncOperation)wait).isDone;
-			if (wait is CustomYieldInstruction) return !((CustomYieldInstruction)wait).keepWaiting;
 			return frame < Engine.FrameCount;
 		}
 	}

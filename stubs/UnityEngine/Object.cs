@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal bool destroyed;
 		string objName;
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
@@ -35,7 +34,6 @@ namespace UnityEngine
 			if (t <= 0f) Engine.destroyQueue.Add(o);
 			else Engine.Timer(t, () => Destroy(o));
 		}
-		public static void DestroyImmediate(Object o) { Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -67,7 +65,6 @@ namespace UnityEngine
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None, HideAndDontSave = 61 }
 
 	public class GameObject : Object
 	{
@@ -77,7 +74,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public string tag = "Untagged";
 		public int layer;
-		public HideFlags hideFlags;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types)
@@ -146,7 +142,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options)
@@ -157,12 +152,6 @@ namespace UnityEngine
 					found |= Engine.CallMessage(c, method, value);
 			if (!found && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject go in transform.children.Select(t => t.gameObject).Prepend(this).ToArray())
-				if (go == this) SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-				else go.BroadcastMessage(method, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)
@@ -176,9 +165,6 @@ namespace UnityEngine
 			}
 			return Engine.objects.FirstOrDefault(g => g && g.activeInHierarchy && g.name == name);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.objects.Where(g => g && g.activeInHierarchy && g.tag == tag).ToArray(); }
 	}
 
 	public class Component : Object
@@ -200,8 +186,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(method, value, options); }
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(method, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -263,9 +247,6 @@ namespace UnityEngine
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 		public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
 		public void SetSiblingIndex(int i) { if (parentT == null) return; parentT.children.Remove(this); parentT.children.Insert(Math.Min(i, parentT.children.Count), this); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public Vector3 position

@@ -29,7 +29,6 @@ namespace UnityEngine
 		public byte[] bytes { get; private set; }
 		public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
 		public WWW(string url, WWWForm form)
@@ -70,7 +69,6 @@ namespace UnityEngine
 
 		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
 		public void LoadImageIntoTexture(Texture2D tex) { if (bytes != null) tex.LoadImage(bytes); }
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
 		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 		public void Dispose() { }
 	}
