@@ -1,8 +1,8 @@
-// Stand-in for the Google Mobile Ads (AdMob) plugin behind AdMobManager: banner and interstitial record whether they are loaded and shown; no ads.
+// Stand-in for the Google Mobile Ads (AdMob) plugin behind AdMobManager: an interstitial keeps whether it is loaded; no ads.
 namespace GoogleMobileAds.Api
 {
-	public enum AdSize { Banner, SmartBanner }
-	public enum AdPosition { Top, Bottom }
+	public enum AdSize { SmartBanner }
+	public enum AdPosition { Bottom }
 
 	public class AdRequest
 	{
@@ -11,21 +11,18 @@ namespace GoogleMobileAds.Api
 
 	public class BannerView
 	{
-		public bool loaded, shown;
 		public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
-		public void LoadAd(AdRequest request) { loaded = shown = true; }
-		public void Show() { shown = true; }
-		public void Hide() { shown = false; }
-		public void Destroy() { loaded = shown = false; }
+		public void LoadAd(AdRequest request) { }
+		public void Show() { }
+		public void Hide() { }
 	}
 
 	public class InterstitialAd
 	{
-		public bool loaded;
-		public int shows;
+		bool loaded;
 		public InterstitialAd(string adUnitId) { }
 		public void LoadAd(AdRequest request) { loaded = true; }
 		public bool IsLoaded() { return loaded; }
-		public void Show() { if (loaded) { shows++; loaded = false; } }
+		public void Show() { loaded = false; }
 	}
 }

@@ -9,13 +9,13 @@ using UnityEngine;
 
 namespace Facebook
 {
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, DELETE }
 }
 
 public delegate void InitDelegate();
 public delegate void HideUnityDelegate(bool isUnityShown);
 public delegate void FacebookDelegate(FBResult result);
-public enum OGActionType { Send, AskFor, Turn }
+public enum OGActionType { }
 
 public class FBResult
 {

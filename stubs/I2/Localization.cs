@@ -22,7 +22,7 @@ namespace I2.Loc
 			set { PlayerPrefs.SetString("I2 Language", value); }
 		}
 
-		public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true, bool SkipDisabled = true)
+		public static bool HasLanguage(string Language, bool AllowDiscartingRegion, bool Initialize)
 		{
 			return languages.Contains(Language, StringComparer.OrdinalIgnoreCase);
 		}

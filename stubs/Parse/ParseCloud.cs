@@ -47,9 +47,6 @@ namespace Parse
 
 	public class ParseInitializeBehaviour : UnityEngine.MonoBehaviour
 	{
-		public string applicationID;
-		public string dotnetKey;
-
 		void Awake() { ServerStore.Load(); }
 	}
 }

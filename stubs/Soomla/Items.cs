@@ -65,9 +65,8 @@ namespace Soomla.Store
 
 	public class EquippableVG : VirtualGood
 	{
-		public enum EquippingModel { LOCAL, CATEGORY, GLOBAL }
-		public EquippingModel Equipping;
-		public EquippableVG(EquippingModel equippingModel, string name, string description, string itemId, PurchaseType purchaseType) : base(name, description, itemId, purchaseType) { Equipping = equippingModel; }
+		public enum EquippingModel { CATEGORY }
+		public EquippableVG(EquippingModel equippingModel, string name, string description, string itemId, PurchaseType purchaseType) : base(name, description, itemId, purchaseType) { }
 	}
 
 	public abstract class PurchaseType

@@ -1,4 +1,4 @@
-// Stand-in for the Soomla store: catalogue, balances (kept in the data folder), buying, equipping and StoreEvents; no market.
+// Stand-in for the Soomla store: catalogue, balances (kept in the data folder), buying and StoreEvents; no market.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,12 +49,11 @@ namespace Soomla.Store
 		}
 	}
 
-	/// Balances and equipped goods, saved as soomla.json in the data folder.
+	/// Balances, saved as soomla.json in the data folder.
 	public static class StoreInventory
 	{
 		static string world;
 		static Dictionary<string, int> balances;
-		static HashSet<string> equipped;
 		static string FilePath { get { return Path.Combine(Engine.DataPath, "soomla.json"); } }
 
 		static void Sync()
@@ -63,10 +62,9 @@ namespace Soomla.Store
 			world = Engine.DataPath;
 			JObject saved = File.Exists(FilePath) ? JObject.Parse(File.ReadAllText(FilePath)) : new JObject();
 			balances = saved["balances"] == null ? new Dictionary<string, int>() : saved["balances"].ToObject<Dictionary<string, int>>();
-			equipped = saved["equipped"] == null ? new HashSet<string>() : saved["equipped"].ToObject<HashSet<string>>();
 		}
 
-		static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(new { balances, equipped })); }
+		static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(new { balances })); }
 
 		internal static int Change(string itemId, int amount)
 		{
@@ -88,26 +86,6 @@ namespace Soomla.Store
 			PurchasableVirtualItem item = (PurchasableVirtualItem)StoreInfo.GetItemByItemId(itemId);
 			item.PurchaseType.Buy(item);
 		}
-
-		public static void EquipVirtualGood(string itemId)
-		{
-			EquippableVG good = (EquippableVG)StoreInfo.GetItemByItemId(itemId);
-			if (GetItemBalance(itemId) < 1) throw new InsufficientFundsException(itemId);
-			equipped.Add(itemId);
-			Save();
-			StoreEvents.OnGoodEquipped?.Invoke(good);
-		}
-
-		public static void UnEquipVirtualGood(string itemId)
-		{
-			EquippableVG good = (EquippableVG)StoreInfo.GetItemByItemId(itemId);
-			Sync();
-			equipped.Remove(itemId);
-			Save();
-			StoreEvents.OnGoodUnEquipped?.Invoke(good);
-		}
-
-		public static bool IsVirtualGoodEquipped(string itemId) { Sync(); return equipped.Contains(itemId); }
 	}
 
 	/// The store's events; subscriptions last until the data folder changes (a new Engine.Init world).

@@ -1,12 +1,10 @@
-// Stand-in for the UniWebView plugin and its demo script: records the JavaScript sent to the page; no web view.
-using System.Collections.Generic;
+// Stand-in for the UniWebView plugin and its demo script: no web view.
 using UnityEngine;
 
 public class UniWebView : MonoBehaviour
 {
-	public List<string> evaluated = new List<string>();
 
-	public void EvaluatingJavaScript(string javaScript) { evaluated.Add(javaScript); }
+	public void EvaluatingJavaScript(string javaScript) { }
 }
 
 public class UniWebDemo : MonoBehaviour
