@@ -1,11 +1,5 @@
-/// <summary>
-/// A player's place on the field, in the order of the stored position numbers
-/// (PlayerMasterParseClass.Position: Portero, Defensa, Medio, Delantero).
-/// </summary>
+/// A player's place on the field by its stored position number (PlayerMasterParseClass.Position; 0 = Portero).
 public enum FieldPosition
 {
-	Goalkeeper,
-	Defender,
-	Midfielder,
-	Forward
+	Goalkeeper
 }

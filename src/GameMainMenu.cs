@@ -1,12 +1,5 @@
-/// <summary>
-/// The main menu sections, in the order of the bottom bar buttons.
-/// </summary>
+/// The main menu sections by their bottom bar button index.
 public enum GameMainMenu
 {
-	HOME,
-	SINGLEPLAYER,
-	MULTIPLAYER,
-	ALBUM,
-	STORE,
-	NEWS
+	MULTIPLAYER = 2
 }

@@ -10,7 +10,7 @@ public class Player
 	/// <summary>
 	/// One above PlayerMasterParseClass.Position (portero = 1).
 	/// </summary>
-	public enum PlayerPosition { portero = 1, defensa, medio, delantero }
+	public enum PlayerPosition { portero = 1 }
 
 	public enum PlayerCategory { bronze, silver, gold, platinum }
 
