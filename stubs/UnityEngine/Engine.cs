@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static bool QuitRequested;
 		public static int FrameCount;
 		public static int LoadedLevel = -1;
-		public static string LoadedLevelName = "";
 		public static Action<string> Log = Console.WriteLine;
 		public static GameObject[] Objects { get { return objects.ToArray(); } }
 
@@ -138,7 +137,6 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray())
 				if (go.transform.parent == null && !go.persistent) DestroyNow(go);
 			LoadedLevel = index;
-			LoadedLevelName = scenes[index].Key;
 			Build(scenes[index].Value);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.enabledState && !mb.destroyed) Call(mb, "OnLevelWasLoaded", index);
