@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static bool QuitRequested;
 		public static int FrameCount;
 		public static int LoadedLevel = -1;
-		public static string LoadedLevelName = "";
 		public static Action<string> Log = Console.WriteLine;
 		public static GameObject[] Objects { get { return objects.ToArray(); } }
 
@@ -131,7 +130,6 @@ namespace UnityEngine
 			pendingLoad = new AsyncOperation { level = index };
 			return pendingLoad;
 		}
-		internal static int SceneIndex(string name) { return scenes.Where(s => s.Value.Key == name).Select(s => s.Key).DefaultIfEmpty(-1).First(); }
 
 		/// Loads a scene now: destroys what was not kept, builds the new one and tells everyone.
 		public static void Load(int index)
@@ -139,7 +137,6 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray())
 				if (go.transform.parent == null && !go.persistent) DestroyNow(go);
 			LoadedLevel = index;
-			LoadedLevelName = scenes[index].Key;
 			Build(scenes[index].Value);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.enabledState && !mb.destroyed) Call(mb, "OnLevelWasLoaded", index);
