@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity 6.x: signs in the one local user of facebook.json, friends from there, app requests in memory, blank pictures.
+// Stand-in for the Facebook SDK for Unity 6.x: signs in the one local user of facebook.json, friends from there, app requests in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,6 @@ public class FBResult
 	public FBResult(string text, string error = null) { Text = text; Error = error; }
 	public string Text { get; private set; }
 	public string Error { get; private set; }
-	public Texture2D Texture { get; set; }
 }
 
 public static class FB
@@ -31,11 +30,9 @@ public static class FB
 	static JObject user;
 	static bool initialized, loggedIn;
 	static DateTime loginTime;
-	static int sent;
+	static int sent, posts;
 	/// App requests of this run as Graph API objects: the incoming ones of facebook.json and those sent.
 	public static List<JObject> Requests = new List<JObject>();
-	/// Feed posts made in this run.
-	public static List<JObject> Posts = new List<JObject>();
 
 	/// A new data folder (Engine.Init) starts a new device: not initialized, logged out, requests reloaded.
 	static void Sync()
@@ -45,13 +42,13 @@ public static class FB
 		user = (JObject)JsonText.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Facebook", "facebook.json")));
 		Requests = user["requests"].Cast<JObject>().ToList();
 		user.Remove("requests");
-		Posts.Clear();
+		posts = 0;
 		initialized = loggedIn = false;
 	}
 
-	static void Later(FacebookDelegate callback, JToken answer, string error = null, Texture2D texture = null)
+	static void Later(FacebookDelegate callback, JToken answer, string error = null)
 	{
-		Engine.Post(() => { if (callback != null) callback(new FBResult(answer == null ? null : answer.ToString(Formatting.None), error) { Texture = texture }); });
+		Engine.Post(() => { if (callback != null) callback(new FBResult(answer == null ? null : answer.ToString(Formatting.None), error)); });
 	}
 
 	public static bool IsInitialized { get { Sync(); return initialized; } }
@@ -76,20 +73,16 @@ public static class FB
 		});
 	}
 
-	/// Answers "/me" (with ?fields=), "/me/friends", "/me/apprequests", DELETE of a request id, and ".../picture" (blank).
+	/// Answers "/me?fields=", "/me/apprequests" and DELETE of a request id.
 	public static void API(string query, Facebook.HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
 	{
 		Sync();
 		string path = query.Split('?')[0].Trim('/');
 		JObject request = Requests.Find(r => (string)r["id"] == path);
-		if (path.EndsWith("picture"))
-			Later(callback, null, null, new Texture2D(128, 128));
-		else if (!loggedIn)
+		if (!loggedIn)
 			Later(callback, null, "An active access token must be used to query information about the current user.");
 		else if (path == "me")
 			Later(callback, Fields(query));
-		else if (path == "me/friends")
-			Later(callback, new JObject { ["data"] = user["friends"], ["summary"] = new JObject { ["total_count"] = user["friends"].Count() } });
 		else if (path == "me/apprequests")
 			Later(callback, new JObject { ["data"] = new JArray(Requests.Where(r => (string)r["to"]["id"] == UserId)) });
 		else if (method == Facebook.HttpMethod.DELETE && request != null) {
@@ -103,9 +96,7 @@ public static class FB
 	static JObject Fields(string query)
 	{
 		JObject me = new JObject(user.Properties().Where(p => p.Name != "friends"));
-		int i = query.IndexOf("fields=");
-		if (i < 0) return me;
-		string[] names = query.Substring(i + 7).Split('&')[0].Split(',');
+		string[] names = query.Substring(query.IndexOf("fields=") + 7).Split('&')[0].Split(',');
 		return new JObject(me.Properties().Where(p => p.Name == "id" || names.Contains(p.Name)));
 	}
 
@@ -130,8 +121,7 @@ public static class FB
 	public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "", string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", string reference = "", Dictionary<string, string[]> properties = null, FacebookDelegate callback = null)
 	{
 		Sync();
-		Posts.Add(new JObject { ["to"] = toId, ["link"] = link, ["name"] = linkName, ["caption"] = linkCaption, ["description"] = linkDescription, ["picture"] = picture });
-		Later(callback, new JObject { ["id"] = user["id"] + "_" + Posts.Count });
+		Later(callback, new JObject { ["id"] = user["id"] + "_" + ++posts });
 	}
 
 	public static class Canvas

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's EventDelegate: a target and method name (found by reflection) or a plain callback.
+// Stand-in for NGUI's EventDelegate: a target and method name, found by reflection.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -10,15 +10,12 @@ public class EventDelegate
 	public delegate void Callback();
 	public MonoBehaviour target;
 	public string methodName;
-	[NonSerialized] Callback mCallback;
 
-	public EventDelegate(Callback call) { mCallback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
 
 	// Calls the method (public or not, declared on the target's class or a base); a destroyed target is skipped.
 	public bool Execute()
 	{
-		if (mCallback != null) { mCallback(); return true; }
 		if (target == null || string.IsNullOrEmpty(methodName)) return false;
 		for (Type t = target.GetType(); t != null; t = t.BaseType)
 		{

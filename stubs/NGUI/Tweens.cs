@@ -4,7 +4,6 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	public void PlayForward() { Play(true); }
@@ -19,12 +18,10 @@ public abstract class UITweener : MonoBehaviour
 	// Sets the end value (forward) or the start value (reverse).
 	protected abstract void Apply(bool forward);
 
-	protected static T Begin<T>(GameObject go, float duration) where T : UITweener
+	protected static T Begin<T>(GameObject go) where T : UITweener
 	{
 		T tw = go.GetComponent<T>();
-		if (tw == null) tw = go.AddComponent<T>();
-		tw.duration = duration;
-		return tw;
+		return tw != null ? tw : go.AddComponent<T>();
 	}
 
 	protected UIWidget widget { get { UIWidget w = GetComponent<UIWidget>(); return w != null ? w : GetComponentInChildren<UIWidget>(true); } }
@@ -45,7 +42,7 @@ public class TweenPosition : UITweener
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
 	{
-		TweenPosition tw = Begin<TweenPosition>(go, duration);
+		TweenPosition tw = Begin<TweenPosition>(go);
 		tw.worldSpace = worldSpace;
 		tw.from = worldSpace ? go.transform.position : go.transform.localPosition;
 		tw.to = pos;
@@ -62,7 +59,7 @@ public class TweenScale : UITweener
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
-		TweenScale tw = Begin<TweenScale>(go, duration);
+		TweenScale tw = Begin<TweenScale>(go);
 		tw.from = go.transform.localScale;
 		tw.to = scale;
 		tw.PlayForward();
@@ -78,7 +75,7 @@ public class TweenRotation : UITweener
 
 	public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
 	{
-		TweenRotation tw = Begin<TweenRotation>(go, duration);
+		TweenRotation tw = Begin<TweenRotation>(go);
 		tw.from = go.transform.localEulerAngles;
 		tw.to = rot.eulerAngles;
 		tw.PlayForward();
@@ -94,7 +91,7 @@ public class TweenAlpha : UITweener
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
 	{
-		TweenAlpha tw = Begin<TweenAlpha>(go, duration);
+		TweenAlpha tw = Begin<TweenAlpha>(go);
 		UIWidget w = tw.widget;
 		tw.from = w != null ? w.alpha : 1f;
 		tw.to = alpha;
@@ -111,7 +108,7 @@ public class TweenColor : UITweener
 
 	public static TweenColor Begin(GameObject go, float duration, Color color)
 	{
-		TweenColor tw = Begin<TweenColor>(go, duration);
+		TweenColor tw = Begin<TweenColor>(go);
 		UIWidget w = tw.widget;
 		tw.from = w != null ? w.color : Color.white;
 		tw.to = color;

@@ -6,7 +6,6 @@ public class UIInput : MonoBehaviour
 {
 	public delegate char OnValidate(string text, int charIndex, char addedChar);
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public OnValidate onValidate;
 	string mValue = "";
 
@@ -32,7 +31,7 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	public void Submit() { EventDelegate.Execute(onSubmit); }
+	public void Submit() { }
 }
 
 public class UIToggle : MonoBehaviour

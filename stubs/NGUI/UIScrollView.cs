@@ -46,15 +46,10 @@ public class UICenterOnChild : MonoBehaviour
 
 public class SpringPanel : MonoBehaviour
 {
-	public Vector3 target;
-	public float strength = 10f;
-
 	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
 	{
 		SpringPanel sp = go.GetComponent<SpringPanel>();
 		if (sp == null) sp = go.AddComponent<SpringPanel>();
-		sp.target = pos;
-		sp.strength = strength;
 		go.transform.localPosition = pos;
 		return sp;
 	}

@@ -22,7 +22,6 @@ namespace Parse
 		public ParseFile(string name, byte[] data) { Name = name; this.data = data; }
 
 		public string Name { get; private set; }
-		public Uri Url { get; internal set; }
 
 		public Task SaveAsync()
 		{
@@ -31,18 +30,14 @@ namespace Parse
 				string path = Path.Combine(UnityEngine.Engine.DataPath, "files", Name);
 				Directory.CreateDirectory(Path.GetDirectoryName(path));
 				File.WriteAllBytes(path, data);
-				return Url = new Uri(path);
+				return path;
 			});
 		}
 	}
 
 	public class ParseException : Exception
 	{
-		public enum ErrorCode { OtherCause = -1, ObjectNotFound = 101, ScriptFailed = 141, UsernameMissing = 200, PasswordMissing = 201, UsernameTaken = 202, SessionMissing = 206, AccountAlreadyLinked = 208 }
-
-		public ParseException(ErrorCode code, string message, Exception cause = null) : base(message, cause) { Code = code; }
-
-		public ErrorCode Code { get; private set; }
+		public ParseException(string message, Exception cause = null) : base(message, cause) { }
 	}
 
 	public class ParseInitializeBehaviour : UnityEngine.MonoBehaviour

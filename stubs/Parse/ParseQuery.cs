@@ -84,7 +84,7 @@ namespace Parse
 			return ParseTasks.Later(() =>
 			{
 				ParseObject o = Rows().FirstOrDefault(r => r.ObjectId == objectId);
-				if (o == null) throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "no results found for query");
+				if (o == null) throw new ParseException("no results found for query");
 				return (T)ServerStore.Pull(o, includes);
 			});
 		}

@@ -7,14 +7,12 @@ namespace Spine
 	/// Animations have no data here: each lasts Duration seconds.
 	public class Animation
 	{
-		public string Name;
 		public float Duration = 2f;
-		public Animation(string name) { Name = name; }
 	}
 
 	public class SkeletonData
 	{
-		public Animation FindAnimation(string animationName) { return new Animation(animationName); }
+		public Animation FindAnimation(string animationName) { return new Animation(); }
 	}
 
 	public class Skeleton

@@ -12,11 +12,11 @@ namespace Parse.Server
 		internal static object Call(string name, IDictionary<string, object> parameters)
 		{
 			MethodInfo m = typeof(CloudFunctions).GetMethod(name, BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(IDictionary<string, object>) }, null);
-			if (m == null || m.ReturnType != typeof(object)) throw new ParseException(ParseException.ErrorCode.ScriptFailed, "Invalid function: \"" + name + "\"");
+			if (m == null || m.ReturnType != typeof(object)) throw new ParseException("Invalid function: \"" + name + "\"");
 			object p = ServerStore.ToServer(parameters ?? new Dictionary<string, object>());
 			object result;
 			try { result = m.Invoke(null, new[] { p }); }
-			catch (TargetInvocationException e) { throw new ParseException(ParseException.ErrorCode.ScriptFailed, e.InnerException.Message, e.InnerException); }
+			catch (TargetInvocationException e) { throw new ParseException(e.InnerException.Message, e.InnerException); }
 			return ServerStore.Deep(result, new Dictionary<ParseObject, ParseObject>());
 		}
 
@@ -24,7 +24,7 @@ namespace Parse.Server
 		public static ParseUser Me()
 		{
 			ParseUser me = ServerStore.CurrentUser;
-			if (me == null) throw new ParseException(ParseException.ErrorCode.SessionMissing, "no user is logged in");
+			if (me == null) throw new ParseException("no user is logged in");
 			return me;
 		}
 
@@ -38,7 +38,7 @@ namespace Parse.Server
 		public static ParseObject MyTeam()
 		{
 			ParseObject team = FindMyTeam();
-			if (team == null) throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "the user has no team");
+			if (team == null) throw new ParseException("the user has no team");
 			return team;
 		}
 

@@ -68,7 +68,7 @@ namespace Parse.Server
 		public static void Delete(ParseObject o)
 		{
 			Open();
-			if (o == null || Get(o.ClassName, o.ObjectId) == null) throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "object not found for delete");
+			if (o == null || Get(o.ClassName, o.ObjectId) == null) throw new ParseException("object not found for delete");
 			Rows(o.ClassName).Remove(index[o.ClassName + "/" + o.ObjectId]);
 			index.Remove(o.ClassName + "/" + o.ObjectId);
 			Write();
@@ -125,7 +125,7 @@ namespace Parse.Server
 		{
 			Open();
 			ParseObject s = Get(o.ClassName, o.ObjectId);
-			if (s == null) throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "object not found");
+			if (s == null) throw new ParseException("object not found");
 			ParseObject c = Shell(s);
 			foreach (KeyValuePair<string, object> f in Public(s))
 			{
@@ -160,9 +160,9 @@ namespace Parse.Server
 		{
 			Open();
 			if (c is ParseUser && (c.ObjectId == null || ParseUser.CurrentUser == null || ParseUser.CurrentUser.ObjectId != c.ObjectId))
-				throw new ParseException(ParseException.ErrorCode.SessionMissing, "a user is created by signing up and saved only by its own session");
+				throw new ParseException("a user is created by signing up and saved only by its own session");
 			ParseObject s = c.ObjectId == null ? ParseObject.Create(c.ClassName) : Get(c.ClassName, c.ObjectId);
-			if (s == null) throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "object not found for update");
+			if (s == null) throw new ParseException("object not found for update");
 			return Write(c, s);
 		}
 
@@ -170,7 +170,7 @@ namespace Parse.Server
 		{
 			ParseUser user = c as ParseUser;
 			if (user != null && c.dirty.Contains("username") && ByName(user.Username) != null && ByName(user.Username) != s)
-				throw new ParseException(ParseException.ErrorCode.UsernameTaken, "Account already exists for this username.");
+				throw new ParseException("Account already exists for this username.");
 			foreach (string key in (c.ObjectId == null ? c.fields.Keys : (IEnumerable<string>)c.dirty).ToList())
 				if (c.fields.ContainsKey(key)) s.fields[key] = ToServer(c.fields[key]);
 			if (user != null && user.password != null) { s.fields["password"] = Hash(user.password); user.password = null; }
@@ -186,9 +186,9 @@ namespace Parse.Server
 		internal static ParseUser SignUp(ParseUser c)
 		{
 			Open();
-			if (string.IsNullOrEmpty(c.Username)) throw new ParseException(ParseException.ErrorCode.UsernameMissing, "Cannot sign up user with an empty name.");
-			if (string.IsNullOrEmpty(c.password)) throw new ParseException(ParseException.ErrorCode.PasswordMissing, "Cannot sign up user with an empty password.");
-			if (c.ObjectId != null) throw new ParseException(ParseException.ErrorCode.OtherCause, "Cannot sign up a user that already exists.");
+			if (string.IsNullOrEmpty(c.Username)) throw new ParseException("Cannot sign up user with an empty name.");
+			if (string.IsNullOrEmpty(c.password)) throw new ParseException("Cannot sign up user with an empty password.");
+			if (c.ObjectId != null) throw new ParseException("Cannot sign up a user that already exists.");
 			c.dirty.Add("username");
 			ParseUser s = new ParseUser();
 			s.fields["codesRedeemed"] = 0;
@@ -202,7 +202,7 @@ namespace Parse.Server
 			Open();
 			ParseUser s = ByName(username);
 			if (s == null || !s.fields.ContainsKey("password") || (string)s.fields["password"] != Hash(password ?? ""))
-				throw new ParseException(ParseException.ErrorCode.ObjectNotFound, "invalid login parameters");
+				throw new ParseException("invalid login parameters");
 			return s;
 		}
 
@@ -210,13 +210,13 @@ namespace Parse.Server
 		internal static ParseUser FacebookLogIn(ParseUser user, string id, string token, DateTime expiration)
 		{
 			Open();
-			if (string.IsNullOrEmpty(id)) throw new ParseException(ParseException.ErrorCode.OtherCause, "no Facebook user id");
+			if (string.IsNullOrEmpty(id)) throw new ParseException("no Facebook user id");
 			ParseUser s = Rows("_User").Cast<ParseUser>().FirstOrDefault(u => FacebookId(u) == id);
 			if (user != null)
 			{
 				if (ParseUser.CurrentUser == null || ParseUser.CurrentUser.ObjectId != user.ObjectId)
-					throw new ParseException(ParseException.ErrorCode.SessionMissing, "only the logged-in user can be linked");
-				if (s != null && s.ObjectId != user.ObjectId) throw new ParseException(ParseException.ErrorCode.AccountAlreadyLinked, "this Facebook account is already linked to another user");
+					throw new ParseException("only the logged-in user can be linked");
+				if (s != null && s.ObjectId != user.ObjectId) throw new ParseException("this Facebook account is already linked to another user");
 				s = (ParseUser)Get("_User", user.ObjectId);
 			}
 			else if (s == null)
@@ -295,7 +295,7 @@ namespace Parse.Server
 			ParseObject p = v as ParseObject;
 			ParseFile file = v as ParseFile;
 			if (p != null) return new JObject { { "__type", "Pointer" }, { "className", p.ClassName }, { "objectId", p.ObjectId } };
-			if (file != null) return new JObject { { "__type", "File" }, { "name", file.Name }, { "url", file.Url == null ? null : file.Url.ToString() } };
+			if (file != null) return new JObject { { "__type", "File" }, { "name", file.Name } };
 			if (v is DateTime) return new JObject { { "__type", "Date" }, { "iso", ParseValue.Utc((DateTime)v).ToString("o", CultureInfo.InvariantCulture) } };
 			if (v is byte[]) return new JObject { { "__type", "Bytes" }, { "base64", Convert.ToBase64String((byte[])v) } };
 			if (v == null || v is string || v is bool || ParseValue.IsNumber(v)) return new JValue(v);
@@ -318,7 +318,7 @@ namespace Parse.Server
 					string type = (string)o["__type"];
 					if (type == "Pointer") return ParseObject.CreateWithoutData((string)o["className"], (string)o["objectId"]);
 					if (type == "Date") return DateTime.Parse((string)o["iso"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-					if (type == "File") return new ParseFile((string)o["name"], null) { Url = o["url"].Type == JTokenType.Null ? null : new Uri((string)o["url"]) };
+					if (type == "File") return new ParseFile((string)o["name"], null);
 					if (type == "Bytes") return Convert.FromBase64String((string)o["base64"]);
 					return o.Properties().ToDictionary(f => f.Name, f => Dec(f.Value));
 				case JTokenType.Array: return t.Select(Dec).ToList();
