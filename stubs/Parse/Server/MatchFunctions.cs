@@ -130,11 +130,11 @@ namespace Parse.Server
 			else
 				match["ballPosition"] = Math.Max(0, Math.Min(fieldLength, match.Get<int>("ballPosition") + (side == 1 ? 1 : -1) * (points - shield)));
 
-			List<object> combines = parameters.ContainsKey("combines") ? Param<List<object>>(parameters, "combines") : new List<object>();
+			List<object> combines = Param<List<object>>(parameters, "combines");
 			List<object> turns = match.ContainsKey("combinesTeam" + side) ? match.Get<List<object>>("combinesTeam" + side) : new List<object>();
 			turns.Add(combines);
 			match["combinesTeam" + side] = turns;
-			if (parameters.ContainsKey("puzzle")) match["puzzleTeam" + side] = Param<List<object>>(parameters, "puzzle");
+			match["puzzleTeam" + side] = Param<List<object>>(parameters, "puzzle");
 			DateTime now = DateTime.UtcNow;
 			match["elapsedTimeTeam" + side] = match.Get<int>("elapsedTimeTeam" + side) + (int)(now - (match.ContainsKey("lastTurnDate") ? match.Get<DateTime>("lastTurnDate") : now)).TotalSeconds;
 			match["lastTurnDate"] = now;
@@ -143,15 +143,15 @@ namespace Parse.Server
 			match["status"] = other;
 			match["movementsLeft"] = TurnMoves;
 			match["lastTurnInfo"] = new Dictionary<string, object> { { "lastMovements", combines }, { "lastState", lastState }, { "lastBonus", new Dictionary<string, object> {
-				{ "shootBonusAchieved", parameters.ContainsKey("hasGotShootBonus") && Param<bool>(parameters, "hasGotShootBonus") },
-				{ "shootBonusPoints", parameters.ContainsKey("shootBonusPoints") ? Param<int>(parameters, "shootBonusPoints") : 0 } } } };
+				{ "shootBonusAchieved", Param<bool>(parameters, "hasGotShootBonus") },
+				{ "shootBonusPoints", Param<int>(parameters, "shootBonusPoints") } } } };
 			match["lastInfoReady"] = true;
 			match["teamToRead"] = match.Get<ParseObject>("team" + other).ObjectId;
 			ServerStore.Save(match);
 			return new Dictionary<string, object> { { "match", match } };
 		}
 
-		/// Closes a PvP match that is over: no turns left, or the side on turn out of its time (or a fast match out of its whole time).
+		/// Closes a PvP match that is over: no turns left, or the side on turn out of its time.
 		public static object EndPvPMatch(IDictionary<string, object> parameters)
 		{
 			ParseObject match = PvPMatch(Param<string>(parameters, "matchId"));
@@ -168,9 +168,7 @@ namespace Parse.Server
 				DateTime now = DateTime.UtcNow;
 				double spent = match.Get<int>("elapsedTimeTeam" + onTurn) + (match.ContainsKey("lastTurnDate") ? (now - match.Get<DateTime>("lastTurnDate")).TotalSeconds : 0);
 				bool outOfTime = match.ContainsKey("matchTurnSecondsDuration") && spent > match.Get<float>("matchTurnSecondsDuration");
-				bool matchOver = match.ContainsKey("matchTimeoutSecondsDuration") && match.ContainsKey("startDate")
-					&& (now - match.Get<DateTime>("startDate")).TotalSeconds > match.Get<float>("matchTimeoutSecondsDuration");
-				if (outOfTime || matchOver)
+				if (outOfTime)
 				{
 					Finish(match, 2 + onTurn);
 					ended = true;

@@ -35,7 +35,7 @@ namespace Parse.Server
 					lineUpPT[slot.Key] = pt.ObjectId;
 				}
 				ServerStore.Save(NewPvPMatch(requester, request.Get<Dictionary<string, object>>("requesterAlignment"), request.Get<Dictionary<string, object>>("requesterAlignmentPT"),
-					team, lineUp, lineUpPT, 1, request.ContainsKey("matchTurnSecondsDuration") ? request.Get<int>("matchTurnSecondsDuration") : 86400));
+					team, lineUp, lineUpPT, request.Get<int>("matchTurnSecondsDuration")));
 			}
 			else
 				Free(requester, request.Get<Dictionary<string, object>>("requesterAlignmentPT"));
@@ -64,7 +64,7 @@ namespace Parse.Server
 		}
 
 		/// A PvP match at kick-off: team1 on turn, the ball at midfield, five turns a side.
-		static ParseObject NewPvPMatch(ParseObject team1, object lineUp1, object lineUpPT1, ParseObject team2, object lineUp2, object lineUpPT2, int matchType, int turnSeconds)
+		static ParseObject NewPvPMatch(ParseObject team1, object lineUp1, object lineUpPT1, ParseObject team2, object lineUp2, object lineUpPT2, int turnSeconds)
 		{
 			ParseObject match = new ParseObject("PvP_Match");
 			match["team1"] = team1; match["team2"] = team2;
@@ -77,7 +77,7 @@ namespace Parse.Server
 				match["team" + side + "TurnsLeft"] = 5;
 			}
 			match["status"] = 1; match["turn"] = 10; match["movementsLeft"] = TurnMoves; match["fieldLength"] = FieldLength; match["ballPosition"] = FieldLength / 2;
-			match["matchType"] = matchType; match["endingType"] = 0; match["pvpReward"] = 1000; match["matchTurnSecondsDuration"] = turnSeconds;
+			match["matchType"] = 1; match["endingType"] = 0; match["pvpReward"] = 1000; match["matchTurnSecondsDuration"] = turnSeconds;
 			match["startDate"] = match["lastTurnDate"] = DateTime.UtcNow;
 			match["lastInfoReady"] = false; match["teamToRead"] = "";
 			match["lastTurnInfo"] = new Dictionary<string, object> { { "lastMovements", new List<object>() }, { "lastState", new Dictionary<string, object>() } };

@@ -33,7 +33,7 @@ namespace Parse.Server
 		{
 			ParseObject p = Settings();
 			float version = Param<float>(parameters, "clientVersion");
-			DateTime last = parameters.ContainsKey("lastDateConnected") ? Param<DateTime>(parameters, "lastDateConnected") : DateTime.MinValue;
+			DateTime last = Param<DateTime>(parameters, "lastDateConnected");
 			return new Dictionary<string, object> {
 				{ "required", version < p.Get<float>("minClientVersion") },
 				{ "recommended", version < p.Get<float>("recommendedClientVersion") },
