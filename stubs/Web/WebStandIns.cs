@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 public static class WebStandIns
@@ -55,31 +54,14 @@ public static class WebStandIns
 		c.Response.Close();
 	}
 
-	// Form fields in the order sent, url-encoded or multipart.
+	// Form fields in the order sent (WWWForm posts them url-encoded).
 	static List<KeyValuePair<string, string>> ReadForm(HttpListenerRequest r)
 	{
-		string text = new StreamReader(r.InputStream, Encoding.UTF8).ReadToEnd(), ct = r.ContentType ?? "";
 		var f = new List<KeyValuePair<string, string>>();
-		int b = ct.IndexOf("boundary=");
-		if (b < 0)
+		foreach (var p in new StreamReader(r.InputStream, Encoding.UTF8).ReadToEnd().Split('&', StringSplitOptions.RemoveEmptyEntries))
 		{
-			foreach (var p in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
-			{
-				var kv = p.Split('=', 2);
-				f.Add(new(WebUtility.UrlDecode(kv[0]), kv.Length > 1 ? WebUtility.UrlDecode(kv[1]) : ""));
-			}
-			return f;
-		}
-		string boundary = "--" + ct.Substring(b + 9).Split(';')[0].Trim().Trim('"');
-		foreach (var part in text.Split(boundary))
-		{
-			int h = part.IndexOf("\r\n\r\n");
-			var m = Regex.Match(h < 0 ? "" : part.Substring(0, h), "; name=\"?([^\";\r\n]*)");
-			if (m.Success)
-			{
-				string v = part.Substring(h + 4);
-				f.Add(new(m.Groups[1].Value, v.EndsWith("\r\n") ? v.Substring(0, v.Length - 2) : v));
-			}
+			var kv = p.Split('=', 2);
+			f.Add(new(WebUtility.UrlDecode(kv[0]), kv.Length > 1 ? WebUtility.UrlDecode(kv[1]) : ""));
 		}
 		return f;
 	}

@@ -33,15 +33,13 @@ public class iTween : MonoBehaviour
 	public static void ValueTo(GameObject target, Hashtable args)
 	{
 		Launch(target, args, () => {
-			if (args.ContainsKey("onupdate")) Receiver(args, "onupdatetarget", target).SendMessage((string)args["onupdate"], args["to"], SendMessageOptions.DontRequireReceiver);
+			if (args.ContainsKey("onupdate")) target.SendMessage((string)args["onupdate"], args["to"], SendMessageOptions.DontRequireReceiver);
 		});
 	}
 
 	/// A punch ends where it started.
 	public static void PunchPosition(GameObject target, Hashtable args) { Launch(target, args, () => { }); }
 	public static void PunchScale(GameObject target, Vector3 amount, float time) { Launch(target, Hash("amount", amount, "time", time), () => { }); }
-
-	static GameObject Receiver(Hashtable args, string key, GameObject target) { return args[key] as GameObject ?? target; }
 
 	static void Launch(GameObject target, Hashtable args, Action apply)
 	{
@@ -50,7 +48,7 @@ public class iTween : MonoBehaviour
 		tween.finish = () => {
 			apply();
 			if (!args.ContainsKey("oncomplete")) return;
-			GameObject receiver = Receiver(args, "oncompletetarget", target);
+			GameObject receiver = args["oncompletetarget"] as GameObject ?? target;
 			if (args.ContainsKey("oncompleteparams")) receiver.SendMessage((string)args["oncomplete"], args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
 			else receiver.SendMessage((string)args["oncomplete"], SendMessageOptions.DontRequireReceiver);
 		};

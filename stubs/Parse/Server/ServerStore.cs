@@ -108,7 +108,7 @@ namespace Parse.Server
 		internal static object Copy(object v, Func<ParseObject, ParseObject> map)
 		{
 			if (v is ParseObject) return map((ParseObject)v);
-			if (v == null || v is string || v is byte[]) return v;
+			if (v == null || v is string) return v;
 			if (v is DateTime) return ParseValue.Utc((DateTime)v);
 			if (v is IDictionary)
 			{
@@ -297,7 +297,6 @@ namespace Parse.Server
 			if (p != null) return new JObject { { "__type", "Pointer" }, { "className", p.ClassName }, { "objectId", p.ObjectId } };
 			if (file != null) return new JObject { { "__type", "File" }, { "name", file.Name } };
 			if (v is DateTime) return new JObject { { "__type", "Date" }, { "iso", ParseValue.Utc((DateTime)v).ToString("o", CultureInfo.InvariantCulture) } };
-			if (v is byte[]) return new JObject { { "__type", "Bytes" }, { "base64", Convert.ToBase64String((byte[])v) } };
 			if (v == null || v is string || v is bool || ParseValue.IsNumber(v)) return new JValue(v);
 			if (v is IDictionary)
 			{
@@ -319,7 +318,6 @@ namespace Parse.Server
 					if (type == "Pointer") return ParseObject.CreateWithoutData((string)o["className"], (string)o["objectId"]);
 					if (type == "Date") return DateTime.Parse((string)o["iso"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
 					if (type == "File") return new ParseFile((string)o["name"], null);
-					if (type == "Bytes") return Convert.FromBase64String((string)o["base64"]);
 					return o.Properties().ToDictionary(f => f.Name, f => Dec(f.Value));
 				case JTokenType.Array: return t.Select(Dec).ToList();
 				case JTokenType.Integer:
