@@ -7,7 +7,6 @@ using UnityEngine;
 [Serializable]
 public class EventDelegate
 {
-	public delegate void Callback();
 	public MonoBehaviour target;
 	public string methodName;
 
@@ -21,7 +20,7 @@ public class EventDelegate
 		{
 			MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 			if (m == null) continue;
-			((Callback)Delegate.CreateDelegate(typeof(Callback), target, m))();
+			((Action)Delegate.CreateDelegate(typeof(Action), target, m))();
 			return true;
 		}
 		Debug.LogError("EventDelegate: " + target.GetType().Name + " has no method " + methodName);
