@@ -45,8 +45,7 @@ namespace Parse.Server
 		{
 			ParseObject match = MyPvEMatch(Param<string>(parameters, "matchId"));
 			ParseObject league = match.Get<ParseObject>("PvEleague");
-			object drawn;
-			IDictionary<string, object> next = parameters.TryGetValue("objectIDs", out drawn) ? drawn as IDictionary<string, object> : null;
+			IDictionary<string, object> next = parameters["objectIDs"] as IDictionary<string, object>;
 			if (IsLineUp(next))
 			{
 				league["nextAlignment"] = LineUpColors.ToDictionary(c => c, c => (object)next[c].ToString());

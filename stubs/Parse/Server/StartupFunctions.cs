@@ -54,9 +54,8 @@ namespace Parse.Server
 		{
 			ParseUser me = Me();
 			ParseObject row = ServerStore.All("RegisteredDevice").FirstOrDefault(d => Points(d, "user", me)) ?? new ParseObject("RegisteredDevice");
-			object token;
 			row["user"] = me;
-			row["deviceId"] = parameters.TryGetValue("deviceId", out token) && token != null ? token.ToString() : "";
+			row["deviceId"] = parameters["deviceId"] as string ?? "";
 			ServerStore.Save(row);
 			return new Dictionary<string, object> { { "completed", true } };
 		}
