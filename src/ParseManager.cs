@@ -129,21 +129,20 @@ public class ParseManager : MonoBehaviour
 
 	IEnumerator _DoFindQuery(ParseQuery<ParseObject> query, Action<IEnumerable<ParseObject>> callback, bool showError)
 	{
-		List<ParseObject> results = new List<ParseObject>();
 		Task<IEnumerable<ParseObject>> t = query.FindAsync();
 		while(!t.IsCompleted)
 		{
 			yield return null;
 		}
 
+		List<ParseObject> results = null;
 		if(t.IsFaulted || t.IsCanceled)
 		{
 			Report("Query", t, showError);
-			results = null;
 		}
 		else
 		{
-			results.AddRange(t.Result);
+			results = new List<ParseObject>(t.Result);
 		}
 
 		if(callback != null)
@@ -158,20 +157,7 @@ public class ParseManager : MonoBehaviour
 	/// </summary>
 	public IEnumerator DoFindQueryCoroutine(ParseQuery<ParseObject> query, List<ParseObject> results, bool showError = false)
 	{
-		Task<IEnumerable<ParseObject>> t = query.FindAsync();
-		while(!t.IsCompleted)
-		{
-			yield return null;
-		}
-
-		if(t.IsFaulted || t.IsCanceled)
-		{
-			Report("Query", t, showError);
-		}
-		else
-		{
-			results.AddRange(t.Result);
-		}
+		return _DoFindQuery(query, rows => { if(rows != null) results.AddRange(rows); }, showError);
 	}
 
 	#endregion
