@@ -88,8 +88,7 @@ namespace UnityEngine
 				if (i.action != null) Guard(i.action);
 				else if (!i.owner.destroyed) Invoke(i.owner, i.method, null);
 			}
-			foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
-			destroyQueue.Clear();
+			DestroyQueued();
 			coroutines.RemoveAll(c => c.done);
 			if (pendingLoad != null)
 			{
@@ -140,8 +139,7 @@ namespace UnityEngine
 			Build(scenes[index].Value);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.enabledState && !mb.destroyed) Call(mb, "OnLevelWasLoaded", index);
-			foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
-			destroyQueue.Clear();
+			DestroyQueued();
 		}
 
 		internal static void Added(Component c)
@@ -196,6 +194,12 @@ namespace UnityEngine
 		{
 			if (value) Wake(b);
 			else Disable(b as MonoBehaviour);
+		}
+
+		static void DestroyQueued()
+		{
+			foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
+			destroyQueue.Clear();
 		}
 
 		internal static void DestroyNow(Object o)
