@@ -91,17 +91,17 @@ public static class MatchScene
 
 		// Popups: the two end popups start active, their Awake hides them
 		CustomPopUp endMatch = Popup<EndMatchPopup>("EndMatchPopup", root.transform, true);
-		Button("Button Return", endMatch.transform, game, "OnReturnPressed");
+		SceneTools.Button("Button Return", endMatch.transform, game, "OnReturnPressed");
 		CustomPopUp endFriendly = Popup<EndFriendlyMatchPopup>("EndFriendlyMatchPopup", root.transform, true);
-		Button("Button Return", endFriendly.transform, game, "OnReturnPressed");
+		SceneTools.Button("Button Return", endFriendly.transform, game, "OnReturnPressed");
 		endMatch.GetComponent<EndMatchPopup>().loadingPopUp = endFriendly.GetComponent<EndFriendlyMatchPopup>().loadingPopUp = loadingPopUp;
 		CustomPopUp exitMatch = Popup<ExitMatchPopup>("ExitMatchPopup", root.transform, false);
 		CustomPopUp exitNetwork = Popup<ExitConfirmationNetwork>("ExitConfirmationNetwork", root.transform, false);
 		Popup<UserLockPopup>("UserLockPopup", root.transform, true);
 
-		Button("Button Exit", buttons.transform, exitMatch, "Show");
-		Button("Button Help", buttons.transform, game, "ShowHelpPopup");
-		Button("Button Menu", buttons.transform, buttons, "ToggleButtons");
+		SceneTools.Button("Button Exit", buttons.transform, exitMatch, "Show");
+		SceneTools.Button("Button Help", buttons.transform, game, "ShowHelpPopup");
+		SceneTools.Button("Button Menu", buttons.transform, buttons, "ToggleButtons");
 	}
 
 	static WeightedList Weights(params int[] valueWeight)
@@ -125,11 +125,6 @@ public static class MatchScene
 		CustomPopUp popup = SceneTools.Add<CustomPopUp>(name, parent, active);
 		SceneTools.Fill(popup.gameObject.AddComponent<T>());
 		return popup;
-	}
-
-	static void Button(string name, Transform parent, MonoBehaviour target, string method)
-	{
-		SceneTools.Add<UIButton>(name, parent).onClick.Add(new EventDelegate(target, method));
 	}
 
 	/// The player card the line-ups clone: stat labels, halo and the album card inside it.

@@ -633,13 +633,7 @@ public static class MenuScene
 		Add<UISprite>("Sprite", button.transform).gameObject.AddComponent<ButtonState>();
 	}
 
-	/// A button whose inspector onClick calls method on target (the handlers that read UIButton.current need it).
-	static UIButton Button(string name, Transform parent, MonoBehaviour target, string method)
-	{
-		UIButton button = Add<UIButton>(name, parent);
-		button.onClick.Add(new EventDelegate(target, method));
-		return button;
-	}
+	static UIButton Button(string name, Transform parent, MonoBehaviour target, string method) { return SceneTools.Button(name, parent, target, method); }
 
 	/// A button that opens target (CustomButton of type Transition).
 	static CustomButton Transition(string name, Transform parent, CustomPanel target)

@@ -18,6 +18,14 @@ public static class SceneTools
 		return Make(name, parent, active).AddComponent<T>();
 	}
 
+	/// A button whose inspector onClick calls method on target.
+	public static UIButton Button(string name, Transform parent, MonoBehaviour target, string method)
+	{
+		UIButton button = Add<UIButton>(name, parent);
+		button.onClick.Add(new EventDelegate(target, method));
+		return button;
+	}
+
 	/// Fills every null inspector field that holds an engine or widget object (not the game's own scripts)
 	/// with a fresh child object of that name, so widget fields that only need to exist do.
 	public static T Fill<T>(T component) where T : Component
