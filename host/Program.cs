@@ -82,19 +82,37 @@ public static class HostProgram
 		Component target = Active().Where(g => g.name == goName).SelectMany(g => g.GetComponents<Component>())
 			.FirstOrDefault(c => c.GetType().Name == compName || c.GetType().BaseType.Name == compName);
 		if (target == null) throw new ArgumentException("no active " + goName + " with " + compName);
-		string[] args = m.Groups[4].Success ? m.Groups[4].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+		string[] args = m.Groups[4].Success ? Regex.Matches(m.Groups[4].Value, @"""([^""]*)""|(\S+)").Select(a => a.Groups[1].Success ? a.Groups[1].Value : a.Groups[2].Value).ToArray() : new string[0];
 		MethodInfo mi = null;
 		for (System.Type t = target.GetType(); t != null && mi == null; t = t.BaseType)
 			mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.Where(x => x.Name == method).OrderBy(x => Math.Abs(x.GetParameters().Length - args.Length)).FirstOrDefault();
+				.Where(x => x.Name == method).OrderBy(x => Math.Abs(x.GetParameters().Count(p => !IsDelegate(p)) - args.Length)).FirstOrDefault();
 		if (mi == null) throw new ArgumentException(compName + " has no " + method);
 		ParameterInfo[] ps = mi.GetParameters();
 		object[] values = new object[ps.Length];
-		for (int i = 0; i < ps.Length; i++)
-			values[i] = i < args.Length ? Convert(args[i], ps[i].ParameterType)
+		for (int i = 0, a = 0; i < ps.Length; i++)
+			values[i] = IsDelegate(ps[i]) ? Printer(ps[i].ParameterType, method) : a < args.Length ? Convert(args[a++], ps[i].ParameterType)
 				: ps[i].ParameterType == typeof(GameObject) ? target.gameObject : ps[i].HasDefaultValue ? ps[i].DefaultValue : null;
 		object r = mi.Invoke(target, values);
 		if (r is System.Collections.IEnumerator) ((MonoBehaviour)target).StartCoroutine((System.Collections.IEnumerator)r);
+	}
+
+	static bool IsDelegate(ParameterInfo p) { return typeof(Delegate).IsAssignableFrom(p.ParameterType); }
+
+	/// A callback that prints what it is called with.
+	static Delegate Printer(System.Type type, string method)
+	{
+		MethodInfo invoke = type.GetMethod("Invoke");
+		var ps = invoke.GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+		var print = typeof(HostProgram).GetMethod(nameof(PrintCallback), BindingFlags.NonPublic | BindingFlags.Static);
+		var body = System.Linq.Expressions.Expression.Call(print, System.Linq.Expressions.Expression.Constant(method),
+			System.Linq.Expressions.Expression.NewArrayInit(typeof(object), ps.Select(p => System.Linq.Expressions.Expression.Convert(p, typeof(object)))));
+		return System.Linq.Expressions.Expression.Lambda(type, body, ps).Compile();
+	}
+
+	static void PrintCallback(string method, object[] values)
+	{
+		Console.WriteLine(method + " answered: " + string.Join(" ", values.Select(v => v == null ? "null" : v.ToString())));
 	}
 
 	static object Convert(string s, System.Type t)
