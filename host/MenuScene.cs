@@ -65,7 +65,7 @@ public static class MenuScene
 		PreMatchMultiplayerScreen prematchMulti = Panel<PreMatchMultiplayerScreen>("14. PreMatch Multiplayer");
 		CustomPanel profile = Panel<CustomPanel>("15. Profile");
 		FriendProfileScreen friendProfile = Panel<FriendProfileScreen>("16. Friend Profile");
-		Panel<CustomPanel>("17. Achievements");
+		AchievementsScreen achievements = Panel<AchievementsScreen>("17. Achievements");
 		CustomizeShieldScreen customize = Panel<CustomizeShieldScreen>("18. Customize Shield");
 		DailyRewardScreen daily = Panel<DailyRewardScreen>("19. DailyRewardCode");
 		FirstEnvelopScreen firstEnvelop = Panel<FirstEnvelopScreen>("20. First Envelop");
@@ -347,6 +347,13 @@ public static class MenuScene
 		news.scrollView = Scroll("Scroll View", news.transform);
 		news.gridGameObject = Add<UIGrid>("Grid", news.scrollView.transform).gameObject;
 		news.poolGameObject = Make("Pool", news.transform, false);
+
+		// Achievements: a row per achievement, its title, description and the achieved mark.
+		achievements.prefabAchievement = Prefab("Achievement Item", typeof(UISprite));
+		Add<UILabel>("labelTitle", achievements.prefabAchievement.transform);
+		Add<UILabel>("labelDescription", achievements.prefabAchievement.transform);
+		Add<UISprite>("spriteAchieved", achievements.prefabAchievement.transform).spriteName = "achieved";
+		achievements.grid = Add<UIGrid>("Grid", Scroll("Scroll View", achievements.transform).transform);
 
 		// First envelope and the 3-D envelope scene: camera, animator, box meshes, spotlights and the five cards.
 		firstEnvelop.home_panel_ = P(home);

@@ -194,15 +194,11 @@ public class PushManager : MonoBehaviour
 
 		Debug.Log("Push received! Code: " + pushCode);
 
-		// Daily-reward pushes (6xx) make no news entry; every other code needs "newsId" and
-		// "newsText_es" present or the indexer throws.
+		// Daily-reward pushes (6xx) make no news entry; every other code needs "newsId",
+		// "newsText_es" and "newsText_en" present or the indexer throws.
 		if(pushCode / 100 != 6)
 		{
 			Debug.Log("Push received! Content: " + push["newsText_es"].ToString());
-
-			// ParsePayload never stores "news_message", so this lookup and the one below throw for
-			// any non-6xx push.
-			string pushString = (Application.systemLanguage == SystemLanguage.English) ? push["news_message"].ToString() : push["newsText_es"].ToString();
 			
 			News.Type auxType = NewsManager.Instance.GetNewsTypeFromPushCode(pushCode);
 			System.Action auxAction = null;
@@ -213,7 +209,7 @@ public class PushManager : MonoBehaviour
 				auxAction += NewsManager.Instance.GoToAchievementPanel;
 			}
 
-			News auxNews = new News(DateTime.Now, push["news_message"] as Dictionary<string, object>, auxType, push["newsId"].ToString(), auxAction);
+			News auxNews = new News(DateTime.Now, new Dictionary<string, object> { { "Spanish", push["newsText_es"] }, { "English", push["newsText_en"] } }, auxType, push["newsId"].ToString(), auxAction);
 
 			NewsManager.Instance.AddNews(auxNews);
 			// Saving after each push keeps the news list persisted even if the app is closed
