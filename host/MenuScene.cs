@@ -349,7 +349,7 @@ public static class MenuScene
 		news.poolGameObject = Make("Pool", news.transform, false);
 
 		// Achievements: a row per achievement, its title, description and the achieved mark.
-		achievements.prefabAchievement = Prefab("Achievement Item", typeof(UISprite));
+		achievements.prefabAchievement = Prefab("Achievement Item");
 		Add<UILabel>("labelTitle", achievements.prefabAchievement.transform);
 		Add<UILabel>("labelDescription", achievements.prefabAchievement.transform);
 		Add<UISprite>("spriteAchieved", achievements.prefabAchievement.transform).spriteName = "achieved";
