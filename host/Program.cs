@@ -82,7 +82,7 @@ public static class HostProgram
 		Component target = Active().Where(g => g.name == goName).SelectMany(g => g.GetComponents<Component>())
 			.FirstOrDefault(c => c.GetType().Name == compName || c.GetType().BaseType.Name == compName);
 		if (target == null) throw new ArgumentException("no active " + goName + " with " + compName);
-		string[] args = m.Groups[4].Success ? Regex.Matches(m.Groups[4].Value, @"""([^""]*)""|(\S+)").Select(a => a.Groups[1].Success ? a.Groups[1].Value : a.Groups[2].Value).ToArray() : new string[0];
+		string[] args = m.Groups[4].Success ? Regex.Matches(m.Groups[4].Value, @"""([^""]*)""(?= |$)|""(.*)""$|([^ ]+)").Select(a => a.Groups[1].Success ? a.Groups[1].Value : a.Groups[2].Success ? a.Groups[2].Value : a.Groups[3].Value).ToArray() : new string[0];
 		MethodInfo mi = null;
 		for (System.Type t = target.GetType(); t != null && mi == null; t = t.BaseType)
 			mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)

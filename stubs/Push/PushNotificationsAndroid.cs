@@ -14,13 +14,4 @@ public class PushNotificationsAndroid : MonoBehaviour
 		if (OnPushNotificationReceived != null) OnPushNotificationReceived(payload);
 	}
 
-	/// A push as the game's server sends it: the payload's "u" holds the code and the fields given, each value quoted between spaces.
-	public void Deliver(int code, string newsId = null, string newsTextEn = null, string newsTextEs = null, string matchId = null, string achievementId = null)
-	{
-		string u = "\"code\":" + code;
-		string[] keys = { "newsId", "newsText_en", "newsText_es", "matchId", "achievementId" }, values = { newsId, newsTextEn, newsTextEs, matchId, achievementId };
-		for (int i = 0; i < keys.Length; i++)
-			if (values[i] != null) u += ", \"" + keys[i] + "\": \"" + values[i] + "\" ";
-		onPushNotificationsReceived("{\"alert\":\"\",\"u\":{" + u + "}}");
-	}
 }

@@ -84,6 +84,13 @@ public class RewardTests
 		Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).Find("spriteAchieved").gameObject.activeSelf));
 	}
 
+	/// A push as the native side hands it on, typed as one quoted argument: each value quoted between spaces.
+	static string Push(int code, string id, string en, string es, string more)
+	{
+		return "call PushManager.PushNotificationsAndroid.onPushNotificationsReceived \"{\"alert\":\"\",\"u\":{\"code\":" + code + ", \"newsId\": \"" + id
+			+ "\" , \"newsText_en\": \"" + en + "\" , \"newsText_es\": \"" + es + "\" , " + more + " }}\"";
+	}
+
 	[Fact]
 	public void TurnFriendAndAchievementPushesBecomeNewsInTheCurrentLanguageAndFireTheirEvents()
 	{
@@ -98,9 +105,9 @@ public class RewardTests
 		try
 		{
 			I2.Loc.LocalizationManager.CurrentLanguage = "English";
-			Run("call PushManager.PushNotificationsAndroid.Deliver 210 pushTurn01 \"Your turn against Ana\" \"Te toca jugar contra Ana\" m0001",
-				"call PushManager.PushNotificationsAndroid.Deliver 310 pushFriend1 \"Luis added you\" \"Luis te ha añadido\"",
-				"call PushManager.PushNotificationsAndroid.Deliver 400 pushAchiev1 \"Super shot\" Supertiro \"\" supershot");
+			Run(Push(210, "pushTurn01", "Your turn against Ana", "Te toca jugar contra Ana", "\"matchId\": \"m0001\" ,"),
+				Push(310, "pushFriend1", "Luis added you", "Luis te ha añadido", ""),
+				Push(400, "pushAchiev1", "Super shot", "Supertiro", "\"achievementId\": \"supershot\" ,"));
 		}
 		finally
 		{
