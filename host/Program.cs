@@ -17,12 +17,14 @@ public static class HostProgram
 	{
 		string data = "./data";
 		int seed = -1;
+		string scene = null;
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--data") data = args[++i];
 			else if (args[i] == "--seed") seed = int.Parse(args[++i]);
+			else if (args[i] == "--scene") scene = args[++i];
 		}
-		Boot(data, seed);
+		Boot(data, seed, scene);
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{
@@ -32,8 +34,8 @@ public static class HostProgram
 		return 0;
 	}
 
-	/// Starts the program as the player does: settings, web stand-ins, scenes, then scene 0.
-	public static void Boot(string dataDir, int seed = -1)
+	/// Starts the program as the player does: settings, web stand-ins, scenes, then scene 0 (or the tool scene named).
+	public static void Boot(string dataDir, int seed = -1, string scene = null)
 	{
 		Settings = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "settings.json")));
 		Engine.Init(dataDir, seed >= 0 ? seed : (int)Settings["seed"]);
@@ -43,7 +45,8 @@ public static class HostProgram
 		Engine.RegisterScene(1, "Menu", MenuScene.Build);
 		Engine.RegisterScene(2, "UnloadAssets", () => new GameObject("UnloadAssets").AddComponent<UnloadAssets>());
 		Engine.RegisterScene(3, "Match", MatchScene.Build);
-		Engine.Load(0);
+		ToolScenes.Register();
+		Engine.Load(scene == null ? 0 : ToolScenes.Index(scene));
 		Engine.Frame();
 	}
 
@@ -60,6 +63,7 @@ public static class HostProgram
 				case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return "";
 				case "call": Call(rest); Engine.Frame(); return "";
 				case "type": Type(rest); Engine.Frame(); return "";
+				case "scene": case "set": case "press": return ToolScenes.Execute(verb, rest);
 				case "quit": Engine.QuitRequested = true; return "";
 				case "": return "";
 			}
@@ -132,6 +136,7 @@ public static class HostProgram
 			input.Insert(rest.Substring(g.name.Length + 1));
 			return;
 		}
+		if (ToolScenes.TypeGui(rest)) return;
 		throw new ArgumentException("no active input in: " + rest);
 	}
 
@@ -144,6 +149,7 @@ public static class HostProgram
 			sb.Append(p is CustomPopUp ? "popup " : "panel ").Append(p.name).Append('\n');
 			Widgets(p.transform, sb);
 		}
+		ToolScenes.ShowGui(sb);
 		return sb.ToString();
 	}
 

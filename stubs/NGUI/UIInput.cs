@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIInput and UIToggle: they hold the text or the tick; typed characters pass onValidate.
+// Stand-in for NGUI's UIInput and UIToggle: they hold the text or the tick; typed characters pass onValidate; the input's label shows its value.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,6 +7,7 @@ public class UIInput : MonoBehaviour
 	public delegate char OnValidate(string text, int charIndex, char addedChar);
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public OnValidate onValidate;
+	public UILabel label;
 	string mValue = "";
 
 	public string value
@@ -17,6 +18,7 @@ public class UIInput : MonoBehaviour
 			if (value == null) value = "";
 			if (mValue == value) return;
 			mValue = value;
+			if (label != null) label.text = value;
 			EventDelegate.Execute(onChange);
 		}
 	}

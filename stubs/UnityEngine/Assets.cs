@@ -1,5 +1,5 @@
 // Stand-in for Unity's assets and built-in components: textures with real pixels, materials, renderers,
-// animator, audio, camera, colliders, immediate-mode GUI. Nothing is drawn or played.
+// animator, audio, camera, colliders, immediate-mode GUI. Nothing is drawn or played; the GUI keeps what it would draw.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -214,20 +214,44 @@ namespace UnityEngine
 	public class Collider2D : Behaviour { }
 	public class Collision { public GameObject gameObject; }
 
+	// Immediate-mode GUI: each frame's OnGUI draws its controls again. What was drawn is kept for the host, which presses a
+	// button by its text or changes a text field's text; the control answers on the next OnGUI.
 	public static class GUI
 	{
 		public static bool enabled = true;
-		public static void Label(Rect r, string text) { }
-		public static string TextField(Rect r, string text) { return text; }
-		public static bool Button(Rect r, string text) { return false; }
+		public static List<KeyValuePair<string, string>> Drawn = new List<KeyValuePair<string, string>>();
+		internal static string owner;
+		static string press, editFrom, editTo;
+
+		public static void Label(Rect r, string text) { Draw("label \"" + text + "\""); }
+		public static string TextField(Rect r, string text)
+		{
+			if (editFrom != null && text == editFrom) { text = editTo; editFrom = null; }
+			Draw("text field \"" + text + "\"");
+			return text;
+		}
+		public static bool Button(Rect r, string text)
+		{
+			Draw("button \"" + text + "\"" + (enabled ? "" : " (disabled)"));
+			if (!enabled || press != text) return false;
+			press = null;
+			return true;
+		}
+		static void Draw(string control) { Drawn.Add(new KeyValuePair<string, string>(owner, control)); }
+
+		/// A click on the button with that text, if the last frame drew it enabled; it answers true on the next OnGUI.
+		public static bool Press(string text) { press = Drawn.Any(d => d.Value == "button \"" + text + "\"") ? text : null; return press != null; }
+		/// Types text into the field the last frame drew with that text.
+		public static bool Edit(string from, string to) { editFrom = Drawn.Any(d => d.Value == "text field \"" + from + "\"") ? from : null; editTo = to; return editFrom != null; }
+		internal static void EndFrame() { press = null; editFrom = null; }
 	}
 	public class GUILayoutOption { }
 	public static class GUILayout
 	{
 		public static void BeginArea(Rect r) { }
 		public static void EndArea() { }
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.Label(new Rect(), text); }
+		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.TextField(new Rect(), text); }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(new Rect(), text); }
 	}
 }

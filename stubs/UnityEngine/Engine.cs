@@ -80,6 +80,10 @@ namespace UnityEngine
 			RunCoroutines(false);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.started && mb.enabledState && !mb.destroyed) Call(mb, "LateUpdate");
+			GUI.Drawn.Clear();
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (mb.started && mb.enabledState && !mb.destroyed && Find(mb.GetType(), "OnGUI", 0) != null) { GUI.enabled = true; GUI.owner = mb.name; Call(mb, "OnGUI"); }
+			GUI.EndFrame();
 			RunCoroutines(true);
 			foreach (Invocation i in invokes.ToArray())
 			{

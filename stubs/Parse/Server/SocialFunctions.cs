@@ -19,6 +19,15 @@ namespace Parse.Server
 			return ServerStore.All("Friendship").FirstOrDefault(f => (Points(f, "user", a) && Points(f, "friend", b)) || (Points(f, "user", b) && Points(f, "friend", a)));
 		}
 
+		/// The user a call acts for: the userId it sends (the developer tool's), else the caller.
+		static ParseUser Caller(IDictionary<string, object> parameters)
+		{
+			if (!parameters.ContainsKey("userId")) return Me();
+			ParseUser user = ServerStore.Get("_User", Param<string>(parameters, "userId")) as ParseUser;
+			if (user == null) throw new ArgumentException("no such user");
+			return user;
+		}
+
 		static ParseUser UserByNickname(IDictionary<string, object> parameters)
 		{
 			string nickname = Param<string>(parameters, "friendNickname");
@@ -27,7 +36,7 @@ namespace Parse.Server
 
 		public static object AddFriend(IDictionary<string, object> parameters)
 		{
-			ParseUser me = Me(), friend = UserByNickname(parameters);
+			ParseUser me = Caller(parameters), friend = UserByNickname(parameters);
 			string refused = friend == null ? "No existe ningún mánager con ese nombre" : friend == me ? "No puedes añadirte a ti mismo"
 				: Friendship(me, friend) != null ? "Ya sois amigos" : null;
 			if (refused == null)
@@ -43,21 +52,21 @@ namespace Parse.Server
 		/// The friends' teams (with their users), by nickname.
 		public static object GetFriendsList(IDictionary<string, object> parameters)
 		{
-			return new Dictionary<string, object> { { "friendsList", FriendsOf(Me()).OrderBy(u => u["nickname"] as string, StringComparer.OrdinalIgnoreCase)
+			return new Dictionary<string, object> { { "friendsList", FriendsOf(Caller(parameters)).OrderBy(u => u["nickname"] as string, StringComparer.OrdinalIgnoreCase)
 				.Select(u => ServerStore.All("Team").FirstOrDefault(t => Points(t, "user", u))).Where(t => t != null).Cast<object>().ToList() } };
 		}
 
 		public static object GetFriendInfo(IDictionary<string, object> parameters)
 		{
 			ParseUser friend = UserByNickname(parameters);
-			if (friend == null || Friendship(Me(), friend) == null) throw new ArgumentException("not a friend");
+			if (friend == null || Friendship(Caller(parameters), friend) == null) throw new ArgumentException("not a friend");
 			return new Dictionary<string, object> { { "friendInfo", ServerStore.All("Team").First(t => Points(t, "user", friend)) } };
 		}
 
 		public static object DeleteFriend(IDictionary<string, object> parameters)
 		{
 			ParseUser friend = UserByNickname(parameters);
-			ParseObject friendship = friend == null ? null : Friendship(Me(), friend);
+			ParseObject friendship = friend == null ? null : Friendship(Caller(parameters), friend);
 			if (friendship != null) ServerStore.Delete(friendship);
 			return new Dictionary<string, object> { { "description", friendship != null ? "Amigo eliminado" : "No era tu amigo" } };
 		}
