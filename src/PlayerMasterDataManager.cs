@@ -447,7 +447,9 @@ public class ROW
 			// Card pictures load from Resources/Cromos/<team id>; a file belongs to a player when
 			// the text before its first underscore equals the player id.
 			Texture2D[] player_pictures = Resources.LoadAll<Texture2D>("Cromos/" + id);
-			// data is only read here; it must be filled with the XML rows before a team is saved.
+			// The rows come from the XML listing at file_path, read again for each team saved.
+			data = new DATA();
+			data.Load(file_path);
 			foreach (var row in data.rows) 
 			{
 				if(int.Parse(row.id_equipo) == id)

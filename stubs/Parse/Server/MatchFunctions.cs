@@ -255,7 +255,13 @@ namespace Parse.Server
 			league["nextAlignment"] = new Dictionary<string, object>();
 			ServerStore.Save(league);
 			if (IsLineUp(next)) return next;
-			List<ParseObject> pool = ServerStore.All("PlayerMaster").Where(m => !m.Get<bool>("discharged")).OrderBy(m => ServerStore.Random.Next()).ToList();
+			return DrawnLineUp();
+		}
+
+		/// The computer's line-up: four outfield players and a goalkeeper drawn from the masters still playing.
+		static Dictionary<string, object> DrawnLineUp()
+		{
+			List<ParseObject> pool = ServerStore.All("PlayerMaster").Where(m => !(m.ContainsKey("discharged") && m.Get<bool>("discharged"))).OrderBy(m => ServerStore.Random.Next()).ToList();
 			return LineUp(pool.Where(m => m.Get<int>("position") != 0).Take(4).Concat(pool.Where(m => m.Get<int>("position") == 0).Take(1)));
 		}
 
