@@ -14,6 +14,7 @@ namespace Parse
 	{
 		internal Dictionary<string, object> fields = new Dictionary<string, object>();
 		internal HashSet<string> dirty = new HashSet<string>();
+		internal Dictionary<string, string> saved = new Dictionary<string, string>();
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		public ParseObject(string className) { ClassName = className; }
@@ -70,7 +71,7 @@ namespace Parse
 		{
 			ParseObject copy = null;
 			return ParseTasks.Later(() => { copy = ServerStore.Pull(this, null); return this; },
-				r => { fields = copy.fields; CreatedAt = copy.CreatedAt; UpdatedAt = copy.UpdatedAt; dirty.Clear(); });
+				r => { fields = copy.fields; saved = copy.saved; CreatedAt = copy.CreatedAt; UpdatedAt = copy.UpdatedAt; dirty.Clear(); });
 		}
 
 		public static Task SaveAllAsync<T>(IEnumerable<T> objects) where T : ParseObject

@@ -133,7 +133,22 @@ namespace Parse.Server
 				c.fields[f.Key] = p != null && includes != null && includes.Contains(f.Key) && Get(p.ClassName, p.ObjectId) != null
 					? Pull(p, null) : Copy(f.Value, x => ParseObject.CreateWithoutData(x.ClassName, x.ObjectId));
 			}
+			return Checkpoint(c);
+		}
+
+		/// What a client's copy last read or saved of its dictionaries and lists: one changed in place is saved, as the Parse SDK does.
+		static ParseObject Checkpoint(ParseObject c)
+		{
+			c.saved = c.fields.Where(f => IsContainer(f.Value)).ToDictionary(f => f.Key, f => Enc(f.Value).ToString());
 			return c;
+		}
+
+		static bool IsContainer(object v) { return v is IDictionary || (v is IEnumerable && !(v is string)); }
+
+		static bool Changed(ParseObject c, string key)
+		{
+			string was;
+			return c.dirty.Contains(key) || (IsContainer(c.fields[key]) && !(c.saved.TryGetValue(key, out was) && was == Enc(c.fields[key]).ToString()));
 		}
 
 		/// The client's copy of a cloud function's answer: every object it reaches carries its data.
@@ -145,7 +160,7 @@ namespace Parse.Server
 				if (memo.TryGetValue(s, out c)) return c;
 				memo[s] = c = Shell(s);
 				foreach (KeyValuePair<string, object> f in Public(s)) c.fields[f.Key] = Deep(f.Value, memo);
-				return c;
+				return Checkpoint(c);
 			});
 		}
 
@@ -171,11 +186,12 @@ namespace Parse.Server
 			ParseUser user = c as ParseUser;
 			if (user != null && c.dirty.Contains("username") && ByName(user.Username) != null && ByName(user.Username) != s)
 				throw new ParseException("Account already exists for this username.");
-			foreach (string key in (c.ObjectId == null ? c.fields.Keys : (IEnumerable<string>)c.dirty).ToList())
-				if (c.fields.ContainsKey(key)) s.fields[key] = ToServer(c.fields[key]);
+			foreach (string key in c.fields.Keys.Where(k => c.ObjectId == null || Changed(c, k)).ToList())
+				s.fields[key] = ToServer(c.fields[key]);
 			if (user != null && user.password != null) { s.fields["password"] = Hash(user.password); user.password = null; }
 			Save(s);
 			c.dirty.Clear();
+			Checkpoint(c);
 			c.ObjectId = s.ObjectId; c.CreatedAt = s.CreatedAt; c.UpdatedAt = s.UpdatedAt;
 			return s;
 		}
@@ -194,6 +210,7 @@ namespace Parse.Server
 			s.fields["codesRedeemed"] = 0;
 			Write(c, s);
 			foreach (KeyValuePair<string, object> f in Pull(s, null).fields) c.fields[f.Key] = f.Value;
+			Checkpoint(c);
 			return s;
 		}
 
