@@ -133,9 +133,13 @@ public static class ToolScenes
 		tool.test_texture = SceneTools.Add<UITexture>("test_texture", tool.transform);
 	}
 
-	/// The match scene with GameManager.isTesting set: a local test match, no server.
+	/// The match scene with GameManager.isTesting set: a local test match, no server; the sounds' manager when the menu's is not there.
 	static void TestMatch()
 	{
+		AudioManager audio = SceneTools.Add<AudioManager>("AudioManager");
+		audio.LoopedAudioSource = new System.Collections.Generic.List<AudioSource>();
+		foreach (FieldInfo f in typeof(AudioManager).GetFields().Where(f => f.FieldType == typeof(MyAudioClip)))
+			f.SetValue(audio, new MyAudioClip { clip = new AudioClip { name = f.Name } });
 		MatchScene.Build();
 		UnityEngine.Object.FindObjectOfType<GameManager>().isTesting = true;
 	}

@@ -108,10 +108,11 @@ public partial class GameManager : MonoBehaviour {
 	// Use this for initialization
 	void Start () {	
 		// When isTesting is set, the match type from MatchManager is ignored and a test match is
-		// built locally.
+		// built locally; the single-player manager plays it.
 		if(isTesting)
 		{
-			StartCoroutine(InitiateMatch());
+			PvEMatchManager manager = gameObject.AddComponent<PvEMatchManager>();
+			manager.ChangeState(PvEMatchManager.PveState.Starting, true, 0.0f);
 		}
 		else{
 

@@ -44,9 +44,12 @@ public class PvEMatchManager : MonoBehaviour {
 
 	bool quitting;
 
+	/// <summary>
+	/// A test match (GameManager.isTesting) is not on the server.
+	/// </summary>
 	bool Running()
 	{
-		return GameManager.Instance != null && GameManager.Instance.currentState != GameState.Ended;
+		return GameManager.Instance != null && !GameManager.Instance.isTesting && GameManager.Instance.currentState != GameState.Ended;
 	}
 
 	void OnApplicationQuit()
@@ -121,17 +124,23 @@ public class PvEMatchManager : MonoBehaviour {
 
 	protected virtual IEnumerator Starting_Coroutine()
 	{
-		GlobalManager.instance.isPlayingMultiplayer = false;
-		GlobalManager.instance.isPlayingSingleplayer = true;
-		GlobalManager.instance.isPlayingTutorial = false;
-
 		game.currentState = GameState.Starting;
 		game.SetLoadingPopUpVisibility(true);
-		MatchManager.instance.combines.Clear();
 		ListenToMatch();
 
 		Match match = null;
-		MatchManager.instance.CreateNewPvEMatch(null, m => match = m);
+		if(game.isTesting)
+		{
+			match = Match.CreateTestMatch();
+		}
+		else
+		{
+			GlobalManager.instance.isPlayingMultiplayer = false;
+			GlobalManager.instance.isPlayingSingleplayer = true;
+			GlobalManager.instance.isPlayingTutorial = false;
+			MatchManager.instance.combines.Clear();
+			MatchManager.instance.CreateNewPvEMatch(null, m => match = m);
+		}
 		while(match == null)
 		{
 			yield return null;
@@ -181,12 +190,18 @@ public class PvEMatchManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Closes the match on the server; the answer ends it (MatchManager.OnSaveMatchTurn).
+	/// Closes the match on the server; the answer ends it (MatchManager.OnSaveMatchTurn). A test
+	/// match just ends.
 	/// </summary>
 	protected virtual IEnumerator Ending_Coroutine()
 	{
 		game.currentState = GameState.Ended;
 		yield return StartCoroutine(MatchAnimationManager.instance.PlayEndMatchAnimationCoroutine(game.currentMatch.HasMyTeamWon()));
+		if(game.isTesting)
+		{
+			game.EndMatch();
+			yield break;
+		}
 		game.SetLoadingPopUpVisibility(true);
 		MatchManager.instance.SaveMatchTurn();
 	}
