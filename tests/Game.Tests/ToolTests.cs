@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Parse;
+using Parse.Server;
+using UnityEngine;
+
+/// The developer tools, each started in its own scene as the host starts it (--scene) and driven by the host's commands.
+public class ToolTests : IDisposable
+{
+	List<string> log = new List<string>();
+
+	public ToolTests() { Engine.Log = log.Add; }
+
+	public void Dispose() { Engine.Log = Console.WriteLine; }
+
+	static string Start(string scene, string data = null)
+	{
+		data = data ?? Directory.CreateTempSubdirectory("tool").FullName;
+		HostProgram.Boot(data, -1, scene);
+		return data;
+	}
+
+	static void Run(params string[] lines)
+	{
+		foreach (string line in lines) Assert.Equal("", HostProgram.Execute(line));
+	}
+
+	static ParseObject Row(string className, params object[] keyValues)
+	{
+		ParseObject o = ParseObject.Create(className);
+		for (int i = 0; i < keyValues.Length; i += 2) o[(string)keyValues[i]] = keyValues[i + 1];
+		ServerStore.Save(o);
+		return o;
+	}
+
+	static ParseObject Team(string name) { return Row("Team", "name", name, "user", Row("_User", "nickname", name.ToLower())); }
+
+	[Fact]
+	public void TheFriendsOfTheUserIdSentAreAddedListedAndRemoved()
+	{
+		Start("TestAddFriends");
+		ParseObject ana = Team("Ana").Get<ParseObject>("user"), bob = Team("Bob").Get<ParseObject>("user");
+		Run("type UserId " + ana.ObjectId, "type FriendName bob", "call Button - AddFriendButton.UIButton.OnClick", "wait 0.2",
+			"call Button - GetFriends.UIButton.OnClick", "wait 0.2");
+		Assert.Single(CloudFunctions.FriendsOf(ana), bob);
+		Assert.Contains("Completed: true | Task: Amigo añadido", log);
+
+		Run("call Button - DeleteFriend.UIButton.OnClick", "wait 0.2", "type UserId nobody", "call Button - AddFriendButton.UIButton.OnClick", "wait 0.5");
+		Assert.Empty(CloudFunctions.FriendsOf(ana));
+		Assert.Equal(new[] { "Completed: true | Task: Amigo eliminado", "Completed: false" }, log.Where(l => l.StartsWith("Completed")).TakeLast(2));
+	}
+
+	[Fact]
+	public void RewardCodesOfAUserByNicknameAreListed()
+	{
+		Start("TestRewardCodes");
+		ParseObject ana = Team("Ana").Get<ParseObject>("user");
+		ParseObject code = ServerStore.All("RewardCodes").First();
+		code["user"] = ana;
+		ServerStore.Save(code);
+		Run("call TestRewardCodes.TestRewardCodes.GetCodesForUser ana", "wait 0.2");
+		Assert.Equal("ObjectId: " + code.ObjectId + ", code: " + code["code"] + ", redeemed: False", log.Single(l => l.StartsWith("ObjectId")));
+	}
+
+	[Fact]
+	public void TheUserBecomesAnEmailAccountThroughTheImguiFieldAndButton()
+	{
+		Start("TestUpgradeAccount");
+		ParseManager.instance.ParseSignUp("guest1", "pw", null);
+		Run("wait 0.2", "type test@test.com me@example.com", "press TestEmail", "wait 0.2");
+		ParseObject user = ServerStore.Get("_User", ParseUser.CurrentUser.ObjectId);
+		Assert.Equal("me@example.com", user["username"]);
+		Assert.Equal("Email", user["loginType"]);
+		Assert.Contains("UserSaved", log);
+		Assert.StartsWith("error: no enabled button", HostProgram.Execute("press Nothing"));
+	}
+
+	[Fact]
+	public void ATeamsPendingMatchesAreListedAndAnswered()
+	{
+		Start("PendingMatchTestManager");
+		ParseObject ana = Team("Ana"), bob = Team("Bob");
+		ParseObject[] pending = { Row("PvP_Match", "team1", ana, "team2", bob, "status", 0), Row("PvP_Match", "team1", ana, "team2", bob, "status", 0) };
+		Row("PvP_Match", "team1", bob, "team2", ana, "status", 0);
+		Row("PvP_Match", "team1", ana, "team2", bob, "status", 1);
+		Run("type TeamId " + bob.ObjectId, "call Button - SelectButton.UIButton.OnClick", "call Button - SearchButton.UIButton.OnClick", "wait 0.2");
+		Assert.Equal("Bob", GameObject.Find("LoggedAs").GetComponent<UILabel>().text);
+		Assert.Equal("There are 2 PendingMatches", GameObject.Find("PendingMatches").GetComponent<UILabel>().text);
+
+		Run("type PetitionNumber 0", "call Button - AcceptButton.UIButton.OnClick", "wait 0.2", "call Button - RejectButton.UIButton.OnClick", "wait 0.2");
+		Assert.Equal(1, pending[0].Get<int>("status"));
+		Assert.Equal(3, pending[1].Get<int>("status"));
+		Assert.Equal("There are 0 PendingMatches", GameObject.Find("PendingMatches").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void MatchRequestsAreMadeInALoopUntilStopped()
+	{
+		string data = Start("AutomaticMatchRequests");
+		Team("Ana");
+		Team("Bob");
+		Run("call Button - Create10MatchRequestsButton.UIButton.OnClick", "wait 0.1");
+		Assert.Contains("WARNING: There are not teams", log);
+
+		Start("AutomaticMatchRequests", data);
+		Run("wait 0.1", "call Button - Create10MatchRequestsButton.UIButton.OnClick", "call Button - IncreaseLoopFreq.UIButton.OnClick",
+			"call Button - CreateMatchRequestsLoopButton.UIButton.OnClick", "wait 1", "call Button - StopCreatingMatchRequestsButton.UIButton.OnClick");
+		int made = ServerStore.All("MatchRequest").Count();
+		Run("wait 1");
+		Assert.Equal(made, ServerStore.All("MatchRequest").Count());
+		Assert.InRange(made, 13, 14);
+		Assert.Equal("State: Stopped", GameObject.Find("LoopState").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void ATeamIsUploadedFromTheXmlFileAndTheComputersTeamShown()
+	{
+		string data = Start("PlayerMasterDataManager"), root = Resources.Root;
+		File.WriteAllText(Path.Combine(data, "players.xml"), "<DATA><ROW><id>x101</id><id_equipo>1</id_equipo><nombre>Íker Núñez</nombre><nickname>Iker</nickname>"
+			+ "<altura>1,85 m</altura><peso>78 kg</peso><dorsal>9</dorsal><id_posicion>4</id_posicion><slug_posicion>delantero</slug_posicion></ROW>"
+			+ "<ROW><id>x102</id><id_equipo>1</id_equipo><nombre>Sin Foto</nombre><id_posicion>1</id_posicion></ROW></DATA>");
+		Resources.Root = Directory.CreateTempSubdirectory("res").FullName;
+		Directory.CreateDirectory(Path.Combine(Resources.Root, "Cromos", "1"));
+		File.WriteAllBytes(Path.Combine(Resources.Root, "Cromos", "1", "x101_iker.png"), new Texture2D(2, 2).EncodeToPNG());
+		try { Run("wait 0.2", "set PlayerMasterDataManager.PlayerMasterDataManager.file_path " + Path.Combine(data, "players.xml"), "type Team id 1", "press Save team", "wait 0.5"); }
+		finally { Resources.Root = root; }
+
+		ParseObject player = ServerStore.All("PlayerMaster").Single(p => p["playerID"] as string == "x101");
+		Assert.Equal("Iker", player["nickname"]);
+		Assert.Equal(3, player["position"]);
+		Assert.Equal("x101_iker.png", ((ParseFile)player["picture"]).Name);
+		Assert.DoesNotContain(ServerStore.All("PlayerMaster"), p => p["playerID"] as string == "x102");
+
+		Run("type IA team division 2", "press Get IA Team", "wait 0.2");
+		Assert.Contains(GUI.Drawn, d => d.Value.StartsWith("label \"red ") && d.Value.Contains("Team value: "));
+	}
+
+	[Fact]
+	public void ASeasonChangeIsMergedWithItsCompensation()
+	{
+		Start("MergePlayerMasterTempIntoPlayerMaster");
+		ParseObject ana = Team("Ana");
+		List<ParseObject> masters = ServerStore.All("PlayerMaster").ToList();
+		ParseObject gone = masters[0];
+		Row("PlayerTeam", "team", ana, "player", gone, "units", 2);
+		foreach (ParseObject m in masters.Skip(1)) Row("PlayerMasterTemp", "playerID", m["playerID"], "playerName", m["playerName"], "marketValue", m["marketValue"], "type", m["type"]);
+		ParseObject league = Row("PvE_League", "completed", false, "reward", new Dictionary<string, object> { { "data", new List<object> { gone.ObjectId } } });
+		foreach (string button in new[] { "GetPlayerMasters", "GetPlayerMasterTemp", "CheckDifferences", "Merge", "CheckPvELeagues", "RemovePlayerTeams", "SaveSeasonCompensations" })
+			Run("press " + button, "wait 1");
+
+		Assert.True(gone.Get<bool>("discharged"));
+		Assert.NotEqual(gone.ObjectId, league.Get<Dictionary<string, object>>("reward")["data"] is List<object> data ? data[0] : null);
+		Assert.Equal(2, league["processed"]);
+		ParseObject compensation = ServerStore.All("SeasonCompensation").Single();
+		Assert.Equal(500000.0, compensation.Get<double>("money"));
+		Assert.Equal(compensation.ObjectId, ana.Get<ParseObject>("pendingSeasonCompensation").ObjectId);
+		Assert.Contains("Checking Player Teams for master " + gone["nickname"], log);
+	}
+
+	[Fact]
+	public void ATestMatchIsPlayedToItsEndAndReturnStartsItAgain()
+	{
+		Start("TestMatch");
+		Run("wait 5");
+		GameManager game = GameManager.Instance;
+		Assert.True(game.isTesting);
+		game.movementsPerTurn = 1;
+		for (int i = 0; i < 400 && !EndMatchPopup.instance.gameObject.activeSelf; i++)
+		{
+			LevelManager board = LevelManager.Instance;
+			for (int j = 0; j < 60 && game.IsMyTurn() && board.state == LevelManager.BoardState.Idle; j++)
+				board.Swap(j % 6, j / 6 % 5, j % 6 + (j < 30 ? 1 : 0), j / 6 % 5 + (j < 30 ? 0 : 1));
+			if (game.isUserShooting) game.GetComponent<PvEMatchManager>().Shoot();
+			Engine.Run(0.5f);
+		}
+		Assert.True(EndMatchPopup.instance.gameObject.activeSelf);
+		Assert.True(game.currentMatch.myTeamPoints > 0);
+
+		Run("call Button Return.UIButton.OnClick", "wait 1");
+		Assert.NotSame(game, GameManager.Instance);
+		Assert.Equal(ToolScenes.Index("TestMatch"), Application.loadedLevel);
+	}
+
+	[Fact]
+	public void AClientsDictionaryChangedInPlaceIsSavedAndAnUnchangedOneLeftAsStored()
+	{
+		Start("TestRewardCodes");
+		ParseObject stored = Row("PvE_League", "reward", new Dictionary<string, object> { { "data", new List<object> { "a" } } }, "teams", new List<object> { "x" });
+		var found = ParseObject.GetQuery("PvE_League").FindAsync();
+		Engine.Frame();
+		ParseObject mine = found.Result.Single();
+		stored["teams"] = new List<object> { "x", "y" };
+		((List<object>)mine.Get<Dictionary<string, object>>("reward")["data"])[0] = "b";
+		mine.SaveAsync();
+		Engine.Frame();
+		Assert.Equal("b", ((List<object>)stored.Get<Dictionary<string, object>>("reward")["data"])[0]);
+		Assert.Equal(2, stored.Get<List<object>>("teams").Count);
+	}
+}
