@@ -8,8 +8,8 @@ using UnityEngine;
 
 public static class ToolScenes
 {
-	public const int First = 4;
-	public static readonly string[] Names = { "TestAddFriends", "TestRewardCodes", "TestUpgradeAccount", "PendingMatchTestManager",
+	const int First = 4;
+	static readonly string[] Names = { "TestAddFriends", "TestRewardCodes", "TestUpgradeAccount", "PendingMatchTestManager",
 		"AutomaticMatchRequests", "MatchmakingManager", "PlayerMasterDataManager", "MergePlayerMasterTempIntoPlayerMaster", "TestMatch" };
 
 	public static void Register()
