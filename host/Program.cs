@@ -62,8 +62,8 @@ public static class HostProgram
 				case "show": return Show();
 				case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return "";
 				case "call": Call(rest); Engine.Frame(); return "";
-				case "type": Type(rest); Engine.Frame(); return "";
 				case "scene": case "set": case "press": return ToolScenes.Execute(verb, rest);
+				case "type": Type(rest); Engine.Frame(); return "";
 				case "quit": Engine.QuitRequested = true; return "";
 				case "": return "";
 			}
