@@ -250,7 +250,8 @@ public static class MenuScene
 		detail.item = Card("item", detail.transform);
 		detail.upgradePlayerPanel = P(upgrade); detail.screenPlayerMarket = market; detail.recoverEnergyGO = recover.gameObject; detail.albumScreen = album;
 		upgrade.actual_level_player_ = Card("actual_level_player_", upgrade.transform);
-		upgrade.next_player_level_ = Card("next_player_level_", upgrade.transform);
+		upgrade.nextLevelPlayer = Make("nextLevelPlayer", upgrade.transform);
+		upgrade.next_player_level_ = Card("next_player_level_", upgrade.nextLevelPlayer.transform);
 		upgrade.helpPopUp = helpUpgrade; upgrade.insufficientFunds = Pop(funds);
 		market.buyItem = Card("buyItem", market.transform);
 		market.sellItem = Card("sellItem", market.transform);
