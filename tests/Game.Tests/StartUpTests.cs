@@ -7,7 +7,7 @@ using UnityEngine;
 // The first start as a guest up to the saved shield, and the automatic login of the next start.
 public class StartUpTests
 {
-	static string FirstStart()
+	internal static string FirstStart()
 	{
 		string data = TestHost.Boot();
 		foreach (string line in new[] { "wait 10", "call 2. Login.LoginScreen.GuestLogin", "wait 2", "type inputNickname Pepe", "wait 2",
