@@ -73,14 +73,14 @@ public static class HostProgram
 
 	static IEnumerable<GameObject> Active() { return Engine.Objects.Where(g => g.activeInHierarchy); }
 
-	/// Runs a tap's handler: <GameObject name>.<Component>.<Method> [arguments].
+	/// Runs a tap's handler: <GameObject name>.<Component>.<Method> [arguments]; of buttons of one name, a tap finds an enabled one.
 	public static void Call(string spec)
 	{
 		var m = Regex.Match(spec, @"^(.*?)\.(\w+)\.(\w+)(?:\s+(.*))?$");
 		if (!m.Success) throw new ArgumentException("use: call <GameObject>.<Component>.<Method> [arguments]");
 		string goName = m.Groups[1].Value, compName = m.Groups[2].Value, method = m.Groups[3].Value;
 		Component target = Active().Where(g => g.name == goName).SelectMany(g => g.GetComponents<Component>())
-			.FirstOrDefault(c => c.GetType().Name == compName || c.GetType().BaseType.Name == compName);
+			.Where(c => c.GetType().Name == compName || c.GetType().BaseType.Name == compName).OrderBy(c => c is UIButton && !((UIButton)c).isEnabled).FirstOrDefault();
 		if (target == null) throw new ArgumentException("no active " + goName + " with " + compName);
 		string[] args = m.Groups[4].Success ? Regex.Matches(m.Groups[4].Value, @"""([^""]*)""|(\S+)").Select(a => a.Groups[1].Success ? a.Groups[1].Value : a.Groups[2].Value).ToArray() : new string[0];
 		MethodInfo mi = null;
