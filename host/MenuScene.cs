@@ -262,7 +262,7 @@ public static class MenuScene
 		recover.changeButton = Button("changeButton", recover.transform, recover, "ChangePlayer").gameObject;
 		recover.requestButton = Button("requestButton", recover.transform, recover, "FBRechargeRequest").gameObject;
 		recover.bronzeIsotonic = drinks[0]; recover.silverIsotonic = drinks[1]; recover.goldIsotonic = drinks[2]; recover.platinumIsotonic = drinks[3];
-		funds.recommendedStoreItem = Item("Recommended Pack", funds.transform, false);
+		funds.recommendedStoreItem = Tile(Item("Recommended Pack", funds.transform, false), false).storeItem;
 		funds.shopPanel = P(shop);
 
 		// Shop: sticker packs carousel, tiles of the store's packs, shield and code redemption.
@@ -273,9 +273,10 @@ public static class MenuScene
 		stickers.grid.AddComponent<UICenterOnChild>();
 		GameObject[] packs = tiers.Select((t, i) => StickerPack(i + ". " + char.ToUpper(t[0]) + t.Substring(1) + " Sticker Pack", "envelop_" + t, stickers.grid.transform)).ToArray();
 		stickers.bronzeStickerPack = packs[0]; stickers.silverStickerPack = packs[1]; stickers.goldStickerPack = packs[2]; stickers.platinumStickerPack = packs[3];
-		shop.panelShields = Tiles("Shields", shop.transform, Teams.Select(t => "shield_" + t));
-		shop.panelImproves = Tiles("Improves", shop.transform, "boost_attack boost_defense boost_goalkeeper boost_attack_team boost_defense_team boost_all_team bronze_isotonic silver_isotonic gold_isotonic platinum_isotonic".Split(' '));
-		shop.panelCurrencies = Tiles("Currencies", shop.transform, new[] { "llppack01", "llppack02", "llppack04", "billpack01", "billpack02" }.Select(p => "com.eldalix.laligapuzzle." + p).Concat(new[] { "pack10coins_withBills" }));
+		shop.panelShields = Tiles("Shields", shop.transform, Teams.Select(t => "shield_" + t), false);
+		shop.panelImproves = Tiles("Improves", shop.transform, "boost_attack boost_defense boost_goalkeeper boost_attack_team boost_defense_team boost_all_team bronze_isotonic silver_isotonic gold_isotonic platinum_isotonic".Split(' '), true);
+		shop.panelCurrencies = Tiles("Currencies", shop.transform, new[] { "llppack01", "llppack02", "llppack04", "billpack01", "billpack02" }.Select(p => "com.eldalix.laligapuzzle." + p).Concat(new[] { "pack10coins_withBills" }), false);
+		shop.loadingPopUp = loadingPopupGO;
 		shop.panelCodes = Make("Codes", shop.transform, false);
 		shop.scrollviewCodes = Scroll("Scroll View - Codes", shop.panelCodes.transform);
 		shop.gridRedeemCode = Add<UIGrid>("Grid - Codes", shop.scrollviewCodes.transform).gameObject;
@@ -288,13 +289,16 @@ public static class MenuScene
 		shop.inputCode = Add<UIInput>("Input - Code", shop.panelRedeemCode.transform);
 		shop.panelGetCodeShield = Make("Get Code Shield", shop.transform, false);
 		shop.gridRedeemShield = Add<UIGrid>("Grid - Shields", shop.panelGetCodeShield.transform).gameObject;
+		shop.buttonRedeemShield = Button("buttonRedeemShield", shop.panelGetCodeShield.transform, shop, "RedeemCodeShield");
 		foreach (string team in Teams.Take(20))
 		{
 			RedeemShieldItem shield = Add<UIButton>(team, shop.gridRedeemShield.transform).gameObject.AddComponent<RedeemShieldItem>();
 			shield.shieldSpriteName = team;
 		}
 		shop.panelGetCodeReward = Make("Get Code Reward", shop.transform, false);
+		shop.spriteRewardCodeGetReward = Add<UISprite>("spriteRewardCodeGetReward", shop.panelGetCodeReward.transform);
 		shop.panelError = Make("Error", shop.transform, false);
+		shop.labelError = Add<UILabel>("labelError", shop.panelError.transform);
 
 		// Multiplayer, ranking, the multiplayer prematch, friends.
 		multiplayer.multiplayerItemPrefab = Prefab("Multiplayer Match Item", typeof(UISprite), typeof(UIButton), typeof(MultiplayerActiveMatchItem), typeof(ActiveMatchItem));
@@ -516,8 +520,8 @@ public static class MenuScene
 		return album;
 	}
 
-	/// A store tile: button, StoreItem and StoreItemGUI, named by its pack id.
-	static GameObject Tiles(string name, Transform parent, IEnumerable<string> packIds)
+	/// A tab of store tiles (button, StoreItem and StoreItemGUI), each named by its pack id.
+	static GameObject Tiles(string name, Transform parent, IEnumerable<string> packIds, bool showStock)
 	{
 		GameObject panel = Make(name, parent, false);
 		Transform grid = Add<UIGrid>("Grid", panel.transform).transform;
@@ -525,9 +529,30 @@ public static class MenuScene
 		{
 			StoreItem item = Item(packId, grid, true);
 			item.gameObject.AddComponent<UIButton>();
-			item.gameObject.AddComponent<StoreItemGUI>().storeItem = item;
+			Tile(item, showStock);
 		}
 		return panel;
+	}
+
+	/// A tile's labels: name and description, the price and the currency sprites in the objects hidden when an owned shield
+	/// shows its equip label (hidden until then), and the stock count.
+	static StoreItemGUI Tile(StoreItem item, bool showStock)
+	{
+		StoreItemGUI gui = item.gameObject.AddComponent<StoreItemGUI>();
+		gui.storeItem = item;
+		gui.itemName = Add<UILabel>("itemName", item.transform);
+		gui.itemDescription = Add<UILabel>("itemDescription", item.transform);
+		gui.priceGO = Make("Price", item.transform);
+		gui.price = Add<UILabel>("price", gui.priceGO.transform);
+		gui.currencyGO = Make("Currency", item.transform);
+		gui.realMoneyLabelGO = Make("realMoneyLabel", gui.currencyGO.transform);
+		gui.ligaPointsSpriteGO = Make("ligaPointsSprite", gui.currencyGO.transform);
+		gui.billsSpriteGO = Make("billsSprite", gui.currencyGO.transform);
+		gui.showStock = showStock;
+		gui.stockGO = Make("Stock", item.transform);
+		gui.stockLabel = Add<UILabel>("stockLabel", gui.stockGO.transform);
+		gui.equipLabel = Add<UILabel>("equipLabel", item.transform, false);
+		return gui;
 	}
 
 	static StoreItem Item(string packId, Transform parent, bool active)
