@@ -1102,13 +1102,15 @@ public partial class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The opponent's turn has been replayed: the record no longer has info to read, and the match
-	/// takes the record's current values.
+	/// The opponent's turn has been replayed: the record, saved, no longer has info to read, and the
+	/// match takes the record's current values.
 	/// </summary>
 	private void OnResetLastTurnInfo(Dictionary<string, object> t)
 	{
 		PvPMatchParseClass match = MatchManager.instance.currentPvPMatch["match"] as PvPMatchParseClass;
 		match.parseObject["lastInfoReady"] = false;
+		match.parseObject["teamToRead"] = "";
+		match.parseObject.SaveAsync();
 
 		RefreshMatch(t);
 	}

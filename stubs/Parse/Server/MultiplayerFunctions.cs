@@ -1,4 +1,4 @@
-// Stand-in for the game's cloud functions of online match requests: the caller's requests, the answer to a friend's challenge (which makes the PvP match) and a cancelled search.
+// Stand-in for the game's cloud functions of online match requests: the caller's requests, the answer to a friend's challenge (which makes the PvP match), a cancelled search and the pairing of searches.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,6 +52,28 @@ namespace Parse.Server
 			Free(team, request.Get<Dictionary<string, object>>("alignmentTeamPT"));
 			ServerStore.Delete(request);
 			return new Dictionary<string, object> { { "completed", true } };
+		}
+
+		/// The matchmaking tool's step: the open request at targetIndex (oldest first) is paired with the oldest one of another team
+		/// of the same match type and turn length; the PvP match is made (the older request's team plays first) and both requests
+		/// are gone. An index past the end starts again (oldIndex -1).
+		public static object ServerMatchmaking(IDictionary<string, object> parameters)
+		{
+			List<ParseObject> requests = ServerStore.All("MatchRequest").OrderBy(r => r.CreatedAt).ToList();
+			int index = Param<int>(parameters, "targetIndex");
+			if (index < 0 || index >= requests.Count) return new Dictionary<string, object> { { "isCreated", false }, { "oldIndex", -1 } };
+			ParseObject request = requests[index], team = request.Get<ParseObject>("requesterTeam");
+			ParseObject rival = requests.FirstOrDefault(r => !Points(r, "requesterTeam", team) && r.Get<int>("matchType") == request.Get<int>("matchType")
+				&& r.Get<int>("matchTurnSecondsDuration") == request.Get<int>("matchTurnSecondsDuration"));
+			if (rival == null) return new Dictionary<string, object> { { "isCreated", false }, { "oldIndex", index } };
+			ParseObject first = rival.CreatedAt < request.CreatedAt ? rival : request, second = first == rival ? request : rival;
+			ParseObject match = NewPvPMatch(first.Get<ParseObject>("requesterTeam"), first["alignmentTeam"], first["alignmentTeamPT"],
+				second.Get<ParseObject>("requesterTeam"), second["alignmentTeam"], second["alignmentTeamPT"], request.Get<int>("matchTurnSecondsDuration"));
+			match["matchType"] = request.Get<int>("matchType");
+			ServerStore.Save(match);
+			ServerStore.Delete(request);
+			ServerStore.Delete(rival);
+			return new Dictionary<string, object> { { "isCreated", true }, { "oldIndex", index } };
 		}
 
 		static void Free(ParseObject team, Dictionary<string, object> lineUpPT)

@@ -9,7 +9,7 @@ namespace Parse.Server
 	{
 		public const int MaxFatigue = 6;
 
-		/// The one Parameters row: versions, master-data dates, bundle version, daily-reward calendar, new-team values.
+		/// The one Parameters row: versions, master-data dates, bundle version, daily-reward calendar, new-team values, Facebook gifts a day.
 		public static ParseObject Settings() { return ServerStore.All("Parameters").First(); }
 
 		public static IEnumerable<ParseObject> PlayersOf(ParseObject team) { return ServerStore.All("PlayerTeam").Where(r => Points(r, "team", team)); }
@@ -93,6 +93,7 @@ namespace Parse.Server
 			team["PvE_CurrentDivisionWonLeagues"] = 0;
 			team["teamPromotions"] = new Dictionary<string, object>();
 			team["equippedShield"] = "custom";
+			team["todayRemainingFBReplies"] = Settings().Get<int>("dailyFBReplies");
 			ServerStore.Save(team);
 			List<ParseObject> masters = ServerStore.All("PlayerMaster").Where(m => m.Get<int>("type") == 0 && !m.Get<bool>("discharged")).ToList();
 			foreach (object position in (List<object>)start["squad"])
@@ -128,13 +129,19 @@ namespace Parse.Server
 			return new Dictionary<string, object> { { "success", true }, { "players", recovered } };
 		}
 
+		/// The first log-in of a day counts a login day and gives the team the day's Facebook gifts (Parameters.dailyFBReplies).
 		public static object RegisterLoginDate(IDictionary<string, object> parameters)
 		{
 			ParseUser me = Me();
 			ParseObject team = MyTeam();
 			DateTime now = DateTime.UtcNow;
 			bool newDay = !me.ContainsKey("lastLoginDate") || me.Get<DateTime>("lastLoginDate").Date < now.Date;
-			if (newDay) me["loginDays"] = (me.ContainsKey("loginDays") ? me.Get<int>("loginDays") : 0) + 1;
+			if (newDay)
+			{
+				me["loginDays"] = (me.ContainsKey("loginDays") ? me.Get<int>("loginDays") : 0) + 1;
+				team["todayRemainingFBReplies"] = Settings().Get<int>("dailyFBReplies");
+				ServerStore.Save(team);
+			}
 			me["lastLoginDate"] = now;
 			ServerStore.Save(me);
 			return new Dictionary<string, object> { { "completed", true }, { "rewards", DailyRewards(me) }, { "user", me }, { "team", team }, { "showRate", newDay && me.Get<int>("loginDays") == 3 } };

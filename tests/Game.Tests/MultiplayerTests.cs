@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Parse;
+using Parse.Server;
+using UnityEngine;
+
+/// Online play between guests on one data folder: searches paired by the matchmaking tool, a friend's stats, the ranking,
+/// Facebook gifts, the end of a PvP match read by the last side, fast matches.
+public class MultiplayerTests
+{
+	static readonly string[] Colors = { "green", "red", "blue", "yellow", "purple" };
+	string data;
+
+	/// A guest signs up through the login screens, makes its team and shield, and has made the tutorial. Returns its log-in.
+	string[] NewGuest(string nickname)
+	{
+		if (data == null) data = TestHost.Boot();
+		else
+		{
+			foreach (string key in new[] { "login_type", "guest_username", "guest_password" }) PlayerPrefs.DeleteKey(key);
+			TestHost.Boot(data);
+		}
+		Engine.Run(5f);
+		UnityEngine.Object.FindObjectOfType<LoginScreen>().GuestLogin();
+		Engine.Run(1f);
+		NicknameScreen nick = UnityEngine.Object.FindObjectOfType<NicknameScreen>();
+		nick.inputNickname.value = nickname;
+		Engine.Run(1f);
+		nick.AcceptButton();
+		Engine.Run(3f);
+		TeamCreationScreen team = UnityEngine.Object.FindObjectOfType<TeamCreationScreen>();
+		team.inputTeamName.value = nickname + " FC";
+		Engine.Run(1f);
+		team.Accept();
+		Engine.Run(3f);
+		UnityEngine.Object.FindObjectOfType<CustomizeShieldScreen>().SaveShield();
+		Engine.Run(3f);
+		ParseUser user = CloudFunctions.Me();
+		user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
+		ServerStore.Save(user);
+		return new[] { PlayerPrefs.GetString("guest_username"), PlayerPrefs.GetString("guest_password") };
+	}
+
+	void LogIn(string[] guest)
+	{
+		PlayerPrefs.SetString("guest_username", guest[0]);
+		PlayerPrefs.SetString("guest_password", guest[1]);
+		TestHost.Boot(data);
+		Engine.Run(10f);
+	}
+
+	/// The stored row now (a start reads the store again).
+	static ParseObject Row(ParseObject o) { return ServerStore.Get(o.ClassName, o.ObjectId); }
+
+	static ParseObject TeamOf(string nickname) { return ServerStore.All("Team").First(t => t["name"] as string == nickname + " FC"); }
+
+	/// Colour -> PlayerTeam row: the goalkeeper green, four others.
+	static Dictionary<string, ParseObject> LineUp(ParseObject team)
+	{
+		List<ParseObject> players = CloudFunctions.PlayersOf(team).OrderBy(p => p.Get<ParseObject>("player").Get<int>("position") == 0 ? 0 : 1).Take(5).ToList();
+		return Enumerable.Range(0, 5).ToDictionary(i => Colors[i], i => players[i]);
+	}
+
+	/// A PvP match row between the two teams as the server makes it, with the turns left and the side on turn.
+	static ParseObject NewMatch(ParseObject team1, ParseObject team2, int matchType, int turn, int status)
+	{
+		ParseObject match = new ParseObject("PvP_Match");
+		foreach (ParseObject team in new[] { team1, team2 })
+		{
+			string side = team == team1 ? "1" : "2";
+			Dictionary<string, ParseObject> lineUp = LineUp(team);
+			match["team" + side] = team;
+			match["alignmentTeam" + side] = lineUp.ToDictionary(p => p.Key, p => (object)p.Value.Get<ParseObject>("player").ObjectId);
+			match["alignmentTeam" + side + "PT"] = lineUp.ToDictionary(p => p.Key, p => (object)p.Value.ObjectId);
+			match["team" + side + "TurnsLeft"] = (turn + (side == "1" ? 1 : 0)) / 2;
+			foreach (string k in new[] { "points", "goals", "goalkeeperShield", "elapsedTime" }) match[k + "Team" + side] = 0;
+			match["puzzleTeam" + side] = new List<object>();
+			match["combinesTeam" + side] = new List<object>();
+		}
+		foreach (KeyValuePair<string, object> f in new Dictionary<string, object> { { "status", status }, { "turn", turn }, { "movementsLeft", 1 }, { "fieldLength", 2000 },
+			{ "ballPosition", 1000 }, { "matchType", matchType }, { "endingType", 0 }, { "pvpReward", 1000 }, { "matchTurnSecondsDuration", 86400 }, { "startDate", DateTime.UtcNow },
+			{ "lastTurnDate", DateTime.UtcNow }, { "lastInfoReady", false }, { "teamToRead", "" },
+			{ "lastTurnInfo", new Dictionary<string, object> { { "lastMovements", new List<object>() }, { "lastState", new Dictionary<string, object>() } } } })
+			match[f.Key] = f.Value;
+		ServerStore.Save(match);
+		return match;
+	}
+
+	static void RunUntil(Func<bool> done, float seconds = 60f)
+	{
+		for (float t = 0; t < seconds && !done(); t += 0.5f) Engine.Run(0.5f);
+		Assert.True(done());
+	}
+
+	/// The user's moves (the first one that lines up tiles) and shots until done.
+	static void Play(Func<bool> done, float seconds = 300f)
+	{
+		for (float t = 0; t < seconds && !done(); t += 0.5f)
+		{
+			LevelManager board = LevelManager.Instance;
+			for (int i = 0; board != null && i < 60 && GameManager.Instance.IsMyTurn() && board.state == LevelManager.BoardState.Idle; i++)
+				board.Swap(i % 6, i / 6 % 5, i % 6 + (i < 30 ? 1 : 0), i / 6 % 5 + (i < 30 ? 0 : 1));
+			if (GameManager.Instance != null && GameManager.Instance.isUserShooting) GameManager.Instance.GetComponent<PvEMatchManager>().Shoot();
+			Engine.Run(0.5f);
+		}
+		Assert.True(done());
+	}
+
+	/// What the multiplayer list does for an active match: its type decides the match manager.
+	GameManager Enter(ParseObject match)
+	{
+		MatchManager.instance.currentPvPMatch = new Dictionary<string, object>();
+		MatchManager.instance.parseObjectMatch = MatchManager.instance.pvpMatches.Single(m => m.ObjectId == match.ObjectId);
+		MatchManager.instance.matchType = (MatchManager.MatchType)match.Get<int>("matchType");
+		Application.LoadLevel(Application.loadedLevel + 1);
+		RunUntil(() => Application.loadedLevel == 3 && GameManager.Instance != null);
+		GameManager.Instance.movementsPerTurn = 1;
+		return GameManager.Instance;
+	}
+
+	[Fact]
+	public void TwoOfficialSearchesArePairedByTheMatchmakingLoopIntoAMatchBothTeamsSee()
+	{
+		string[] ann = NewGuest("ann"), bob = NewGuest("bob");
+		foreach (string[] guest in new[] { ann, bob })
+		{
+			LogIn(guest);
+			StartPvPMatchPopUp.instance.PreparePvpMatchPopup((int)PvPMatch.GameModeWin.OFFICIAL_LINE);
+			Dictionary<string, object> lineUp = LineUp(CloudFunctions.MyTeam()).ToDictionary(p => p.Key, p => (object)p.Value.Get<ParseObject>("player").ObjectId);
+			lineUp["powerUps"] = new Dictionary<string, object>();
+			StartPvPMatchPopUp.instance.ShowWaitingPvp(lineUp);
+			Engine.Run(2f);
+		}
+		Assert.Equal(2, ServerStore.All("MatchRequest").Count());
+
+		new GameObject("Matchmaking").AddComponent<MatchmakingManager>();
+		Engine.Run(3f);
+		Assert.Empty(ServerStore.All("MatchRequest"));
+		ParseObject match = ServerStore.All("PvP_Match").Single();
+		Assert.Equal(2, match.Get<int>("matchType"));
+		Assert.True(CloudFunctions.Points(match, "team1", TeamOf("ann")) && CloudFunctions.Points(match, "team2", TeamOf("bob")));
+		Assert.All(match.Get<Dictionary<string, object>>("alignmentTeam2PT").Values, id => Assert.True(ServerStore.Get("PlayerTeam", id.ToString()).Get<bool>("inUse")));
+
+		LogIn(bob);
+		Assert.Contains(MatchManager.instance.pvpMatches, m => m.ObjectId == match.ObjectId);
+		// Bob gives up the official match: the elo moves.
+		CloudFunctions.LeavePvPMatch(new Dictionary<string, object> { { "matchid", match.ObjectId } });
+		Assert.Equal(1025, TeamOf("ann").Get<int>("elo"));
+		Assert.Equal(980, TeamOf("bob").Get<int>("elo"));
+	}
+
+	[Fact]
+	public void MatchmakingPairsOnlyAnotherTeamsRequestOfTheSameKindAndStartsAgainPastTheEnd()
+	{
+		string[] ann = NewGuest("ann");
+		NewGuest("bob");
+		Func<int, Dictionary<string, object>> step = i => (Dictionary<string, object>)CloudFunctions.ServerMatchmaking(new Dictionary<string, object> { { "targetIndex", i } });
+		foreach (var r in new[] { ("ann", 1, 86400), ("ann", 1, 86400), ("bob", 2, 86400), ("bob", 1, 3600) })
+		{
+			ParseObject request = new ParseObject("MatchRequest");
+			request["requesterTeam"] = TeamOf(r.Item1); request["matchType"] = r.Item2; request["matchTurnSecondsDuration"] = r.Item3;
+			request["alignmentTeam"] = new Dictionary<string, object>(); request["alignmentTeamPT"] = new Dictionary<string, object>();
+			ServerStore.Save(request);
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.False((bool)step(i)["isCreated"]);
+			Assert.Equal(i, step(i)["oldIndex"]);
+		}
+		Assert.Equal(-1, step(4)["oldIndex"]);
+		Assert.Empty(ServerStore.All("PvP_Match"));
+	}
+
+	[Fact]
+	public void AFriendsProfileShowsTheStatsOfTheirFinishedMatches()
+	{
+		NewGuest("ann");
+		string[] bob = NewGuest("bob");
+		ParseObject match = NewMatch(TeamOf("ann"), TeamOf("bob"), 1, 0, 3);
+		match["goalsTeam1"] = 2; match["goalsTeam2"] = 1;
+		ServerStore.Save(match);
+
+		LogIn(bob);
+		CustomPanel panel = MenuManager.instance.GetPanel("16. Friend Profile");
+		FriendProfileScreen profile = panel.GetComponent<FriendProfileScreen>();
+		profile.Init(new Friend("ann", "ann FC", 10, null, "shield_celta"));
+		MenuManager.instance.MoveToPanel(panel);
+		Engine.Run(5f);
+		Assert.EndsWith(" 2", profile.label_total_goals_.text);
+		Assert.EndsWith(" 1", profile.label_total_wins_.text);
+		Assert.EndsWith(" 0", profile.label_total_loses_.text);
+		Assert.Equal(5, profile.gridMostUsedPlayers.transform.childCount);
+	}
+
+	[Fact]
+	public void TheRankingTabsListTeamsByEloAndMarkMyRow()
+	{
+		NewGuest("ann");
+		NewGuest("cid");
+		string[] bob = NewGuest("bob");
+		ParseObject ann = TeamOf("ann");
+		ann["elo"] = 1200;
+		ServerStore.Save(ann);
+		ParseObject friendship = new ParseObject("Friendship");
+		friendship["user"] = CloudFunctions.Me(); friendship["friend"] = ann["user"];
+		ServerStore.Save(friendship);
+
+		LogIn(bob);
+		foreach (string line in new[] { "call 19. DailyRewardCode.DailyRewardScreen.ContinueButton", "wait 3", "call 3. Home.HomeScreen.GoToMultiPlayer", "wait 1",
+			"call 9. Multiplayer.MultiplayerGamesScreen.GoToRanking" })
+			Assert.Equal("", HostProgram.Execute(line));
+		MultiplayerRankingScreen screen = UnityEngine.Object.FindObjectOfType<MultiplayerRankingScreen>();
+		Func<string[]> rows = () => screen.GetComponentsInChildren<RankingSlot>().Select(s => s.playerName.text + " " + s.positionLabel.text).ToArray();
+		Engine.Run(3f);
+		Assert.Equal(new[] { "ann 1", "cid 2", "bob 3" }, rows());
+		screen.showFriendsRankingList();
+		Engine.Run(3f);
+		Assert.Equal(new[] { "ann 1", "bob 2" }, rows());
+		screen.showMyRankingList();
+		Engine.Run(3f);
+		Assert.Equal(new[] { "ann +200", "cid =", "bob TÚ" }, rows());
+	}
+
+	[Fact]
+	public void FacebookGiftsAreAllowedAgainOnTheFirstLogInOfADay()
+	{
+		string[] ann = NewGuest("ann");
+		Assert.Equal(5, TeamOf("ann").Get<int>("todayRemainingFBReplies"));
+		LogIn(ann);
+		CloudFunctions.RedeemFacebookReply(new Dictionary<string, object> { { "itemId", "silver_isotonic" }, { "amount", 1 } });
+		Assert.Equal(1, Convert.ToInt32(TeamOf("ann").Get<Dictionary<string, object>>("inventory")["silver_isotonic"]));
+
+		LogIn(ann);
+		Assert.Equal(4, PlayerManager.instance.userTeam.todayRemainingFBReplies);
+		ParseUser user = CloudFunctions.Me();
+		user["lastLoginDate"] = DateTime.UtcNow.AddDays(-1);
+		ServerStore.Save(user);
+		LogIn(ann);
+		Assert.Equal(5, PlayerManager.instance.userTeam.todayRemainingFBReplies);
+	}
+
+	[Fact]
+	public void TheSideReadingTheLastTurnSeesTheFinalScoreAndTheMatchLeavesItsList()
+	{
+		string[] ann = NewGuest("ann"), bob = NewGuest("bob");
+		ParseObject match = NewMatch(TeamOf("ann"), TeamOf("bob"), 1, 1, 2);
+
+		// Bob plays the last turn; his side ends the match.
+		LogIn(bob);
+		Enter(match);
+		Play(() => EndMatchPopup.instance != null && EndMatchPopup.instance.gameObject.activeSelf);
+		Assert.Equal(3, Row(match).Get<int>("status"));
+		Assert.Equal(TeamOf("ann").ObjectId, Row(match).Get<string>("teamToRead"));
+
+		// Ann replays it and sees the server's final score; the read is saved.
+		LogIn(ann);
+		GameManager game = Enter(match);
+		RunUntil(() => EndMatchPopup.instance != null && EndMatchPopup.instance.gameObject.activeSelf, 120f);
+		Assert.Equal(Row(match).Get<int>("pointsTeam2"), game.currentMatch.opponentTeamPoints);
+		Assert.Equal(Row(match).Get<int>("goalsTeam2"), game.currentMatch.opponentTeamGoals);
+		Assert.False(Row(match).Get<bool>("lastInfoReady"));
+		LogIn(ann);
+		Assert.DoesNotContain(MatchManager.instance.pvpMatches, m => m.ObjectId == match.ObjectId);
+	}
+
+	[Fact]
+	public void AFastMatchFromTheDataPlaysToItsEndOrIsLeft()
+	{
+		string[] ann = NewGuest("ann"), bob = NewGuest("bob");
+		ParseObject match = NewMatch(TeamOf("ann"), TeamOf("bob"), 4, 2, 1), left = NewMatch(TeamOf("ann"), TeamOf("bob"), 5, 2, 1);
+
+		LogIn(ann);
+		Enter(match);
+		Play(() => Row(match).Get<int>("status") == 2);
+		LogIn(bob);
+		GameManager game = Enter(match);
+		Assert.IsType<PvPFastMatchManager>(game.GetComponent<PvPMatchManager>());
+		Play(() => EndMatchPopup.instance != null && EndMatchPopup.instance.gameObject.activeSelf);
+		Assert.Equal(3, Row(match).Get<int>("status"));
+		Assert.Equal(0, Row(match).Get<int>("endingType"));
+
+		LogIn(ann);
+		Enter(left);
+		RunUntil(() => GameManager.Instance.IsMyTurn());
+		HostProgram.Execute("call Button Exit.UIButton.OnClick");
+		HostProgram.Execute("call ExitMatchPopup.ExitMatchPopup.OnGiveUp");
+		RunUntil(() => Application.loadedLevel == 1);
+		Assert.Equal(3, Row(left).Get<int>("status"));
+		Assert.Equal(1, Row(left).Get<int>("endingType"));
+	}
+}
