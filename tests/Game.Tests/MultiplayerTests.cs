@@ -153,7 +153,7 @@ public class MultiplayerTests
 	[Fact]
 	public void MatchmakingPairsOnlyAnotherTeamsRequestOfTheSameKindAndStartsAgainPastTheEnd()
 	{
-		string[] ann = NewGuest("ann");
+		NewGuest("ann");
 		NewGuest("bob");
 		Func<int, Dictionary<string, object>> step = i => (Dictionary<string, object>)CloudFunctions.ServerMatchmaking(new Dictionary<string, object> { { "targetIndex", i } });
 		foreach (var r in new[] { ("ann", 1, 86400), ("ann", 1, 86400), ("bob", 2, 86400), ("bob", 1, 3600) })
