@@ -170,6 +170,16 @@ public class MultiplayerTests
 		}
 		Assert.Equal(-1, step(4)["oldIndex"]);
 		Assert.Empty(ServerStore.All("PvP_Match"));
+
+		// The load generator's request (no line-up, match minutes) pairs with Bob's hour-long one: the best players play.
+		ParseObject generated = new ParseObject("MatchRequest");
+		generated["requesterTeam"] = TeamOf("ann"); generated["matchType"] = 1; generated["matchDuration"] = 60; generated["alignmentTeam"] = new Dictionary<string, object>();
+		ServerStore.Save(generated);
+		Assert.True((bool)step(4)["isCreated"]);
+		ParseObject match = ServerStore.All("PvP_Match").Single();
+		Assert.True(CloudFunctions.Points(match, "team1", TeamOf("bob")) && match.Get<int>("matchTurnSecondsDuration") == 3600);
+		Assert.Equal(5, match.Get<Dictionary<string, object>>("alignmentTeam2PT").Values.Count(id => ServerStore.Get("PlayerTeam", id.ToString()).Get<bool>("inUse")));
+		Assert.Equal(3, ServerStore.All("MatchRequest").Count());
 	}
 
 	[Fact]

@@ -26,16 +26,9 @@ namespace Parse.Server
 			ParseObject requester = request.Get<ParseObject>("requesterTeam");
 			if (Param<bool>(parameters, "boolAccepted") && Points(request, "invitedTeam", team))
 			{
-				Dictionary<string, object> lineUp = MyLineUp(team, Param<Dictionary<string, object>>(parameters, "myAlignment")), lineUpPT = new Dictionary<string, object>();
-				foreach (KeyValuePair<string, object> slot in lineUp)
-				{
-					ParseObject pt = PlayersOf(team).First(p => p.Get<ParseObject>("player").ObjectId == slot.Value.ToString());
-					pt["inUse"] = true;
-					ServerStore.Save(pt);
-					lineUpPT[slot.Key] = pt.ObjectId;
-				}
+				Dictionary<string, object> lineUp = MyLineUp(team, Param<Dictionary<string, object>>(parameters, "myAlignment"));
 				ServerStore.Save(NewPvPMatch(requester, request.Get<Dictionary<string, object>>("requesterAlignment"), request.Get<Dictionary<string, object>>("requesterAlignmentPT"),
-					team, lineUp, lineUpPT, request.Get<int>("matchTurnSecondsDuration")));
+					team, lineUp, InUse(team, lineUp), request.Get<int>("matchTurnSecondsDuration")));
 			}
 			else
 				Free(requester, request.Get<Dictionary<string, object>>("requesterAlignmentPT"));
@@ -55,25 +48,46 @@ namespace Parse.Server
 		}
 
 		/// The matchmaking tool's step: the open request at targetIndex (oldest first) is paired with the oldest one of another team
-		/// of the same match type and turn length; the PvP match is made (the older request's team plays first) and both requests
-		/// are gone. An index past the end starts again (oldIndex -1).
+		/// of the same match type and turn length; the PvP match is made with both line-ups in use (the team's best players when the
+		/// request has none, as the load generator's), the older request's team first, and both requests are gone. An index past the
+		/// end starts again (oldIndex -1).
 		public static object ServerMatchmaking(IDictionary<string, object> parameters)
 		{
 			List<ParseObject> requests = ServerStore.All("MatchRequest").OrderBy(r => r.CreatedAt).ToList();
 			int index = Param<int>(parameters, "targetIndex");
 			if (index < 0 || index >= requests.Count) return new Dictionary<string, object> { { "isCreated", false }, { "oldIndex", -1 } };
 			ParseObject request = requests[index], team = request.Get<ParseObject>("requesterTeam");
-			ParseObject rival = requests.FirstOrDefault(r => !Points(r, "requesterTeam", team) && r.Get<int>("matchType") == request.Get<int>("matchType")
-				&& r.Get<int>("matchTurnSecondsDuration") == request.Get<int>("matchTurnSecondsDuration"));
+			ParseObject rival = requests.FirstOrDefault(r => !Points(r, "requesterTeam", team) && r.Get<int>("matchType") == request.Get<int>("matchType") && TurnSeconds(r) == TurnSeconds(request));
 			if (rival == null) return new Dictionary<string, object> { { "isCreated", false }, { "oldIndex", index } };
 			ParseObject first = rival.CreatedAt < request.CreatedAt ? rival : request, second = first == rival ? request : rival;
-			ParseObject match = NewPvPMatch(first.Get<ParseObject>("requesterTeam"), first["alignmentTeam"], first["alignmentTeamPT"],
-				second.Get<ParseObject>("requesterTeam"), second["alignmentTeam"], second["alignmentTeamPT"], request.Get<int>("matchTurnSecondsDuration"));
+			ParseObject team1 = first.Get<ParseObject>("requesterTeam"), team2 = second.Get<ParseObject>("requesterTeam");
+			Dictionary<string, object> lineUp1 = MyLineUp(team1, first.Get<Dictionary<string, object>>("alignmentTeam")), lineUp2 = MyLineUp(team2, second.Get<Dictionary<string, object>>("alignmentTeam"));
+			ParseObject match = NewPvPMatch(team1, lineUp1, InUse(team1, lineUp1), team2, lineUp2, InUse(team2, lineUp2), TurnSeconds(request));
 			match["matchType"] = request.Get<int>("matchType");
 			ServerStore.Save(match);
 			ServerStore.Delete(request);
 			ServerStore.Delete(rival);
 			return new Dictionary<string, object> { { "isCreated", true }, { "oldIndex", index } };
+		}
+
+		/// A request's time for each team: its turn seconds, or the load generator's match minutes.
+		static int TurnSeconds(ParseObject request)
+		{
+			return request.ContainsKey("matchTurnSecondsDuration") ? request.Get<int>("matchTurnSecondsDuration") : 60 * request.Get<int>("matchDuration");
+		}
+
+		/// Marks the team's players of the line-up in use; colour -> their PlayerTeam ids.
+		static Dictionary<string, object> InUse(ParseObject team, Dictionary<string, object> lineUp)
+		{
+			Dictionary<string, object> lineUpPT = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, object> slot in lineUp)
+			{
+				ParseObject pt = PlayersOf(team).First(p => p.Get<ParseObject>("player").ObjectId == slot.Value.ToString());
+				pt["inUse"] = true;
+				ServerStore.Save(pt);
+				lineUpPT[slot.Key] = pt.ObjectId;
+			}
+			return lineUpPT;
 		}
 
 		static void Free(ParseObject team, Dictionary<string, object> lineUpPT)
