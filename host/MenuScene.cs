@@ -67,7 +67,7 @@ public static class MenuScene
 		FriendProfileScreen friendProfile = Panel<FriendProfileScreen>("16. Friend Profile");
 		Panel<CustomPanel>("17. Achievements");
 		CustomizeShieldScreen customize = Panel<CustomizeShieldScreen>("18. Customize Shield");
-		DailyRewardScreen daily = Panel<DailyRewardScreen>("19. DailyRewardCode");
+		DailyRewardScreen daily = Panel<DailyRewardScreen>("19. DailyRewardCode", true);
 		FirstEnvelopScreen firstEnvelop = Panel<FirstEnvelopScreen>("20. First Envelop");
 		UpgardePlayerScreen upgrade = Panel<UpgardePlayerScreen>("21. Upgrade Player");
 		PlayerMarketScreen market = Panel<PlayerMarketScreen>("22. Player Market");
@@ -153,7 +153,14 @@ public static class MenuScene
 		terms.termsPage1 = Make("Page 1", terms.transform, false);
 		terms.termsAndConditionsLabelPage1 = Add<UILabel>("Label - Terms", terms.termsPage1.transform);
 		nickname.panelTeamCreation = Pop(teamCreation);
+		nickname.inputNickname = Add<UIInput>("inputNickname", nickname.transform);
+		nickname.labelNickNameFeedback = Add<UILabel>("labelNickNameFeedback", nickname.transform);
+		nickname.buttonAcceptNickName = Button("buttonAcceptNickName", nickname.transform, nickname, "AcceptButton");
+		nickname.buttonAcceptNickName.isEnabled = false;
 		teamCreation.customizeShieldPanel = P(customize);
+		teamCreation.inputTeamName = Add<UIInput>("inputTeamName", teamCreation.transform);
+		teamCreation.buttonAccept = Button("buttonAccept", teamCreation.transform, teamCreation, "Accept");
+		teamCreation.buttonAccept.isEnabled = false;
 		foreach (Component c in new Component[] { emailPopup, registerPopup, facebookPopup, terms, detail, recover, funds, invite, invalidExchange, playFriend, failedPurchase })
 			BackButton(c.transform);
 
@@ -166,6 +173,17 @@ public static class MenuScene
 		Elements(Picker<SymbolMidPopUp>("Symbol Mid PopUp", customize.transform), Shield.MidSymbolPath, "Detail");
 		PatternPopUp("Pattern Top PopUp", customize.transform, true);
 		PatternPopUp("Pattern Bot PopUp", customize.transform, false);
+		GameObject[] pickers = new[] { "Shape Top PopUp", "Shape Bot PopUp", "Pattern Top PopUp", "Pattern Bot PopUp", "Symbol Top PopUp", "Symbol Mid PopUp" }
+			.Select(n => customize.transform.Find(n).gameObject).ToArray();
+		foreach (GameObject picker in pickers)
+		{
+			SwapPanels swap = Add<UIButton>("Button - " + picker.name.Replace(" PopUp", ""), customize.transform).gameObject.AddComponent<SwapPanels>();
+			swap.toDisable = pickers.Where(p => p != picker).ToArray();
+			swap.toEnable = picker;
+		}
+		// The crest texture's size; the placeholder art is sampled to it.
+		ShieldTextureGenerator.Instance.shieldWidth = 300; ShieldTextureGenerator.Instance.shieldHeight = 300;
+		Transition("Button - Customize Shield", profile.transform, P(customize));
 
 		// Home, with its start-up popups.
 		home.panelStartLeague = P(startLeague); home.panelContinueLeague = P(league); home.panelMultiplayer = P(multiplayer);
@@ -595,13 +613,14 @@ public static class MenuScene
 			GameObject scroll = pickers[i] = ScrollGrid("Color Picker " + (i + 1), popup.transform);
 			ColorPicker picker = scroll.AddComponent<ColorPicker>();
 			picker.colorPosition = (ColorPicker.ColorPosition)((top ? 0 : 2) + i);
-			foreach (Color c in new[] { Color.white, Color.black, Color.red, new Color(0.1f, 0.3f, 0.8f, 1f), Color.green, Color.yellow, new Color(1f, 0.5f, 0f, 1f), new Color(0.5f, 0f, 0.5f, 1f) })
+			Color[] colors = { Color.white, Color.black, Color.red, new Color(0.1f, 0.3f, 0.8f, 1f), Color.green, Color.yellow, new Color(1f, 0.5f, 0f, 1f), new Color(0.5f, 0f, 0.5f, 1f) };
+			for (int j = 0; j < colors.Length; j++)
 			{
-				UISprite swatch = Add<UISprite>("Color", scroll.transform.GetChild(0));
-				swatch.color = c;
+				UISprite swatch = Add<UISprite>("Color " + (j + 1), scroll.transform.GetChild(0));
+				swatch.color = colors[j];
 				swatch.gameObject.AddComponent<ColorButton>().ColorPickerButton = scroll;
 			}
-			GameObject button = Add<UIButton>("Button - Color " + (i + 1), popup.transform).gameObject;
+			GameObject button = Button("Button - Color " + (i + 1), popup.transform, popup, "ShowColorPicker" + (i + 1)).gameObject;
 			picker.colorButtonSprite = Add<UISprite>("Sprite - Color", button.transform);
 		}
 		popup.colorPicker1ScrollView = pickers[0]; popup.colorPicker2ScrollView = pickers[1];

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Parse;
 using Facebook;
@@ -124,7 +125,7 @@ public class ParseManager : MonoBehaviour
 	/// </summary>
 	public void DoFirstQuery(ParseQuery<ParseObject> query, Action<IEnumerable<ParseObject>> callback, bool showError = false)
 	{
-		StartCoroutine(_DoFindQuery(query.Limit(1), callback, showError));
+		StartCoroutine(_DoFindQuery(query.Limit(1), rows => callback(rows == null ? null : rows.DefaultIfEmpty()), showError));
 	}
 
 	IEnumerator _DoFindQuery(ParseQuery<ParseObject> query, Action<IEnumerable<ParseObject>> callback, bool showError)

@@ -54,8 +54,20 @@ static class AccountsService
 				else all.Add(new Account { Email = Get("Email"), FacebookId = fb });
 				Save();
 				return byEmail != null ? "1 Usuario existente" : "0 Usuario registrado";
+			case "1":
+				return user?.Hash != null && PassHash(Md5(Get("Pass")), user.Salt) == user.Hash ? "18 Usuario verificado" : "0 Usuario o password incorrecto";
+			case "2":
+				if (user?.Hash == null) return "0 Usuario no encontrado";
+				SetPass(user, Get("Pass"));
+				Save();
+				return "1 Password cambiado";
+			case "5":
+			case "6":
+				return byEmail != null ? "0 Email enviado" : "2 Usuario no encontrado";
 			case "11":
 				return user?.Hash != null ? "1 Usuario sin datos personales" : "2 Usuario no encontrado";
+			case "12":
+				return user != null ? "0 " + user.Email : "2 Usuario no encontrado";
 			}
 			return "-2 Servicio desconocido";
 		}
