@@ -57,7 +57,7 @@ static class AccountsService
 			case "1":
 				return user?.Hash != null && PassHash(Md5(Get("Pass")), user.Salt) == user.Hash ? "18 Usuario verificado" : "0 Usuario o password incorrecto";
 			case "2":
-				if (user?.Hash == null) return "0 Usuario no encontrado";
+				if (user == null) return "0 Usuario no encontrado";
 				SetPass(user, Get("Pass"));
 				Save();
 				return "1 Password cambiado";
