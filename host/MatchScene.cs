@@ -100,6 +100,9 @@ public static class MatchScene
 		Popup<UserLockPopup>("UserLockPopup", root.transform, true);
 
 		SceneTools.Button("Button Exit", buttons.transform, exitMatch, "Show");
+		SceneTools.Button("Button Quit", buttons.transform, exitNetwork, "Show");
+		SceneTools.Button("Button Accept", exitNetwork.transform, exitNetwork.GetComponent<ExitConfirmationNetwork>(), "OnAcceptClicked");
+		SceneTools.Button("Button Cancel", exitNetwork.transform, exitNetwork.GetComponent<ExitConfirmationNetwork>(), "OnCancelClicked");
 		SceneTools.Button("Button Help", buttons.transform, game, "ShowHelpPopup");
 		SceneTools.Button("Button Menu", buttons.transform, buttons, "ToggleButtons");
 	}

@@ -22,7 +22,7 @@ namespace UnityEngine
 		public static void LoadLevel(int index) { Engine.LoadLevel(index); }
 		public static AsyncOperation LoadLevelAsync(int index) { return Engine.LoadLevel(index); }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-		public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
+		public static void Quit() { Debug.Log("Application.Quit"); Engine.Quit(); }
 	}
 
 	public static class Time

@@ -68,6 +68,15 @@ namespace UnityEngine
 			for (int i = 0; i < frames && !QuitRequested; i++) Frame();
 		}
 
+		/// Ends the program as the player does: every live behaviour gets OnApplicationQuit first.
+		public static void Quit()
+		{
+			if (QuitRequested) return;
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (mb.enabledState && !mb.destroyed) Call(mb, "OnApplicationQuit");
+			QuitRequested = true;
+		}
+
 		public static void Frame()
 		{
 			Time.deltaTime = FrameTime;
