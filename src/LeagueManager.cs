@@ -15,8 +15,20 @@ public class LeagueManager : MonoBehaviour
 	public PvE_LeagueParseClass oldPvELeague;
 	public PvE_LeagueParseClass newPvELeague;
 
-	// The current league still waits for its reward to be chosen.
-	public bool isNewLeague;
+	// The current league still waits for its reward to be chosen. A team whose league has not been
+	// read yet (the session that made it) has a new one: it is read now.
+	public bool isNewLeague
+	{
+		get
+		{
+			if (newPvELeague == null)
+			{
+				UpdateLeagues(null);
+			}
+			return newLeague;
+		}
+	}
+	bool newLeague = true;
 	// The old league has just ended and its result has not given way to the new league yet.
 	public bool leagueEnded;
 
@@ -87,12 +99,12 @@ public class LeagueManager : MonoBehaviour
 	{
 		newPvELeague = new PvE_LeagueParseClass(results["newLeague"] as ParseObject);
 		oldPvELeague = results.ContainsKey("oldLeague") ? new PvE_LeagueParseClass(results["oldLeague"] as ParseObject) : null;
-		isNewLeague = bool.Parse(results["isNewLeague"].ToString());
-		leagueEnded = isNewLeague && oldPvELeague != null;
+		newLeague = bool.Parse(results["isNewLeague"].ToString());
+		leagueEnded = newLeague && oldPvELeague != null;
 		PlayerManager.instance.userTeam.parseObject = results["team"] as ParseObject;
 
 		rewards.Clear();
-		if (isNewLeague)
+		if (newLeague)
 		{
 			foreach (object id in newPvELeague.reward["data"] as IList)
 			{

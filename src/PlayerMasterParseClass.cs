@@ -104,10 +104,8 @@ public class PlayerMasterParseClass : ParseClass {
             p.Set<string>("playerID", players_info.Read<string>());
             p.Set<string>("teamID", players_info.Read<string>());
             p.Set<string>("teamName", players_info.Read<string>());
-            // Names are stored under "name" and "nickname", which playerName and nickname do not
-            // read.
-            p.Set<string>("name", players_info.Read<string>());
-            p.Set<string>("nickname", players_info.Read<string>());
+            p.Set<string>("playerName", players_info.Read<string>());
+            p.Set<string>("playerName", players_info.Read<string>());
             p.Set<int>("position", players_info.Read<int>());
             p.Set<string>("positionName", players_info.Read<string>());
             p.Set<int>("attack", players_info.Read<int>());

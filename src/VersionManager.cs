@@ -212,6 +212,7 @@ public class VersionManager : MonoBehaviour
 
                 playerMasterUpdate = Boolean.Parse(playerMasterData["update"].ToString());
                 playerMasterDelete = Boolean.Parse(playerMasterData["delete"].ToString());
+                PlayerPrefs.SetString("lastDateConnected", DateTime.UtcNow.ToString());
 
                 bundleVersion = Int32.Parse(obj["bundleVersion"].ToString());
 
