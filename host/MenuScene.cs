@@ -52,7 +52,8 @@ public static class MenuScene
 		LoadingScreen loading = Panel<LoadingScreen>("1. Loading", false, true);
 		LoginScreen loginScreen = Panel<LoginScreen>("2. Login");
 		HomeScreen home = Panel<HomeScreen>("3. Home");
-		CampaignProgressionMapScreen league = Panel<CampaignProgressionMapScreen>("4. Single Player");
+		ContinueLeagueScreen league = Panel<ContinueLeagueScreen>("4. Single Player");
+		league.gameObject.AddComponent<CampaignProgressionMapScreen>();
 		StartLeagueScreen startLeague = Panel<StartLeagueScreen>("5. Start League");
 		PrematchScreen prematch = Panel<PrematchScreen>("6. Prematch Alignment");
 		AlbumScreen album = Panel<AlbumScreen>("7. Album");
@@ -203,16 +204,25 @@ public static class MenuScene
 		startLeague.items = Enumerable.Range(1, 3).Select(i => RewardCard("Reward " + i, startLeague.transform)).ToList();
 		foreach (AlbumCardItem item in startLeague.items) item.GetComponent<UIButton>().onClick.Add(new EventDelegate(startLeague, "SelectReward"));
 		WeekBarHandler weeks = Add<WeekBarHandler>("Week Bar", league.transform);
-		for (int i = 1; i <= 8; i++) weeks.weekNumbers.Add(Add<UILabel>("Label - Week " + i, weeks.transform));
-		Add<TopBarDivisionCircle>("Division Circle", league.transform);
-		Transition("Button - Play", league.transform, P(prematch));
+		weeks.selectedNumberColor = ColorManager.UIYellow; weeks.disabledNumberColor = ColorManager.UITabButtonDeselected;
+		for (int i = 1; i <= Parse.Server.CloudFunctions.LeagueWeeks; i++)
+		{
+			weeks.weekNumbers.Add(Add<UILabel>("Label - Week " + i, weeks.transform));
+			weeks.weekNumbers[i - 1].text = i.ToString();
+		}
+		league.divisionCircle = Add<TopBarDivisionCircle>("Division Circle", league.transform);
+		Add<CustomButton>("Button - Play", league.transform).onClick.Add(new EventDelegate(league, "OnPlayClicked"));
 		Transform table = Add<UIGrid>("Table", league.transform).transform;
-		for (int i = 1; i <= 8; i++) Add<TeamItem>("Team " + i, table);
+		league.teamItems = Enumerable.Range(1, Parse.Server.CloudFunctions.LeagueTeams).Select(i => Add<TeamItem>("Team " + i, table)).ToList();
+		foreach (TeamItem row in league.teamItems) row.colorUser = ColorManager.UIYellow;
 		CheckRewardPopUp checkReward = Add<CheckRewardPopUp>("Check Reward PopUp", league.transform, false);
 		checkReward.itemReward = Card("itemReward", checkReward.transform);
-		EndLeaguePopup endLeague = Add<EndLeaguePopup>("End League PopUp", league.transform, false);
+		CustomButton prize = Add<CustomButton>("Button - Prize", league.transform);
+		prize.buttonType = CustomButton.Type.Toggle; prize.comp = checkReward.gameObject; prize.toggleCurrent = true;
+		EndLeaguePopup endLeague = league.endLeaguePopup = Add<EndLeaguePopup>("End League PopUp", league.transform, false);
 		endLeague.albumCardOnlyPlayer = Card("albumCardOnlyPlayer", endLeague.transform);
 		endLeague.albumCardAll = Card("albumCardAll", endLeague.transform);
+		Transition("Button - New League", endLeague.transform, P(startLeague));
 		Transform map = Make("Map", league.transform).transform;
 		for (int division = 3, order = 1; division >= 1; division--)
 			for (int level = 1; level <= 4; level++)

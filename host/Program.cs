@@ -60,7 +60,7 @@ public static class HostProgram
 				case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return "";
 				case "call": Call(rest); Engine.Frame(); return "";
 				case "type": Type(rest); Engine.Frame(); return "";
-				case "quit": Engine.QuitRequested = true; return "";
+				case "quit": Engine.Quit(); return "";
 				case "": return "";
 			}
 			return "unknown command: " + verb + "\n";
@@ -163,7 +163,7 @@ public static class HostProgram
 		UIInput input = g.GetComponent<UIInput>();
 		if (input != null) return "input \"" + input.value + "\"";
 		UILabel label = g.GetComponent<UILabel>();
-		if (label != null) return "\"" + label.text + "\"";
+		if (label != null) return "\"" + label.text + "\"" + Tint(label.color);
 		UIToggle toggle = g.GetComponent<UIToggle>();
 		if (toggle != null) return "toggle " + toggle.value;
 		UIProgressBar bar = g.GetComponent<UIProgressBar>();
@@ -173,5 +173,11 @@ public static class HostProgram
 		UISprite sprite = g.GetComponent<UISprite>();
 		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) return "sprite " + sprite.spriteName;
 		return null;
+	}
+
+	/// A label's colour where it is not white (a marked table row, the current week).
+	static string Tint(Color32 c)
+	{
+		return c.r == 255 && c.g == 255 && c.b == 255 ? "" : string.Format(" color #{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
 	}
 }

@@ -92,6 +92,7 @@ namespace Parse.Server
 		}
 
 		/// Points: 3 a win, 1 a draw (goals, then puzzle points, decide); each computer team makes its strength's points a week on average.
+		/// The score is the puzzle points; a computer team makes 4000 a strength point a week.
 		static void UpdateTable(ParseObject league)
 		{
 			List<ParseObject> played = PlayedMatches(league).ToList();
@@ -102,7 +103,10 @@ namespace Parse.Server
 			});
 			List<Dictionary<string, object>> table = league.Get<List<object>>("teams").Select(t => new Dictionary<string, object>((IDictionary<string, object>)t)).ToList();
 			foreach (Dictionary<string, object> row in table)
+			{
 				row["points"] = row.ContainsKey("user") ? mine : (int)Math.Round(Convert.ToDouble(row["strength"]) * played.Count);
+				row["score"] = row.ContainsKey("user") ? played.Sum(m => m.Get<int>("pointsTeam1")) : (int)Math.Round(Convert.ToDouble(row["strength"]) * played.Count * 4000);
+			}
 			table = table.OrderByDescending(r => Convert.ToInt32(r["points"])).ThenBy(r => r.ContainsKey("user") ? 0 : 1).ToList();
 			league["teams"] = table.Cast<object>().ToList();
 			league["position"] = table.FindIndex(r => r.ContainsKey("user")) + 1;
