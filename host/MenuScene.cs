@@ -220,8 +220,14 @@ public static class MenuScene
 		CustomButton prize = Add<CustomButton>("Button - Prize", league.transform);
 		prize.buttonType = CustomButton.Type.Toggle; prize.comp = checkReward.gameObject; prize.toggleCurrent = true;
 		EndLeaguePopup endLeague = league.endLeaguePopup = Add<EndLeaguePopup>("End League PopUp", league.transform, false);
-		endLeague.albumCardOnlyPlayer = Card("albumCardOnlyPlayer", endLeague.transform);
-		endLeague.albumCardAll = Card("albumCardAll", endLeague.transform);
+		Layout(endLeague, "LevelStay_small", "currentDivisionSprite_small_stay", "currentDivisionLabel_small_stay");
+		Layout(endLeague, "LevelStay_large", "currentDivisionSprite_large_stay");
+		Layout(endLeague, "LevelProgress_small", "currentDivisionSprite_small", "nextDivisionSprite_small", "currentDivisionLabel_small", "nextDivisionLabel_small");
+		Layout(endLeague, "LevelProgress_medium", "currentDivisionSprite_medium", "nextDivisionSprite_medium", "currentDivisionLabel_medium");
+		Layout(endLeague, "LevelProgress_large", "currentDivisionSprite_large", "nextDivisionSprite_large");
+		Layout(endLeague, "gameObjectOnlyMoney", "labelMoneyOnlyMoney", "labelLigaPointsOnlyMoney");
+		endLeague.albumCardOnlyPlayer = Card("albumCardOnlyPlayer", Layout(endLeague, "gameObjectOnlyPlayer"));
+		endLeague.albumCardAll = Card("albumCardAll", Layout(endLeague, "gameObjectAll", "labelMoneyAll", "labelLigaPointsAll"));
 		Transition("Button - New League", endLeague.transform, P(startLeague));
 		Transform map = Make("Map", league.transform).transform;
 		for (int division = 3, order = 1; division >= 1; division--)
@@ -443,6 +449,16 @@ public static class MenuScene
 		card.tiredBars.grid = Add<UIGrid>("Grid", card.tiredBars.transform);
 		for (int i = 1; i <= 10; i++) Add<UISprite>("Bar " + i, card.tiredBars.grid.transform);
 		return card;
+	}
+
+	/// One layout of the end-of-league popup, holding the widgets it shows.
+	static Transform Layout(EndLeaguePopup popup, string layout, params string[] widgets)
+	{
+		GameObject go = Make(layout, popup.transform, false);
+		typeof(EndLeaguePopup).GetField(layout).SetValue(popup, go);
+		foreach (System.Reflection.FieldInfo f in widgets.Select(w => typeof(EndLeaguePopup).GetField(w)))
+			f.SetValue(popup, Make(f.Name, go.transform).AddComponent(f.FieldType));
+		return go.transform;
 	}
 
 	/// A friend row: FriendItem with the division sprite and its "DivisionLabel" child.
