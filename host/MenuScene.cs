@@ -52,7 +52,8 @@ public static class MenuScene
 		LoadingScreen loading = Panel<LoadingScreen>("1. Loading", false, true);
 		LoginScreen loginScreen = Panel<LoginScreen>("2. Login");
 		HomeScreen home = Panel<HomeScreen>("3. Home");
-		CampaignProgressionMapScreen league = Panel<CampaignProgressionMapScreen>("4. Single Player");
+		ContinueLeagueScreen league = Panel<ContinueLeagueScreen>("4. Single Player");
+		league.gameObject.AddComponent<CampaignProgressionMapScreen>();
 		StartLeagueScreen startLeague = Panel<StartLeagueScreen>("5. Start League");
 		PrematchScreen prematch = Panel<PrematchScreen>("6. Prematch Alignment");
 		AlbumScreen album = Panel<AlbumScreen>("7. Album");
@@ -221,16 +222,31 @@ public static class MenuScene
 		startLeague.items = Enumerable.Range(1, 3).Select(i => RewardCard("Reward " + i, startLeague.transform)).ToList();
 		foreach (AlbumCardItem item in startLeague.items) item.GetComponent<UIButton>().onClick.Add(new EventDelegate(startLeague, "SelectReward"));
 		WeekBarHandler weeks = Add<WeekBarHandler>("Week Bar", league.transform);
-		for (int i = 1; i <= 8; i++) weeks.weekNumbers.Add(Add<UILabel>("Label - Week " + i, weeks.transform));
-		Add<TopBarDivisionCircle>("Division Circle", league.transform);
-		Transition("Button - Play", league.transform, P(prematch));
+		weeks.selectedNumberColor = ColorManager.UIYellow; weeks.disabledNumberColor = ColorManager.UITabButtonDeselected;
+		for (int i = 1; i <= Parse.Server.CloudFunctions.LeagueWeeks; i++)
+		{
+			weeks.weekNumbers.Add(Add<UILabel>("Label - Week " + i, weeks.transform));
+			weeks.weekNumbers[i - 1].text = i.ToString();
+		}
+		league.divisionCircle = Add<TopBarDivisionCircle>("Division Circle", league.transform);
+		Add<CustomButton>("Button - Play", league.transform).onClick.Add(new EventDelegate(league, "OnPlayClicked"));
 		Transform table = Add<UIGrid>("Table", league.transform).transform;
-		for (int i = 1; i <= 8; i++) Add<TeamItem>("Team " + i, table);
+		league.teamItems = Enumerable.Range(1, Parse.Server.CloudFunctions.LeagueTeams).Select(i => Add<TeamItem>("Team " + i, table)).ToList();
+		foreach (TeamItem row in league.teamItems) row.colorUser = ColorManager.UIYellow;
 		CheckRewardPopUp checkReward = Add<CheckRewardPopUp>("Check Reward PopUp", league.transform, false);
 		checkReward.itemReward = Card("itemReward", checkReward.transform);
-		EndLeaguePopup endLeague = Add<EndLeaguePopup>("End League PopUp", league.transform, false);
-		endLeague.albumCardOnlyPlayer = Card("albumCardOnlyPlayer", endLeague.transform);
-		endLeague.albumCardAll = Card("albumCardAll", endLeague.transform);
+		CustomButton prize = Add<CustomButton>("Button - Prize", league.transform);
+		prize.buttonType = CustomButton.Type.Toggle; prize.comp = checkReward.gameObject; prize.toggleCurrent = true;
+		EndLeaguePopup endLeague = league.endLeaguePopup = Add<EndLeaguePopup>("End League PopUp", league.transform, false);
+		Layout(endLeague, "LevelStay_small", "currentDivisionSprite_small_stay", "currentDivisionLabel_small_stay");
+		Layout(endLeague, "LevelStay_large", "currentDivisionSprite_large_stay");
+		Layout(endLeague, "LevelProgress_small", "currentDivisionSprite_small", "nextDivisionSprite_small", "currentDivisionLabel_small", "nextDivisionLabel_small");
+		Layout(endLeague, "LevelProgress_medium", "currentDivisionSprite_medium", "nextDivisionSprite_medium", "currentDivisionLabel_medium");
+		Layout(endLeague, "LevelProgress_large", "currentDivisionSprite_large", "nextDivisionSprite_large");
+		Layout(endLeague, "gameObjectOnlyMoney", "labelMoneyOnlyMoney", "labelLigaPointsOnlyMoney");
+		endLeague.albumCardOnlyPlayer = Card("albumCardOnlyPlayer", Layout(endLeague, "gameObjectOnlyPlayer"));
+		endLeague.albumCardAll = Card("albumCardAll", Layout(endLeague, "gameObjectAll", "labelMoneyAll", "labelLigaPointsAll"));
+		Transition("Button - New League", endLeague.transform, P(startLeague));
 		Transform map = Make("Map", league.transform).transform;
 		for (int division = 3, order = 1; division >= 1; division--)
 			for (int level = 1; level <= 4; level++)
@@ -463,6 +479,16 @@ public static class MenuScene
 		card.tiredBars.grid = Add<UIGrid>("Grid", card.tiredBars.transform);
 		for (int i = 1; i <= 10; i++) Add<UISprite>("Bar " + i, card.tiredBars.grid.transform);
 		return card;
+	}
+
+	/// One layout of the end-of-league popup, holding the widgets it shows.
+	static Transform Layout(EndLeaguePopup popup, string layout, params string[] widgets)
+	{
+		GameObject go = Make(layout, popup.transform, false);
+		typeof(EndLeaguePopup).GetField(layout).SetValue(popup, go);
+		foreach (System.Reflection.FieldInfo f in widgets.Select(w => typeof(EndLeaguePopup).GetField(w)))
+			f.SetValue(popup, Make(f.Name, go.transform).AddComponent(f.FieldType));
+		return go.transform;
 	}
 
 	/// A friend row: FriendItem with the division sprite and its "DivisionLabel" child.
