@@ -10,6 +10,8 @@ public static class TestHost
 	public static string Boot(string data = null)
 	{
 		data = data ?? Directory.CreateTempSubdirectory("game").FullName;
+		// A start is a new process: the game's cache of loaded objects begins empty (each data folder reuses the same ids).
+		ParseClass.loadedParseObjects.Clear();
 		HostProgram.Boot(data);
 		Engine.Frame();
 		return data;
