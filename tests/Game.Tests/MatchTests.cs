@@ -11,50 +11,9 @@ public class MatchTests
 {
 	string data;
 
-	/// A guest signs up through the login screens, makes a team and saves its shield. A guest who has
-	/// made the tutorial has it marked in the store. Returns the guest's log-in.
-	string[] NewGuest(string nickname, bool tutorialMade)
-	{
-		if (data == null) data = TestHost.Boot();
-		else
-		{
-			foreach (string key in new[] { "login_type", "guest_username", "guest_password" }) PlayerPrefs.DeleteKey(key);
-			TestHost.Boot(data);
-		}
-		Engine.Run(5f);
-		UnityEngine.Object.FindObjectOfType<LoginScreen>().GuestLogin();
-		Engine.Run(1f);
-		NicknameScreen nick = UnityEngine.Object.FindObjectOfType<NicknameScreen>();
-		nick.inputNickname.value = nickname;
-		Engine.Run(1f);
-		nick.AcceptButton();
-		Engine.Run(3f);
-		TeamCreationScreen team = UnityEngine.Object.FindObjectOfType<TeamCreationScreen>();
-		team.inputTeamName.value = nickname + " FC";
-		Engine.Run(1f);
-		team.Accept();
-		Engine.Run(3f);
-		UnityEngine.Object.FindObjectOfType<CustomizeShieldScreen>().SaveShield();
-		Engine.Run(3f);
-		Assert.True(CloudFunctions.FindMyTeam().ContainsKey("shield"));
+	string[] NewGuest(string nickname, bool tutorialMade) { return TestHost.NewGuest(ref data, nickname, tutorialMade); }
 
-		if (tutorialMade)
-		{
-			ParseUser user = CloudFunctions.Me();
-			user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
-			ServerStore.Save(user);
-		}
-		return new[] { PlayerPrefs.GetString("guest_username"), PlayerPrefs.GetString("guest_password") };
-	}
-
-	/// The next start of the game, logged in as that guest.
-	void LogIn(string[] guest)
-	{
-		PlayerPrefs.SetString("guest_username", guest[0]);
-		PlayerPrefs.SetString("guest_password", guest[1]);
-		TestHost.Boot(data);
-		Engine.Run(10f);
-	}
+	void LogIn(string[] guest) { TestHost.LogIn(data, guest); }
 
 	/// The menu starts the match of that type; one move a turn keeps it short.
 	GameManager StartMatch(MatchManager.MatchType type)
@@ -66,21 +25,21 @@ public class MatchTests
 		return GameManager.Instance;
 	}
 
-	static void RunUntil(Func<bool> done, float seconds = 60f)
+	internal static void RunUntil(Func<bool> done, float seconds = 60f)
 	{
 		for (float t = 0; t < seconds && !done(); t += 0.5f) Engine.Run(0.5f);
 		Assert.True(done());
 	}
 
 	/// The user's moves (the first one that lines up tiles) and shots until done.
-	static void Play(Func<bool> done, float seconds = 900f)
+	internal static void Play(Func<bool> done, float seconds = 900f)
 	{
 		for (float t = 0; t < seconds && !done(); t += 0.5f)
 		{
 			LevelManager board = LevelManager.Instance;
-			for (int i = 0; i < 60 && GameManager.Instance.IsMyTurn() && board.state == LevelManager.BoardState.Idle; i++)
+			for (int i = 0; board != null && i < 60 && GameManager.Instance.IsMyTurn() && board.state == LevelManager.BoardState.Idle; i++)
 				board.Swap(i % 6, i / 6 % 5, i % 6 + (i < 30 ? 1 : 0), i / 6 % 5 + (i < 30 ? 0 : 1));
-			if (GameManager.Instance.isUserShooting) GameManager.Instance.GetComponent<PvEMatchManager>().Shoot();
+			if (GameManager.Instance != null && GameManager.Instance.isUserShooting) GameManager.Instance.GetComponent<PvEMatchManager>().Shoot();
 			Engine.Run(0.5f);
 		}
 		Assert.True(done());

@@ -12,43 +12,10 @@ public class MultiplayerTests
 	static readonly string[] Colors = { "green", "red", "blue", "yellow", "purple" };
 	string data;
 
-	/// A guest signs up through the login screens, makes its team and shield, and has made the tutorial. Returns its log-in.
-	string[] NewGuest(string nickname)
-	{
-		if (data == null) data = TestHost.Boot();
-		else
-		{
-			foreach (string key in new[] { "login_type", "guest_username", "guest_password" }) PlayerPrefs.DeleteKey(key);
-			TestHost.Boot(data);
-		}
-		Engine.Run(5f);
-		UnityEngine.Object.FindObjectOfType<LoginScreen>().GuestLogin();
-		Engine.Run(1f);
-		NicknameScreen nick = UnityEngine.Object.FindObjectOfType<NicknameScreen>();
-		nick.inputNickname.value = nickname;
-		Engine.Run(1f);
-		nick.AcceptButton();
-		Engine.Run(3f);
-		TeamCreationScreen team = UnityEngine.Object.FindObjectOfType<TeamCreationScreen>();
-		team.inputTeamName.value = nickname + " FC";
-		Engine.Run(1f);
-		team.Accept();
-		Engine.Run(3f);
-		UnityEngine.Object.FindObjectOfType<CustomizeShieldScreen>().SaveShield();
-		Engine.Run(3f);
-		ParseUser user = CloudFunctions.Me();
-		user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
-		ServerStore.Save(user);
-		return new[] { PlayerPrefs.GetString("guest_username"), PlayerPrefs.GetString("guest_password") };
-	}
+	/// A guest made through the login screens, its tutorial made. Returns its log-in.
+	string[] NewGuest(string nickname) { return TestHost.NewGuest(ref data, nickname, true); }
 
-	void LogIn(string[] guest)
-	{
-		PlayerPrefs.SetString("guest_username", guest[0]);
-		PlayerPrefs.SetString("guest_password", guest[1]);
-		TestHost.Boot(data);
-		Engine.Run(10f);
-	}
+	void LogIn(string[] guest) { TestHost.LogIn(data, guest); }
 
 	/// The stored row now (a start reads the store again).
 	static ParseObject Row(ParseObject o) { return ServerStore.Get(o.ClassName, o.ObjectId); }
@@ -87,25 +54,9 @@ public class MultiplayerTests
 		return match;
 	}
 
-	static void RunUntil(Func<bool> done, float seconds = 60f)
-	{
-		for (float t = 0; t < seconds && !done(); t += 0.5f) Engine.Run(0.5f);
-		Assert.True(done());
-	}
+	static void RunUntil(Func<bool> done, float seconds = 60f) { MatchTests.RunUntil(done, seconds); }
 
-	/// The user's moves (the first one that lines up tiles) and shots until done.
-	static void Play(Func<bool> done, float seconds = 300f)
-	{
-		for (float t = 0; t < seconds && !done(); t += 0.5f)
-		{
-			LevelManager board = LevelManager.Instance;
-			for (int i = 0; board != null && i < 60 && GameManager.Instance.IsMyTurn() && board.state == LevelManager.BoardState.Idle; i++)
-				board.Swap(i % 6, i / 6 % 5, i % 6 + (i < 30 ? 1 : 0), i / 6 % 5 + (i < 30 ? 0 : 1));
-			if (GameManager.Instance != null && GameManager.Instance.isUserShooting) GameManager.Instance.GetComponent<PvEMatchManager>().Shoot();
-			Engine.Run(0.5f);
-		}
-		Assert.True(done());
-	}
+	static void Play(Func<bool> done) { MatchTests.Play(done, 300f); }
 
 	/// What the multiplayer list does for an active match: its type decides the match manager.
 	GameManager Enter(ParseObject match)

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Parse;
+using Parse.Server;
 using UnityEngine;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +18,51 @@ public static class TestHost
 		HostProgram.Boot(data);
 		Engine.Frame();
 		return data;
+	}
+
+	/// A guest signs up through the login screens, makes a team and saves its shield. A guest who has
+	/// made the tutorial has it marked in the store. Returns the guest's log-in; data is the folder, a fresh one when null.
+	public static string[] NewGuest(ref string data, string nickname, bool tutorialMade)
+	{
+		if (data == null) data = Boot();
+		else
+		{
+			foreach (string key in new[] { "login_type", "guest_username", "guest_password" }) PlayerPrefs.DeleteKey(key);
+			Boot(data);
+		}
+		Engine.Run(5f);
+		UnityEngine.Object.FindObjectOfType<LoginScreen>().GuestLogin();
+		Engine.Run(1f);
+		NicknameScreen nick = UnityEngine.Object.FindObjectOfType<NicknameScreen>();
+		nick.inputNickname.value = nickname;
+		Engine.Run(1f);
+		nick.AcceptButton();
+		Engine.Run(3f);
+		TeamCreationScreen team = UnityEngine.Object.FindObjectOfType<TeamCreationScreen>();
+		team.inputTeamName.value = nickname + " FC";
+		Engine.Run(1f);
+		team.Accept();
+		Engine.Run(3f);
+		UnityEngine.Object.FindObjectOfType<CustomizeShieldScreen>().SaveShield();
+		Engine.Run(3f);
+		Assert.True(CloudFunctions.FindMyTeam().ContainsKey("shield"));
+
+		if (tutorialMade)
+		{
+			ParseUser user = CloudFunctions.Me();
+			user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
+			ServerStore.Save(user);
+		}
+		return new[] { PlayerPrefs.GetString("guest_username"), PlayerPrefs.GetString("guest_password") };
+	}
+
+	/// The next start of the game, logged in as that guest.
+	public static void LogIn(string data, string[] guest)
+	{
+		PlayerPrefs.SetString("guest_username", guest[0]);
+		PlayerPrefs.SetString("guest_password", guest[1]);
+		TestHost.Boot(data);
+		Engine.Run(10f);
 	}
 }
 
