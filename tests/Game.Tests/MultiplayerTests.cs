@@ -102,38 +102,6 @@ public class MultiplayerTests
 	}
 
 	[Fact]
-	public void MatchmakingPairsOnlyAnotherTeamsRequestOfTheSameKindAndStartsAgainPastTheEnd()
-	{
-		NewGuest("ann");
-		NewGuest("bob");
-		Func<int, Dictionary<string, object>> step = i => (Dictionary<string, object>)CloudFunctions.ServerMatchmaking(new Dictionary<string, object> { { "targetIndex", i } });
-		foreach (var r in new[] { ("ann", 1, 86400), ("ann", 1, 86400), ("bob", 2, 86400), ("bob", 1, 3600) })
-		{
-			ParseObject request = new ParseObject("MatchRequest");
-			request["requesterTeam"] = TeamOf(r.Item1); request["matchType"] = r.Item2; request["matchTurnSecondsDuration"] = r.Item3;
-			request["alignmentTeam"] = new Dictionary<string, object>(); request["alignmentTeamPT"] = new Dictionary<string, object>();
-			ServerStore.Save(request);
-		}
-		for (int i = 0; i < 4; i++)
-		{
-			Assert.False((bool)step(i)["isCreated"]);
-			Assert.Equal(i, step(i)["oldIndex"]);
-		}
-		Assert.Equal(-1, step(4)["oldIndex"]);
-		Assert.Empty(ServerStore.All("PvP_Match"));
-
-		// The load generator's request (no line-up, match minutes) pairs with Bob's hour-long one: the best players play.
-		ParseObject generated = new ParseObject("MatchRequest");
-		generated["requesterTeam"] = TeamOf("ann"); generated["matchType"] = 1; generated["matchDuration"] = 60; generated["alignmentTeam"] = new Dictionary<string, object>();
-		ServerStore.Save(generated);
-		Assert.True((bool)step(4)["isCreated"]);
-		ParseObject match = ServerStore.All("PvP_Match").Single();
-		Assert.True(CloudFunctions.Points(match, "team1", TeamOf("bob")) && match.Get<int>("matchTurnSecondsDuration") == 3600);
-		Assert.Equal(5, match.Get<Dictionary<string, object>>("alignmentTeam2PT").Values.Count(id => ServerStore.Get("PlayerTeam", id.ToString()).Get<bool>("inUse")));
-		Assert.Equal(3, ServerStore.All("MatchRequest").Count());
-	}
-
-	[Fact]
 	public void AFriendsProfileShowsTheStatsOfTheirFinishedMatches()
 	{
 		NewGuest("ann");

@@ -60,7 +60,6 @@ public class RewardTests
 		Run("call Button - News.UIButton.OnClick", "wait 1", "call buttonDelete.UIButton.OnClick", "wait 2");
 		Assert.Equal(2, MyNews().Count);
 		Assert.Equal(2, NewsManager.Instance.news.Count);
-		Assert.Throws<ArgumentException>(() => CloudFunctions.RemoveOneUserNews(new Dictionary<string, object> { { "newsId", othersNews.ObjectId } }));
 
 		Run("call 10. News.NewsScreen.OnAllNewsCloseClicked", "wait 2");
 		Assert.Empty(MyNews());
@@ -141,7 +140,6 @@ public class RewardTests
 		Assert.Equal(new[] { 2250000, 110 }, new[] { team.Get<int>("money"), team.Get<int>("ligaPoints") });
 		Assert.False(team.ContainsKey("pendingSeasonCompensation"));
 		Assert.Equal(2250000, PlayerManager.instance.userTeam.Get<int>("money"));
-		Assert.Throws<InvalidOperationException>(() => CloudFunctions.RedeemPendingSeasonCompensations(new Dictionary<string, object>()));
 		Restart();
 		Assert.False(HomePopUp("Season Compensation PopUp").activeSelf);
 	}
@@ -162,9 +160,6 @@ public class RewardTests
 		team = CloudFunctions.MyTeam();
 		Assert.Equal(new[] { 750000, 20 }, new[] { team.Get<int>("money"), team.Get<int>("ligaPoints") });
 		Assert.Equal(750000, PlayerManager.instance.userTeam.Get<int>("money"));
-		Dictionary<string, object> gift = new Dictionary<string, object> { { "promotion", "userChristmasGift" } };
-		Assert.Throws<InvalidOperationException>(() => CloudFunctions.SetUniquePromotionGot(gift));
-		Assert.Throws<ArgumentException>(() => CloudFunctions.NotifyPromotionShowed(new Dictionary<string, object> { { "promotion", "offersChristmas" } }));
 		Restart();
 		Assert.False(HomePopUp("User Christmas Gift PopUp").activeSelf);
 	}

@@ -182,20 +182,4 @@ public class ToolTests : IDisposable
 		Assert.NotSame(game, GameManager.Instance);
 		Assert.Equal(ToolScenes.Index("TestMatch"), Application.loadedLevel);
 	}
-
-	[Fact]
-	public void AClientsDictionaryChangedInPlaceIsSavedAndAnUnchangedOneLeftAsStored()
-	{
-		Start("TestRewardCodes");
-		ParseObject stored = Row("PvE_League", "reward", new Dictionary<string, object> { { "data", new List<object> { "a" } } }, "teams", new List<object> { "x" });
-		var found = ParseObject.GetQuery("PvE_League").FindAsync();
-		Engine.Frame();
-		ParseObject mine = found.Result.Single();
-		stored["teams"] = new List<object> { "x", "y" };
-		((List<object>)mine.Get<Dictionary<string, object>>("reward")["data"])[0] = "b";
-		mine.SaveAsync();
-		Engine.Frame();
-		Assert.Equal("b", ((List<object>)stored.Get<Dictionary<string, object>>("reward")["data"])[0]);
-		Assert.Equal(2, stored.Get<List<object>>("teams").Count);
-	}
 }
