@@ -28,10 +28,7 @@ public static class MenuScene
 		Keep<PushNotificationsAndroid>("PushManager").gameObject.AddComponent<PushManager>();
 		LoginManager login = Keep<LoginManager>();
 		GenericStoreManager store = Keep<GenericStoreManager>();
-		AudioManager audio = Keep<AudioManager>();
-		audio.LoopedAudioSource = new List<AudioSource>();
-		foreach (var f in typeof(AudioManager).GetFields().Where(f => f.FieldType == typeof(MyAudioClip)))
-			f.SetValue(audio, new MyAudioClip { clip = new AudioClip { name = f.Name } });
+		AudioManager audio = Sounds(Keep<AudioManager>());
 		VersionManager version = Keep<VersionManager>();
 		version.gameObjectParseProd = ParseBackend("Parse Prod", version);
 		version.gameObjectParsePre = ParseBackend("Parse Pre", version);
@@ -431,6 +428,15 @@ public static class MenuScene
 	}
 
 	/// A manager on its own root, kept across loads as the game's persistent services are.
+	/// The sounds' manager with a named clip in each of its sound fields.
+	public static AudioManager Sounds(AudioManager audio)
+	{
+		audio.LoopedAudioSource = new List<AudioSource>();
+		foreach (var f in typeof(AudioManager).GetFields().Where(f => f.FieldType == typeof(MyAudioClip)))
+			f.SetValue(audio, new MyAudioClip { clip = new AudioClip { name = f.Name } });
+		return audio;
+	}
+
 	static T Keep<T>(string name = null) where T : Component
 	{
 		T c = Root(name ?? typeof(T).Name).AddComponent<T>();

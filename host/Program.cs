@@ -77,15 +77,13 @@ public static class HostProgram
 
 	static IEnumerable<GameObject> Active() { return Engine.Objects.Where(g => g.activeInHierarchy); }
 
-	/// Runs a tap's handler: <GameObject name>.<Component>.<Method> [arguments]; of buttons of one name, a tap finds an enabled one.
+	/// Runs a tap's handler: <GameObject name>.<Component>.<Method> [arguments].
 	public static void Call(string spec)
 	{
 		var m = Regex.Match(spec, @"^(.*?)\.(\w+)\.(\w+)(?:\s+(.*))?$");
 		if (!m.Success) throw new ArgumentException("use: call <GameObject>.<Component>.<Method> [arguments]");
-		string goName = m.Groups[1].Value, compName = m.Groups[2].Value, method = m.Groups[3].Value;
-		Component target = Active().Where(g => g.name == goName).SelectMany(g => g.GetComponents<Component>())
-			.Where(c => c.GetType().Name == compName || c.GetType().BaseType.Name == compName).OrderBy(c => c is UIButton && !((UIButton)c).isEnabled).FirstOrDefault();
-		if (target == null) throw new ArgumentException("no active " + goName + " with " + compName);
+		string compName = m.Groups[2].Value, method = m.Groups[3].Value;
+		Component target = Target(m.Groups[1].Value, compName);
 		string[] args = m.Groups[4].Success ? Regex.Matches(m.Groups[4].Value, @"""([^""]*)""(?= |$)|""(.*)""$|([^ ]+)").Select(a => a.Groups[1].Success ? a.Groups[1].Value : a.Groups[2].Success ? a.Groups[2].Value : a.Groups[3].Value).ToArray() : new string[0];
 		MethodInfo mi = null;
 		for (System.Type t = target.GetType(); t != null && mi == null; t = t.BaseType)
@@ -99,6 +97,15 @@ public static class HostProgram
 				: ps[i].ParameterType == typeof(GameObject) ? target.gameObject : ps[i].HasDefaultValue ? ps[i].DefaultValue : null;
 		object r = mi.Invoke(target, values);
 		if (r is System.Collections.IEnumerator) ((MonoBehaviour)target).StartCoroutine((System.Collections.IEnumerator)r);
+	}
+
+	/// The component of that type (or base type) on an active object of that name; of buttons of one name, an enabled one.
+	public static Component Target(string goName, string compName)
+	{
+		Component target = Active().Where(g => g.name == goName).SelectMany(g => g.GetComponents<Component>())
+			.Where(c => c.GetType().Name == compName || c.GetType().BaseType.Name == compName).OrderBy(c => c is UIButton && !((UIButton)c).isEnabled).FirstOrDefault();
+		if (target == null) throw new ArgumentException("no active " + goName + " with " + compName);
+		return target;
 	}
 
 	static bool IsDelegate(ParameterInfo p) { return typeof(Delegate).IsAssignableFrom(p.ParameterType); }

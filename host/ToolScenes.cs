@@ -42,10 +42,7 @@ public static class ToolScenes
 		int space = spec.IndexOf(' ');
 		string[] path = (space < 0 ? spec : spec.Substring(0, space)).Split('.');
 		if (space < 0 || path.Length < 3) throw new ArgumentException("use: set <GameObject>.<Component>.<field> <value>");
-		string goName = string.Join(".", path.Take(path.Length - 2));
-		Component c = Engine.Objects.Where(g => g.activeInHierarchy && g.name == goName).Select(g => g.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == path[path.Length - 2]))
-			.FirstOrDefault(x => x != null);
-		if (c == null) throw new ArgumentException("no active " + goName + " with " + path[path.Length - 2]);
+		Component c = HostProgram.Target(string.Join(".", path.Take(path.Length - 2)), path[path.Length - 2]);
 		FieldInfo f = c.GetType().GetField(path[path.Length - 1], BindingFlags.Instance | BindingFlags.Public);
 		if (f == null) throw new ArgumentException(c.GetType().Name + " has no field " + path[path.Length - 1]);
 		f.SetValue(c, System.Convert.ChangeType(spec.Substring(space + 1), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
@@ -136,10 +133,7 @@ public static class ToolScenes
 	/// The match scene with GameManager.isTesting set: a local test match, no server; the sounds' manager when the menu's is not there.
 	static void TestMatch()
 	{
-		AudioManager audio = SceneTools.Add<AudioManager>("AudioManager");
-		audio.LoopedAudioSource = new System.Collections.Generic.List<AudioSource>();
-		foreach (FieldInfo f in typeof(AudioManager).GetFields().Where(f => f.FieldType == typeof(MyAudioClip)))
-			f.SetValue(audio, new MyAudioClip { clip = new AudioClip { name = f.Name } });
+		MenuScene.Sounds(SceneTools.Add<AudioManager>("AudioManager"));
 		MatchScene.Build();
 		UnityEngine.Object.FindObjectOfType<GameManager>().isTesting = true;
 	}
