@@ -13,5 +13,4 @@ public class PushNotificationsAndroid : MonoBehaviour
 	{
 		if (OnPushNotificationReceived != null) OnPushNotificationReceived(payload);
 	}
-
 }
