@@ -38,10 +38,8 @@ namespace Parse.Server
 			ParseObject team = MyTeam();
 			ParseObject row = MyPlayer(team, Param<string>(parameters, "playerTeam"));
 			string drink = Tiers[MasterOf(row).Get<int>("type")] + "_isotonic";
-			Dictionary<string, object> inventory = team.ContainsKey("inventory") ? new Dictionary<string, object>(team.Get<Dictionary<string, object>>("inventory")) : new Dictionary<string, object>();
-			if (!inventory.ContainsKey(drink) || Convert.ToInt32(inventory[drink]) <= 0) throw new InvalidOperationException("no " + drink + " in the inventory");
-			inventory[drink] = Convert.ToInt32(inventory[drink]) - 1;
-			team["inventory"] = inventory;
+			if (ItemBalance(team, drink) <= 0) throw new InvalidOperationException("no " + drink + " in the inventory");
+			GrantItem(team, drink, -1);
 			row["fatigue"] = MaxFatigue;
 			ServerStore.Save(team);
 			ServerStore.Save(row);

@@ -96,11 +96,7 @@ namespace Parse.Server
 		static void UpdateTable(ParseObject league)
 		{
 			List<ParseObject> played = PlayedMatches(league).ToList();
-			int mine = played.Sum(m => {
-				int g = m.Get<int>("goalsTeam1").CompareTo(m.Get<int>("goalsTeam2"));
-				int r = g != 0 ? g : m.Get<int>("pointsTeam1").CompareTo(m.Get<int>("pointsTeam2"));
-				return r > 0 ? 3 : r == 0 ? 1 : 0;
-			});
+			int mine = played.Sum(m => Result(m, 1) > 0 ? 3 : Result(m, 1) == 0 ? 1 : 0);
 			List<Dictionary<string, object>> table = league.Get<List<object>>("teams").Select(t => new Dictionary<string, object>((IDictionary<string, object>)t)).ToList();
 			foreach (Dictionary<string, object> row in table)
 			{

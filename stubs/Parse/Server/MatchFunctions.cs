@@ -224,6 +224,13 @@ namespace Parse.Server
 			throw new InvalidOperationException("the caller's team does not play this match");
 		}
 
+		/// A played match's result for that side: above 0 a win, 0 a draw; goals decide, then puzzle points.
+		static int Result(ParseObject match, int side)
+		{
+			int goals = match.Get<int>("goalsTeam" + side).CompareTo(match.Get<int>("goalsTeam" + (3 - side)));
+			return goals != 0 ? goals : match.Get<int>("pointsTeam" + side).CompareTo(match.Get<int>("pointsTeam" + (3 - side)));
+		}
+
 		static bool IsLineUp(IDictionary<string, object> lineUp)
 		{
 			return lineUp != null && LineUpColors.All(c => lineUp.ContainsKey(c) && lineUp[c] != null && ServerStore.Get("PlayerMaster", lineUp[c].ToString()) != null);
@@ -294,8 +301,7 @@ namespace Parse.Server
 		/// (the winner's pvpReward), elo for an official match.
 		static void Finish(ParseObject match, int endingType)
 		{
-			int goals = match.Get<int>("goalsTeam1").CompareTo(match.Get<int>("goalsTeam2"));
-			int result = goals != 0 ? goals : match.Get<int>("pointsTeam1").CompareTo(match.Get<int>("pointsTeam2"));
+			int result = Result(match, 1);
 			int reward = Math.Max(match.ContainsKey("pvpReward") ? match.Get<int>("pvpReward") : 0, 1000);
 			bool official = match.Get<int>("matchType") == 2 || match.Get<int>("matchType") == 5;
 			match["status"] = 3; match["endDate"] = DateTime.UtcNow; match["endingType"] = endingType;

@@ -48,9 +48,7 @@ namespace Parse.Server
 			List<object> played = new List<object>();
 			foreach (ParseObject match in ServerStore.All("PvP_Match").Where(m => m.Get<int>("status") == 3 && (Points(m, "team1", team) || Points(m, "team2", team))))
 			{
-				int side = Side(match, team), other = 3 - side;
-				int result = match.Get<int>("goalsTeam" + side).CompareTo(match.Get<int>("goalsTeam" + other));
-				if (result == 0) result = match.Get<int>("pointsTeam" + side).CompareTo(match.Get<int>("pointsTeam" + other));
+				int side = Side(match, team), result = Result(match, side);
 				goals += match.Get<int>("goalsTeam" + side);
 				if (result > 0) victories++;
 				if (result < 0) defeats++;

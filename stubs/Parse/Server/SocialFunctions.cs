@@ -80,9 +80,7 @@ namespace Parse.Server
 			if (amount != 1 || !ServerStore.All("VirtualStoreElementMaster").Any(e => e["itemId"] as string == item && e["itemType"] as string == "EnergyDrink"))
 				throw new ArgumentException("not a gift");
 			if (!team.ContainsKey("todayRemainingFBReplies") || team.Get<int>("todayRemainingFBReplies") <= 0) throw new InvalidOperationException("no more gifts today");
-			Dictionary<string, object> inventory = team.ContainsKey("inventory") ? new Dictionary<string, object>(team.Get<Dictionary<string, object>>("inventory")) : new Dictionary<string, object>();
-			inventory[item] = (inventory.ContainsKey(item) ? Convert.ToInt32(inventory[item]) : 0) + amount;
-			team["inventory"] = inventory;
+			GrantItem(team, item, amount);
 			team["todayRemainingFBReplies"] = team.Get<int>("todayRemainingFBReplies") - 1;
 			ServerStore.Save(team);
 			return new Dictionary<string, object> { { "userTeam", team } };
