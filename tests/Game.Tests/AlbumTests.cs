@@ -14,10 +14,7 @@ public class AlbumTests
 	/// A guest's second start up to the album; edit changes the team (and its cards) in the store before it.
 	void OpenAlbum(Action edit)
 	{
-		string data = StartUpTests.FirstStart();
-		ParseUser user = CloudFunctions.Me();
-		user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
-		ServerStore.Save(user);
+		string data = StartUpTests.FirstStart(true);
 		team = CloudFunctions.MyTeam();
 		edit();
 		ServerStore.Save(team);

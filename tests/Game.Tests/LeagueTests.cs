@@ -21,13 +21,7 @@ public class LeagueTests
 	/// A new guest's first start, up to home after the shield; the tutorial is marked made.
 	void NewGuest()
 	{
-		data = TestHost.Boot();
-		Run("wait 10", "call 2. Login.LoginScreen.GuestLogin", "wait 2", "type inputNickname Lucas", "wait 2",
-			"call Manager Creation PopUp.NicknameScreen.AcceptButton", "wait 5", "type inputTeamName Lucas FC", "wait 1",
-			"call Team Creation PopUp.TeamCreationScreen.Accept", "wait 10", "call 18. Customize Shield.CustomizeShieldScreen.SaveShield", "wait 5");
-		ParseUser user = CloudFunctions.Me();
-		user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
-		ServerStore.Save(user);
+		data = StartUpTests.FirstStart(true);
 	}
 
 	/// The next start of the game, logged in by itself.
@@ -82,7 +76,7 @@ public class LeagueTests
 
 		ContinueLeagueScreen screen = Panel("4. Single Player").GetComponent<ContinueLeagueScreen>();
 		Assert.True(screen.gameObject.activeSelf);
-		TeamItem mine = screen.teamItems.Single(t => t.labelName.text == "Lucas FC");
+		TeamItem mine = screen.teamItems.Single(t => t.labelName.text == "Rayo FC");
 		Assert.Equal(new[] { "3", "9000" }, new[] { mine.labelPoints.text, mine.labelScores.text });
 		Assert.All(screen.teamItems, t => Assert.Equal(t == mine ? mine.colorUser : Color.white, t.labelName.color));
 		WeekBarHandler weeks = screen.GetComponentInChildren<WeekBarHandler>();

@@ -13,13 +13,8 @@ public class RewardTests
 	/// A guest made through the login screens, its tutorial made and today's reward taken, so the next start goes home.
 	void NewGuest()
 	{
-		data = TestHost.Boot();
-		foreach (string line in new[] { "wait 10", "call 2. Login.LoginScreen.GuestLogin", "wait 2", "type inputNickname Rosa", "wait 2",
-			"call Manager Creation PopUp.NicknameScreen.AcceptButton", "wait 5", "type inputTeamName Rosa FC", "wait 1",
-			"call Team Creation PopUp.TeamCreationScreen.Accept", "wait 10", "call 18. Customize Shield.CustomizeShieldScreen.SaveShield", "wait 5" })
-			Assert.Equal("", HostProgram.Execute(line));
+		data = StartUpTests.FirstStart(true);
 		ParseUser me = CloudFunctions.Me();
-		me["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
 		me["lastDailyRewardDate"] = DateTime.UtcNow;
 		me["dailyRewardsCollected"] = 1;
 		ServerStore.Save(me);

@@ -15,11 +15,8 @@ public class ShopTests
 
 	static void OpenShop()
 	{
-		TestHost.Boot();
-		Run("wait 10", "call 2. Login.LoginScreen.GuestLogin", "wait 2", "type inputNickname Pepe", "wait 2",
-			"call Manager Creation PopUp.NicknameScreen.AcceptButton", "wait 5", "type inputTeamName Rayo FC", "wait 1",
-			"call Team Creation PopUp.TeamCreationScreen.Accept", "wait 10", "call 18. Customize Shield.CustomizeShieldScreen.SaveShield", "wait 5",
-			"call Button - Store.UIButton.OnClick", "wait 1");
+		StartUpTests.FirstStart();
+		Run("call Button - Store.UIButton.OnClick", "wait 1");
 	}
 
 	static void Buy(string packId) { Run("call " + packId + ".StoreItem.BuyPack", "wait 1", "call Buy Confirmation PopUp.BuyConfirmation.OnConfirmClicked", "wait 3"); }

@@ -7,13 +7,20 @@ using UnityEngine;
 // The first start as a guest up to the saved shield, and the automatic login of the next start.
 public class StartUpTests
 {
-	internal static string FirstStart()
+	/// A guest's first start up to home after the shield; a guest who has made the tutorial has it marked in the store.
+	internal static string FirstStart(bool tutorialMade = false)
 	{
 		string data = TestHost.Boot();
 		foreach (string line in new[] { "wait 10", "call 2. Login.LoginScreen.GuestLogin", "wait 2", "type inputNickname Pepe", "wait 2",
 			"call Manager Creation PopUp.NicknameScreen.AcceptButton", "wait 5", "type inputTeamName Rayo FC", "wait 1",
 			"call Team Creation PopUp.TeamCreationScreen.Accept", "wait 10", "call 18. Customize Shield.CustomizeShieldScreen.SaveShield", "wait 5" })
 			Assert.Equal("", HostProgram.Execute(line));
+		if (tutorialMade)
+		{
+			ParseUser user = CloudFunctions.Me();
+			user["tutorialFlags"] = new Dictionary<string, object> { { "matchTutorialMade", true } };
+			ServerStore.Save(user);
+		}
 		return data;
 	}
 
