@@ -212,6 +212,8 @@ public static class MenuScene
 		// Daily reward: six reward tiles under one parent.
 		daily.panelHomeScreen = P(home); daily.loadingPopup = loadingPopup;
 		daily.transformRewards = Make("Rewards", daily.transform).transform;
+		daily.buttonCollect = Add<UIButton>("buttonCollect", daily.transform);
+		daily.buttonCollect.onClick.Add(new EventDelegate(daily, "ContinueButton"));
 		for (int i = 1; i <= 6; i++) Add<DailyRewardItem>("Reward " + i, daily.transformRewards);
 
 		// League: start screen with three reward cards, and the single-player panel with its map, week bar, table and popups.

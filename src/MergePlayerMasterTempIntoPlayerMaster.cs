@@ -588,11 +588,6 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
 
             if( diff < minValue )
             {
-                // The reference value moves to each new best, so later candidates are compared
-                // with the last chosen one, not with the original; for example with original 100,
-                // candidates 90 then 82 give diffs 10 then 8, and 82 wins though it is 18 away
-                // from 100.
-                previousMarketValue = maxValue;
                 minValue = diff;
                 finalMaster = candidate.ObjectId;
             }

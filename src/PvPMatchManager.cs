@@ -143,7 +143,7 @@ public class PvPMatchManager : PvEMatchManager {
 	protected virtual bool IsOver()
 	{
 		PvpMatch match = (PvpMatch)game.currentMatch;
-		return match.ended || match.turn <= 0 || (match.isMyTurn && match.myRemainingTime.TotalSeconds <= 0) || (match.isOpponentTurn && match.opponentRemainingTime.TotalSeconds <= 0);
+		return match.ended || match.turn <= 0 || match.parseObject.Get<int>("status") == (int)PvPMatchParseClass.Status.finished || (match.isMyTurn && match.myRemainingTime.TotalSeconds <= 0) || (match.isOpponentTurn && match.opponentRemainingTime.TotalSeconds <= 0);
 	}
 
 	protected virtual int MovementsOfTurn()

@@ -43,7 +43,7 @@ namespace Parse
 
 		public static Task LinkAsync(ParseUser user, string userId, string accessToken, DateTime expiration)
 		{
-			return ParseTasks.Later(() => ServerStore.FacebookLogIn(user, userId, accessToken, expiration));
+			return ParseTasks.Later(() => ServerStore.FacebookLogIn(user ?? throw new ParseException("no user to link"), userId, accessToken, expiration));
 		}
 	}
 }

@@ -19,7 +19,7 @@ public class AlbumTests
 		edit();
 		ServerStore.Save(team);
 		TestHost.Boot(data);
-		Run("wait 15", "call 19. DailyRewardCode.DailyRewardScreen.ContinueButton", "wait 5", "call 3. Home.HomeScreen.GoToAlbum", "wait 5");
+		Run("wait 15", "call buttonCollect.UIButton.OnClick", "wait 5", "call 3. Home.HomeScreen.GoToAlbum", "wait 5");
 		team = CloudFunctions.MyTeam();
 		if (card != null) card = ServerStore.Get("PlayerTeam", card.ObjectId);
 	}

@@ -136,7 +136,7 @@ public class MultiplayerTests
 		ServerStore.Save(friendship);
 
 		LogIn(bob);
-		foreach (string line in new[] { "call 19. DailyRewardCode.DailyRewardScreen.ContinueButton", "wait 3", "call 3. Home.HomeScreen.GoToMultiPlayer", "wait 1",
+		foreach (string line in new[] { "call buttonCollect.UIButton.OnClick", "wait 3", "call 3. Home.HomeScreen.GoToMultiPlayer", "wait 1",
 			"call 9. Multiplayer.MultiplayerGamesScreen.GoToRanking" })
 			Assert.Equal("", HostProgram.Execute(line));
 		MultiplayerRankingScreen screen = UnityEngine.Object.FindObjectOfType<MultiplayerRankingScreen>();
@@ -156,7 +156,6 @@ public class MultiplayerTests
 	{
 		string[] ann = NewGuest("ann");
 		Assert.Equal(5, TeamOf("ann").Get<int>("todayRemainingFBReplies"));
-		LogIn(ann);
 		CloudFunctions.RedeemFacebookReply(new Dictionary<string, object> { { "itemId", "silver_isotonic" }, { "amount", 1 } });
 		Assert.Equal(1, Convert.ToInt32(TeamOf("ann").Get<Dictionary<string, object>>("inventory")["silver_isotonic"]));
 
@@ -165,6 +164,9 @@ public class MultiplayerTests
 		ParseUser user = CloudFunctions.Me();
 		user["lastLoginDate"] = DateTime.UtcNow.AddDays(-1);
 		ServerStore.Save(user);
+		ParseObject team = TeamOf("ann");
+		typeof(ParseObject).GetProperty("CreatedAt").SetValue(team, DateTime.UtcNow.AddDays(-1));
+		ServerStore.Save(team);
 		LogIn(ann);
 		Assert.Equal(5, PlayerManager.instance.userTeam.todayRemainingFBReplies);
 	}
@@ -194,6 +196,34 @@ public class MultiplayerTests
 	}
 
 	[Fact]
+	public void AGiveUpDuringTheRivalsReplayLeavesTheWinnerTheEndWithoutReplayingItsOwnTurn()
+	{
+		string[] ann = NewGuest("ann"), bob = NewGuest("bob");
+		foreach (int matchType in new[] { 1, 4 })
+		{
+			ParseObject match = NewMatch(TeamOf("ann"), TeamOf("bob"), matchType, 4, 2);
+			LogIn(bob);
+			Enter(match);
+			Play(() => Row(match).Get<int>("status") == 1);
+
+			// Ann gives up while Bob's turn is replayed.
+			LogIn(ann);
+			Enter(match);
+			foreach (string line in new[] { "call Button Exit.UIButton.OnClick", "call ExitMatchPopup.ExitMatchPopup.OnGiveUp", matchType == 1 ? "call ExitMatchPopup.ExitMatchPopup.OnPvPGiveUpConfirmation" : "" })
+				Assert.Equal("", HostProgram.Execute(line));
+			RunUntil(() => Application.loadedLevel == 1);
+
+			LogIn(bob);
+			GameManager game = Enter(match);
+			Assert.False(game.HaveInfoToRead());
+			RunUntil(() => EndMatchPopup.instance != null && EndMatchPopup.instance.gameObject.activeSelf, 120f);
+			Assert.Equal(Row(match).Get<int>("pointsTeam2"), game.currentMatch.myTeamPoints);
+			Assert.Equal(0, game.currentMatch.opponentTeamPoints);
+			Assert.Equal(3, game.currentMatch.myTeamGoals);
+		}
+	}
+
+	[Fact]
 	public void AFastMatchFromTheDataPlaysToItsEndOrIsLeft()
 	{
 		string[] ann = NewGuest("ann"), bob = NewGuest("bob");
@@ -203,6 +233,8 @@ public class MultiplayerTests
 		Enter(match);
 		Play(() => Row(match).Get<int>("status") == 2);
 		LogIn(bob);
+		ParseObject cm = MatchManager.instance.pvpMatches.Single(m => m.ObjectId == match.ObjectId);
+		Console.WriteLine("DBG2 " + string.Join(",", cm.Get<ParseObject>("team1").Keys) + " / " + string.Join(",", cm.Get<ParseObject>("team2").Keys));
 		GameManager game = Enter(match);
 		Assert.IsType<PvPFastMatchManager>(game.GetComponent<PvPMatchManager>());
 		Play(() => EndMatchPopup.instance != null && EndMatchPopup.instance.gameObject.activeSelf);

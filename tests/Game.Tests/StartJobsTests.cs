@@ -203,7 +203,7 @@ public class StartJobsTests
 		TestHost.Boot(data);
 		Run("wait 17");
 		Assert.True(Shown("19. DailyRewardCode"));
-		Run("call 19. DailyRewardCode.DailyRewardScreen.ContinueButton", "wait 3");
+		Run("call buttonCollect.UIButton.OnClick", "wait 3");
 		Assert.True(Shown("3. Home"));
 		Assert.False(Shown("19. DailyRewardCode"));
 		int money = CloudFunctions.FindMyTeam().Get<int>("money");
@@ -212,7 +212,7 @@ public class StartJobsTests
 		Run("call 3. Home.HomeScreen.GoToDailyReward", "wait 1");
 		Assert.True(Shown("19. DailyRewardCode"));
 		Assert.True(Shown("3. Home"));
-		Run("call 19. DailyRewardCode.DailyRewardScreen.ContinueButton", "wait 3");
+		Run("call buttonCollect.UIButton.OnClick", "wait 3");
 		Assert.False(Shown("19. DailyRewardCode"));
 		Assert.Equal(money, CloudFunctions.FindMyTeam().Get<int>("money"));
 	}

@@ -65,15 +65,22 @@ public class ToolTests : IDisposable
 	}
 
 	[Fact]
-	public void TheUserBecomesAnEmailAccountThroughTheImguiFieldAndButton()
+	public void TheUserBecomesAnEmailOrFacebookAccountThroughTheImguiFieldAndButtons()
 	{
 		Start("TestUpgradeAccount");
+		Run("press TestFacebook", "wait 0.5");
+		Assert.Equal("faulted", log.Last());
+		Assert.Empty(ServerStore.All("_User"));
+
 		ParseManager.instance.ParseSignUp("guest1", "pw", null);
 		Run("wait 0.2", "type test@test.com me@example.com", "press TestEmail", "wait 0.2");
 		ParseObject user = ServerStore.Get("_User", ParseUser.CurrentUser.ObjectId);
 		Assert.Equal("me@example.com", user["username"]);
 		Assert.Equal("Email", user["loginType"]);
 		Assert.Contains("UserSaved", log);
+		Run("press TestFacebook", "wait 0.5");
+		Assert.Equal("linked", log.Last());
+		Assert.True(user.Get<Dictionary<string, object>>("authData").ContainsKey("facebook"));
 		Assert.StartsWith("error: no enabled button", HostProgram.Execute("press Nothing"));
 	}
 
@@ -151,7 +158,9 @@ public class ToolTests : IDisposable
 			Run("press " + button, "wait 1");
 
 		Assert.True(gone.Get<bool>("discharged"));
-		Assert.NotEqual(gone.ObjectId, league.Get<Dictionary<string, object>>("reward")["data"] is List<object> data ? data[0] : null);
+		ParseObject replacement = ServerStore.Get("PlayerMaster", (string)((List<object>)league.Get<Dictionary<string, object>>("reward")["data"])[0]);
+		Func<ParseObject, double> gap = m => Math.Abs(m.Get<double>("marketValue") - gone.Get<double>("marketValue"));
+		Assert.Equal(ServerStore.All("PlayerMaster").Where(m => !m.Get<bool>("discharged")).Min(gap), gap(replacement));
 		Assert.Equal(2, league["processed"]);
 		ParseObject compensation = ServerStore.All("SeasonCompensation").Single();
 		Assert.Equal(500000.0, compensation.Get<double>("money"));

@@ -297,7 +297,7 @@ namespace Parse.Server
 			}
 		}
 
-		/// Closes a PvP match, left for the other side to read; endingType 0 played out, 1/2 team1/team2 gave up, 3/4 team1/team2 out of time. Money for both sides
+		/// Closes a PvP match, left for the other side to read (a last turn not yet read by them is not theirs to replay); endingType 0 played out, 1/2 team1/team2 gave up, 3/4 team1/team2 out of time. Money for both sides
 		/// (the winner's pvpReward), elo for an official match.
 		static void Finish(ParseObject match, int endingType)
 		{
@@ -305,7 +305,9 @@ namespace Parse.Server
 			int reward = Math.Max(match.ContainsKey("pvpReward") ? match.Get<int>("pvpReward") : 0, 1000);
 			bool official = match.Get<int>("matchType") == 2 || match.Get<int>("matchType") == 5;
 			match["status"] = 3; match["endDate"] = DateTime.UtcNow; match["endingType"] = endingType;
-			match["teamToRead"] = match.Get<ParseObject>("team" + (3 - Side(match, MyTeam()))).ObjectId;
+			string reader = match.Get<ParseObject>("team" + (3 - Side(match, MyTeam()))).ObjectId;
+			if (match.ContainsKey("teamToRead") && match["teamToRead"] as string != reader) match["lastInfoReady"] = false;
+			match["teamToRead"] = reader;
 			for (int side = 1; side <= 2; side++)
 			{
 				ParseObject team = match.Get<ParseObject>("team" + side);

@@ -129,7 +129,8 @@ namespace Parse.Server
 			return new Dictionary<string, object> { { "success", true }, { "players", recovered } };
 		}
 
-		/// The first log-in of a day counts a login day and gives the team the day's Facebook gifts (Parameters.dailyFBReplies).
+		/// The first log-in of a day counts a login day and gives the team the day's Facebook gifts (Parameters.dailyFBReplies;
+		/// a team made today has them from CreateTeam).
 		public static object RegisterLoginDate(IDictionary<string, object> parameters)
 		{
 			ParseUser me = Me();
@@ -139,8 +140,11 @@ namespace Parse.Server
 			if (newDay)
 			{
 				me["loginDays"] = (me.ContainsKey("loginDays") ? me.Get<int>("loginDays") : 0) + 1;
-				team["todayRemainingFBReplies"] = Settings().Get<int>("dailyFBReplies");
-				ServerStore.Save(team);
+				if (team.CreatedAt.Value.Date < now.Date)
+				{
+					team["todayRemainingFBReplies"] = Settings().Get<int>("dailyFBReplies");
+					ServerStore.Save(team);
+				}
 			}
 			me["lastLoginDate"] = now;
 			ServerStore.Save(me);
