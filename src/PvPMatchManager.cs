@@ -94,15 +94,15 @@ public class PvPMatchManager : PvEMatchManager {
 		{
 			yield return new WaitForSeconds(GameManager.refreshingTimerSeconds);
 
-			Task<ParseObject> fetch = record.FetchAsync();
+			Task<ParseObject> fetch = ParseObject.GetQuery(record.ClassName).Include("team1").Include("team2").GetAsync(record.ObjectId);
 			while(!fetch.IsCompleted)
 			{
 				yield return null;
 			}
 
-			if(pvpState == PvpState.OpponentTurn && !fetch.IsFaulted && (record.Get<int>("turn") != turn || record.Get<int>("status") == (int)PvPMatchParseClass.Status.finished))
+			if(pvpState == PvpState.OpponentTurn && !fetch.IsFaulted && (fetch.Result.Get<int>("turn") != turn || fetch.Result.Get<int>("status") == (int)PvPMatchParseClass.Status.finished))
 			{
-				game.gameObject.SendMessage("RefreshMatch", new Dictionary<string, object> { { "match", new PvPMatchParseClass(record) } });
+				game.gameObject.SendMessage("RefreshMatch", new Dictionary<string, object> { { "match", new PvPMatchParseClass(fetch.Result) } });
 				yield break;
 			}
 		}

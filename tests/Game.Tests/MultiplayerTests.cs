@@ -196,6 +196,21 @@ public class MultiplayerTests
 	}
 
 	[Fact]
+	public void AWaitingSidePlaysOnWhenTheRivalsTurnArrives()
+	{
+		NewGuest("ann");
+		string[] bob = NewGuest("bob");
+		ParseObject match = NewMatch(TeamOf("ann"), TeamOf("bob"), 1, 4, 2);
+		LogIn(bob);
+		GameManager game = Enter(match);
+		Play(() => Row(match).Get<int>("status") == 1);
+		ParseObject row = Row(match);
+		row["turn"] = 2; row["status"] = 2;
+		ServerStore.Save(row);
+		RunUntil(() => game.IsMyTurn());
+	}
+
+	[Fact]
 	public void AGiveUpDuringTheRivalsReplayLeavesTheWinnerTheEndWithoutReplayingItsOwnTurn()
 	{
 		string[] ann = NewGuest("ann"), bob = NewGuest("bob");
@@ -233,8 +248,6 @@ public class MultiplayerTests
 		Enter(match);
 		Play(() => Row(match).Get<int>("status") == 2);
 		LogIn(bob);
-		ParseObject cm = MatchManager.instance.pvpMatches.Single(m => m.ObjectId == match.ObjectId);
-		Console.WriteLine("DBG2 " + string.Join(",", cm.Get<ParseObject>("team1").Keys) + " / " + string.Join(",", cm.Get<ParseObject>("team2").Keys));
 		GameManager game = Enter(match);
 		Assert.IsType<PvPFastMatchManager>(game.GetComponent<PvPMatchManager>());
 		Play(() => EndMatchPopup.instance != null && EndMatchPopup.instance.gameObject.activeSelf);
