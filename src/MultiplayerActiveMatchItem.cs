@@ -266,7 +266,9 @@ public class MultiplayerActiveMatchItem : MonoBehaviour
         }
 
 
-        // This starts the repeating countdown, which rechecks every 0.16 s.
+        // This starts the repeating countdown, which rechecks every 0.16 s. A recycled card may
+        // still run the countdown of its earlier match, which is stopped first.
+        CancelInvoke("CheckExpirationDate");
         CheckExpirationDate();
         gameObject.SetActive(true);
     }

@@ -238,7 +238,11 @@ public class MultiplayerGamesScreen : MonoBehaviour {
 			yield return requestMatchesCorroutine;
 
 
-			InitPvPMatches();
+			if(id == (int)PreMatchMultiplayerScreen.State.PENDING_MATCH){
+				InitPendingMatches();
+			}else{
+				InitPvPMatches();
+			}
 
 
 
@@ -300,7 +304,7 @@ public class MultiplayerGamesScreen : MonoBehaviour {
 
 		grid.sorting = UIGrid.Sorting.Custom;
 		// updatedAt only chooses the branch. Both branches order by createdAt, and equal dates
-		// return 1, never 0.
+		// return 0.
 		grid.onCustomSort = (a,b)=>{
 
 
@@ -319,7 +323,7 @@ public class MultiplayerGamesScreen : MonoBehaviour {
 				}
 				else
 				{
-					return 1;
+					return aDate > bDate ? 1 : 0;
 				}
 
 			}
@@ -333,7 +337,7 @@ public class MultiplayerGamesScreen : MonoBehaviour {
 				}
 				else
 				{
-					return 1;
+					return aDate > bDate ? 1 : 0;
 				}
 			}
 		};
@@ -580,7 +584,7 @@ public class MultiplayerGamesScreen : MonoBehaviour {
 
 	/// <summary>
 	/// Raises the tab by 10 units. lapsed grows by 2 per second, so the move takes about half a
-	/// second, and the button stays where it is at the last frame before lapsed passes 1.
+	/// second, and the button ends exactly 10 units up.
 	/// </summary>
 	IEnumerator MoveButtonDown(Transform button){
 		float lapsed = 0;
@@ -591,6 +595,7 @@ public class MultiplayerGamesScreen : MonoBehaviour {
 			yield return null;
 			lapsed += Time.deltaTime * 2f;
 		}
+		button.localPosition = initialPosition + Vector3.up * 10f;
 	}
 
 	IEnumerator MoveButtonUp(Transform button){
@@ -602,6 +607,7 @@ public class MultiplayerGamesScreen : MonoBehaviour {
 			yield return null;
 			lapsed += Time.deltaTime * 2f;
 		}
+		button.localPosition = initialPosition + Vector3.down * 10f;
 	}
 
 

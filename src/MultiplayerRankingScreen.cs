@@ -26,6 +26,7 @@ public class MultiplayerRankingScreen : MonoBehaviour {
 	public bool friendRankingShow = false;
 	public bool myRankingShow = false;
 	public bool _loadingList;
+	int rankingRequest;
 	/// <summary>
 	/// While a list is loading, all three tab buttons are off and the loading sprite is shown, so
 	/// only one server call runs at a time.
@@ -141,7 +142,8 @@ public class MultiplayerRankingScreen : MonoBehaviour {
 				parameters.Add("empty", 0 );
 
 				loadingList = true;
-				ParseManager.instance.CallTask("GetFriendsRanking",parameters,OnFriendRankingLoadedCallback,false,5);
+				int request = ++rankingRequest;
+				ParseManager.instance.CallTask("GetFriendsRanking",parameters,t => { if(request == rankingRequest) OnFriendRankingLoadedCallback(t); },false,5);
 			}
 	}
 
@@ -162,7 +164,8 @@ public class MultiplayerRankingScreen : MonoBehaviour {
 
 				loadingList = true;
 
-				ParseManager.instance.CallTask("GetBestTeams", parameters,OnBestRankingLoadedCallback,false,5);
+				int request = ++rankingRequest;
+				ParseManager.instance.CallTask("GetBestTeams", parameters,t => { if(request == rankingRequest) OnBestRankingLoadedCallback(t); },false,5);
 			}
 	}
 
@@ -185,7 +188,8 @@ public class MultiplayerRankingScreen : MonoBehaviour {
 
 				loadingList = true;
 
-				ParseManager.instance.CallTask("GetMyRanking", parameters,OnMyRankingLoadedCallback,false,5);
+				int request = ++rankingRequest;
+				ParseManager.instance.CallTask("GetMyRanking", parameters,t => { if(request == rankingRequest) OnMyRankingLoadedCallback(t); },false,5);
 			}
 
 	}
@@ -383,6 +387,7 @@ public class MultiplayerRankingScreen : MonoBehaviour {
 			yield return null;
 			lapsed += Time.deltaTime * 2f;
 		}
+		button.localPosition = initialPosition + Vector3.up * 10f;
 
 	}
 
@@ -395,6 +400,7 @@ public class MultiplayerRankingScreen : MonoBehaviour {
 			yield return null;
 			lapsed += Time.deltaTime * 2f;
 		}
+		button.localPosition = initialPosition + Vector3.down * 10f;
 	}
 
 }

@@ -166,8 +166,10 @@ public class PreMatchMultiplayerScreen : MonoBehaviour {
 	}
 
 	public void SelectPlayers(){
-		// This is a static event, so the handler stays subscribed after this screen closes. Once a
-		// lineup is picked in PrematchScreen, it sends an accepting reply for requestParseObject.
+		// This is a static event, so the handler stays subscribed after this screen closes; it is
+		// taken off first so that a second tap does not add it twice. Once a lineup is picked in
+		// PrematchScreen, it sends an accepting reply for requestParseObject.
+		PrematchScreen.OnAlignmentSelected -= HandleOnAlignmentSelected;
 		PrematchScreen.OnAlignmentSelected += HandleOnAlignmentSelected;
 		PrematchScreen.instance.currentState = PrematchScreen.State.FriendRequestPvpMatch;
 		MenuManager.instance.MoveToPanel (panelPrematch);

@@ -149,6 +149,61 @@ public class MultiplayerTests
 		screen.showMyRankingList();
 		Engine.Run(3f);
 		Assert.Equal(new[] { "ann +200", "cid =", "bob TÚ" }, rows());
+
+		// Left while a tab loads and opened again at once: the late answer is not taken for the new visit.
+		screen.showFriendsRankingList();
+		MenuManager.instance.Back();
+		Assert.Equal("", HostProgram.Execute("call 9. Multiplayer.MultiplayerGamesScreen.GoToRanking"));
+		Engine.Run(3f);
+		Assert.Empty(Engine.Errors);
+		Assert.Equal(new[] { "ann 1", "cid 2", "bob 3" }, rows());
+	}
+
+	[Fact]
+	public void AListedMatchCountsItsTurnDownOnceAfterTheListIsShownAgain()
+	{
+		NewGuest("ann");
+		string[] bob = NewGuest("bob");
+		NewMatch(TeamOf("ann"), TeamOf("bob"), 1, 2, 1);
+		LogIn(bob);
+		foreach (string line in new[] { "call buttonCollect.UIButton.OnClick", "wait 3", "call 3. Home.HomeScreen.GoToMultiPlayer", "wait 3" })
+			Assert.Equal("", HostProgram.Execute(line));
+		MenuManager.instance.Back();
+		foreach (string line in new[] { "call 3. Home.HomeScreen.GoToMultiPlayer", "wait 3" })
+			Assert.Equal("", HostProgram.Execute(line));
+		MultiplayerActiveMatchItem card = UnityEngine.Object.FindObjectOfType<MultiplayerActiveMatchItem>();
+		int expired = 0;
+		card.OnTimeExpired += () => expired++;
+		// The rival's turn time runs out.
+		card.lastTurnDate = DateTime.UtcNow.AddDays(-2);
+		Engine.Run(1f);
+		Assert.Equal(1, expired);
+	}
+
+	[Fact]
+	public void AChallengeAcceptedAfterASecondTapOnSelectPlayersIsAnsweredOnce()
+	{
+		NewGuest("bob");
+		string[] ann = NewGuest("ann");
+		Dictionary<string, ParseObject> bobs = LineUp(TeamOf("bob"));
+		ParseObject request = new ParseObject("FriendMatchRequest");
+		request["requesterTeam"] = TeamOf("bob"); request["invitedTeam"] = TeamOf("ann"); request["matchTurnSecondsDuration"] = 86400;
+		request["requesterAlignment"] = bobs.ToDictionary(p => p.Key, p => (object)p.Value.Get<ParseObject>("player").ObjectId);
+		request["requesterAlignmentPT"] = bobs.ToDictionary(p => p.Key, p => (object)p.Value.ObjectId);
+		request["powerUps"] = new Dictionary<string, object>();
+		ServerStore.Save(request);
+		foreach (KeyValuePair<string, ParseObject> p in LineUp(TeamOf("ann"))) PlayerPrefs.SetString("alignment" + char.ToUpper(p.Key[0]) + p.Key.Substring(1), p.Value.ObjectId);
+
+		LogIn(ann);
+		foreach (string line in new[] { "call buttonCollect.UIButton.OnClick", "wait 3", "call 3. Home.HomeScreen.GoToMultiPlayer", "wait 3",
+			"call Multiplayer Match Item.UIButton.OnClick", "wait 3", "call 14. PreMatch Multiplayer.PreMatchMultiplayerScreen.SelectPlayers", "wait 5" })
+			Assert.Equal("", HostProgram.Execute(line));
+		MenuManager.instance.Back();
+		foreach (string line in new[] { "call 14. PreMatch Multiplayer.PreMatchMultiplayerScreen.SelectPlayers", "wait 5", "call buttonStart.UIButton.OnClick", "wait 6" })
+			Assert.Equal("", HostProgram.Execute(line));
+		Assert.Empty(Engine.Errors);
+		Assert.Empty(ServerStore.All("FriendMatchRequest"));
+		Assert.True(CloudFunctions.Points(ServerStore.All("PvP_Match").Single(), "team1", TeamOf("bob")));
 	}
 
 	[Fact]
