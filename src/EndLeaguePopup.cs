@@ -158,8 +158,6 @@ public class EndLeaguePopup : MonoBehaviour
 		} else {
 			// No change
 			display_nochange = true;
-			// Same division but a different divisionLevel is always reported as a level-up, even
-			// if the level number went down.
 			if (newLeague.divisionLevel == finishedLeague.divisionLevel) {
 				// No change in level
 				if(newLeague.division < 3) {
@@ -167,6 +165,9 @@ public class EndLeaguePopup : MonoBehaviour
 				} else {
 					levelMessage.text = ScriptLocalization.Get("TE MANTIENES EN ESTE NIVEL");
 				}
+			} else if (newLeague.divisionLevel < finishedLeague.divisionLevel) {
+				// Leveled Down
+				levelMessage.text = ScriptLocalization.Get("HAS BAJADO AL NIVEL")+" "+ newLeague.divisionLevel;
 			} else {
 				// Leveled Up
 				levelMessage.text = ScriptLocalization.Get("¡HAS SUBIDO AL NIVEL")+" "+ newLeague.divisionLevel+"!";

@@ -123,6 +123,16 @@ public class LeagueTests
 		Assert.Equal("250.000", end.labelMoneyAll.text);
 		Assert.True(end.albumCardAll.gameObject.activeSelf);
 
+		// A league ended at a higher level than the next one tells of the drop.
+		ParseObject finished = ServerStore.All("PvE_League").First(l => l.Get<bool>("completed"));
+		finished["divisionLevel"] = 3;
+		ServerStore.Save(finished);
+		Restart();
+		Panel("3. Home").GetComponent<HomeScreen>().OnStartLeagueClicked();
+		Run("wait 2");
+		end = Panel("4. Single Player").GetComponent<ContinueLeagueScreen>().endLeaguePopup;
+		Assert.Equal("HAS BAJADO AL NIVEL 2", end.levelMessage.text);
+
 		Run("call Button - New League.CustomButton.OnClick", "wait 3");
 		Assert.Equal("5. Start League", MenuManager.instance.currentPanel.name);
 		StartLeagueScreen start = Panel("5. Start League").GetComponent<StartLeagueScreen>();
