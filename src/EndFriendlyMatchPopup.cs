@@ -268,7 +268,7 @@ public class EndFriendlyMatchPopup : MonoBehaviour {
 
 
 		// The winner is decided as in SetEndMatchMessage: goals first, then points. A tie in both
-		// goals and points reaches the last branch and is shared with the loss wording.
+		// goals and points reaches the last branch and is shared as a draw.
 		if (int.Parse (myGoals.text) > int.Parse (opponentGoals.text)) {
 			l_linkName = Loc.ScriptLocalization.Get("He ganado un partido en AlleRo Puzzle", false);
 			l_linkDescription = Loc.ScriptLocalization.Get("Mi equipo", false) + " " + myTeamName.text + " " + Loc.ScriptLocalization.Get("ha ganado un partido", false) + " " + myGoals.text + "-" +opponentGoals.text + " " + Loc.ScriptLocalization.Get("contra", false) + " " + opponentTeamName.text;
@@ -279,9 +279,12 @@ public class EndFriendlyMatchPopup : MonoBehaviour {
 		}else if (int.Parse (myTeamPoints.text) > int.Parse (opponentTeamPoints.text)) {
 			l_linkName = Loc.ScriptLocalization.Get("He ganado un partido en AlleRo Puzzle", false);
 			l_linkDescription = Loc.ScriptLocalization.Get("Mi equipo", false) + " " + myTeamName.text + " " + Loc.ScriptLocalization.Get("ha ganado un partido", false) + " " + myGoals.text + "-" + opponentGoals.text + " " + Loc.ScriptLocalization.Get("contra", false) + " " + opponentTeamName.text;
-		}else {
+		}else if (int.Parse (myTeamPoints.text) < int.Parse (opponentTeamPoints.text)) {
 			l_linkName = Loc.ScriptLocalization.Get("He perdido un partido en AlleRo Puzzle", false);
 			l_linkDescription = Loc.ScriptLocalization.Get("Mi equipo", false) + " " + myTeamName.text + " " + Loc.ScriptLocalization.Get("ha perdido un partido", false) + " " + opponentGoals.text + "-" + myGoals.text + " " + Loc.ScriptLocalization.Get("contra", false) + " " + opponentTeamName.text;
+		}else {
+			l_linkName = Loc.ScriptLocalization.Get("He empatado un partido en AlleRo Puzzle", false);
+			l_linkDescription = Loc.ScriptLocalization.Get("Mi equipo", false) + " " + myTeamName.text + " " + Loc.ScriptLocalization.Get("ha empatado un partido", false) + " " + myGoals.text + "-" + opponentGoals.text + " " + Loc.ScriptLocalization.Get("contra", false) + " " + opponentTeamName.text;
 		}
 
 		// FB.Feed takes its arguments by position, so their order must match the SDK signature.
@@ -420,11 +423,9 @@ public class EndFriendlyMatchPopup : MonoBehaviour {
 			opponentTeamPoints.color = ColorManager.baseLabelWhite;
 		}
 
-		// isActiveAndEnabled also requires the label's GameObject to be active in the hierarchy,
-		// not just the enabled flag set above. Which branch runs therefore depends on whether this
-		// popup is already active when SetValues is called. Enable calls SetValues before
-		// SetActive(true).
-		if (matchResultMessage.isActiveAndEnabled) {
+		// The enabled flag set above tells which label shows the result, whether or not this popup
+		// is active yet: Enable calls SetValues before SetActive(true).
+		if (matchResultMessage.enabled) {
 			// The label starts four times larger and transparent, then shrinks to normal size and
 			// fades in over 0.7 seconds.
 			matchResultMessage.gameObject.transform.localScale = new Vector3 (4, 4, 4);

@@ -524,9 +524,14 @@ public class EndMatchPopup : MonoBehaviour {
             linkDescription = ScriptLocalization.Get("Mi equipo", false) + " " + myTeamName.text + ScriptLocalization.Get("ha ganado un partido", false) + " " + myGoals.text + "-" + opponentGoals.text + " " + ScriptLocalization.Get("contra", false) + " " + opponentTeamName.text;
 			
 		}
-        else{
+        else if (int.Parse(myTeamPoints.text) < int.Parse(opponentTeamPoints.text))
+        {
             linkName = ScriptLocalization.Get("He perdido un partido en AlleRo Puzzle", false);
             linkDescription = ScriptLocalization.Get("Mi equipo", false) + " " + myTeamName.text + ScriptLocalization.Get("ha perdido un partido", false) + " " + opponentGoals.text + "-" + myGoals.text + " " + ScriptLocalization.Get("contra", false) + " " + opponentTeamName.text;
+        }
+        else{
+            linkName = ScriptLocalization.Get("He empatado un partido en AlleRo Puzzle", false);
+            linkDescription = ScriptLocalization.Get("Mi equipo", false) + " " + myTeamName.text + ScriptLocalization.Get("ha empatado un partido", false) + " " + myGoals.text + "-" + opponentGoals.text + " " + ScriptLocalization.Get("contra", false) + " " + opponentTeamName.text;
         }
 
         FB.Feed(

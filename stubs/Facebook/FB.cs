@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity 6.x: signs in the one local user of facebook.json, friends from there, app requests in memory.
+// Stand-in for the Facebook SDK for Unity 6.x: signs in the one local user of facebook.json, friends from there, app requests and posts in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,9 +30,11 @@ public static class FB
 	static JObject user;
 	static bool initialized, loggedIn;
 	static DateTime loginTime;
-	static int sent, posts;
+	static int sent;
 	/// App requests of this run as Graph API objects: the incoming ones of facebook.json and those sent.
 	public static List<JObject> Requests = new List<JObject>();
+	/// The posts of this run's Feed dialogs, with their name and description.
+	public static List<JObject> Posts = new List<JObject>();
 
 	/// A new data folder (Engine.Init) starts a new device: not initialized, logged out, requests reloaded.
 	static void Sync()
@@ -42,7 +44,7 @@ public static class FB
 		user = (JObject)JsonText.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Facebook", "facebook.json")));
 		Requests = user["requests"].Cast<JObject>().ToList();
 		user.Remove("requests");
-		posts = 0;
+		Posts = new List<JObject>();
 		initialized = loggedIn = false;
 	}
 
@@ -121,7 +123,8 @@ public static class FB
 	public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "", string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", string reference = "", Dictionary<string, string[]> properties = null, FacebookDelegate callback = null)
 	{
 		Sync();
-		Later(callback, new JObject { ["id"] = user["id"] + "_" + ++posts });
+		Posts.Add(new JObject { ["name"] = linkName, ["description"] = linkDescription });
+		Later(callback, new JObject { ["id"] = user["id"] + "_" + Posts.Count });
 	}
 
 	public static class Canvas

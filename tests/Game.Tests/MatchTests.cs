@@ -60,6 +60,15 @@ public class MatchTests
 		Assert.Equal(game.currentMatch.myTeamPoints, match.Get<int>("pointsTeam1"));
 		Assert.True(match.Get<int>("reward") > 0);
 		Assert.Equal(500000 + match.Get<int>("reward"), CloudFunctions.FindMyTeam().Get<int>("money"));
+
+		// Level on goals and points, the popup shows a draw and shares one.
+		game.currentMatch.opponentTeamGoals = game.currentMatch.myTeamGoals;
+		game.currentMatch.opponentTeamPoints = game.currentMatch.myTeamPoints;
+		EndMatchPopup.instance.SetValues();
+		Assert.Equal("", HostProgram.Execute("call EndMatchPopup.EndMatchPopup.OnShareResultInFacebookClicked"));
+		Engine.Run(1f);
+		Assert.Equal("¡HAS EMPATADO!", EndMatchPopup.instance.matchResultMessage.text);
+		Assert.Equal("He empatado un partido en AlleRo Puzzle", (string)FB.Posts.Single()["name"]);
 	}
 
 	[Fact]
