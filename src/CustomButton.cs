@@ -136,12 +136,18 @@ public class CustomButton : UIButton
 			ctrl.ForEach((button) => { button.Switch(); });
 			
 		}
-		else
+		else if (!GroupButtonsByID[groupID].Exists(x => x.On))
 		{
-			// A button that is not first starts off, so Switch turns it on; a later first button
-			// then turns it off again.
+			// A button that is not first starts off; the first of them to register in a group with
+			// none on is switched on, and a later first button then turns it off again.
 			Switch();
 		}
+    }
+
+    void OnDestroy()
+    {
+        if (buttonType == Type.Group)
+            GroupButtonsByID[groupID].Remove(this);
     }
 
     public void SwitchOtherButtons()

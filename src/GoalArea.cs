@@ -23,7 +23,8 @@ public class GoalArea : MonoBehaviour {
 		}
 		set{
 			//Determine increasing or decreasing area
-			StartCoroutine(AdjustGoalArea(value));
+			StopCoroutine("AdjustGoalArea");
+			StartCoroutine("AdjustGoalArea", value);
 		}
 	}
 	

@@ -337,7 +337,7 @@ public class ScoreHudManager : MonoBehaviour {
 			// Below one day the hours field shows Hours. From a day up, TotalHours is used, so 26
 			// hours shows as 26 rather than 2.
 			myPendingTimeLabel.text = string.Format ("{0:00}:{1:00}:{2:00}",
-			                                         remainingTimeSpan.Days == 0 ? remainingTimeSpan.Hours : remainingTimeSpan.TotalHours, remainingTimeSpan.Minutes, remainingTimeSpan.Seconds);
+			                                         remainingTimeSpan.Days == 0 ? remainingTimeSpan.Hours : (int)remainingTimeSpan.TotalHours, remainingTimeSpan.Minutes, remainingTimeSpan.Seconds);
 		}
 
 		float timeSpanNormalized = (float)remainingTimeSpan.TotalSeconds / totalTurnSeconds;
@@ -359,7 +359,7 @@ public class ScoreHudManager : MonoBehaviour {
 
 		if (opponentPendingTimeLabel != null) {
 			opponentPendingTimeLabel.text = string.Format("{0:00}:{1:00}:{2:00}", 
-			                                              remainingTimeSpan.Days == 0 ? remainingTimeSpan.Hours : remainingTimeSpan.TotalHours, remainingTimeSpan.Minutes, remainingTimeSpan.Seconds);
+			                                              remainingTimeSpan.Days == 0 ? remainingTimeSpan.Hours : (int)remainingTimeSpan.TotalHours, remainingTimeSpan.Minutes, remainingTimeSpan.Seconds);
 		}
 
 		float timeSpanNormalized = (float)remainingTimeSpan.TotalSeconds / totalTurnSeconds;

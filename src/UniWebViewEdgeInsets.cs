@@ -34,13 +34,13 @@ public class UniWebViewEdgeInsets {
 	}
 
 	/// <summary>
-	/// Calls Equals on the left operand, so a null left side throws NullReferenceException.
+	/// Two nulls are equal and a null is unequal to any insets; otherwise Equals decides.
 	/// </summary>
 	public static bool operator == (UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2 ) {
-		return inset1.Equals(inset2);
+		return object.Equals(inset1, inset2);
 	}
 
 	public static bool operator != (UniWebViewEdgeInsets inset1, UniWebViewEdgeInsets inset2 ) {
-		return !(inset1.Equals(inset2));
+		return !object.Equals(inset1, inset2);
 	}
 }
