@@ -50,6 +50,8 @@ public class AnimtationRingHandler : MonoBehaviour {
 			
 			yield return null;
 		}
+		// Lerp stops at the end values, so this last step applies them.
+		Step();
 		
 		animating = false;
 	}

@@ -1148,7 +1148,7 @@ public partial class GameManager : MonoBehaviour {
 		// The target scene is the build index two below the current one.
 		AsyncOperation async = Application.LoadLevelAsync(Application.loadedLevel-2);
 
-		MatchManager.instance.StopCoroutine("_RunMatchTimers");
+		StopCoroutine("_RunMatchTimers");
 
 		// Holds the loaded scene back. Async progress stops at 0.9 until activation is allowed.
 		async.allowSceneActivation = false;

@@ -22,8 +22,7 @@ public class InfoPanel : MonoBehaviour
     public Transform centerPoint2;
 
     /// <summary>
-    /// Chosen per message; it also decides where the label exits, because HideLabel reads it when
-    /// it runs.
+    /// Chosen per message; ShowLabel keeps its value for where that message's label exits.
     /// </summary>
     bool alternativePosition;
 
@@ -59,13 +58,11 @@ public class InfoPanel : MonoBehaviour
         shownLabelA = !shownLabelA;
     }
 
-    IEnumerator HideLabel(UILabel label)
+    IEnumerator HideLabel(UILabel label, bool altPos)
     {
         TweenAlpha.Begin(label.gameObject, .5f, 0f);
-        // Reads alternativePosition at hide time, so a message started later with a different
-        // altPos changes where this label exits.
-        TweenPosition.Begin(label.gameObject, .5f, alternativePosition ? exitPoint2.localPosition : exitPoint1.localPosition);
-        TweenRotation.Begin(label.gameObject, .5f, alternativePosition ? exitPoint2.localRotation : exitPoint1.localRotation);
+        TweenPosition.Begin(label.gameObject, .5f, altPos ? exitPoint2.localPosition : exitPoint1.localPosition);
+        TweenRotation.Begin(label.gameObject, .5f, altPos ? exitPoint2.localRotation : exitPoint1.localRotation);
 
         yield return null;
     }
@@ -76,6 +73,7 @@ public class InfoPanel : MonoBehaviour
     /// </summary>
     IEnumerator ShowLabel(float time, UILabel label, UILabel subLabel, string message, string subMessage, Action callback = null)
     {
+        bool altPos = alternativePosition;
         label.gameObject.transform.localPosition = alternativePosition ? entryPoint2.localPosition : entryPoint1.localPosition;
         label.gameObject.transform.localRotation = alternativePosition ? entryPoint2.localRotation : entryPoint1.localRotation;
         // The alternative layout uses the larger font, 85 against 64.
@@ -91,7 +89,7 @@ public class InfoPanel : MonoBehaviour
 
         yield return new WaitForSeconds(time);
 
-        StartCoroutine(HideLabel(label));
+        StartCoroutine(HideLabel(label, altPos));
         if (callback != null)
             callback();
     }
