@@ -6,17 +6,15 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 {
 	#region Attributes
 
-	private string webServiceURL = "http://services.example/api/service.php?";
+	private string webServiceURL = "https://services.example/api/service.php?";
     private string serviceKey;
     private string privateKeyJaldaria = "YOUR_PRIVATE_KEY";
 
-    // Delegate to store the callback from other scripts with a bool parameter.
+    // Delegate for the callback from other scripts with a bool parameter.
     public delegate void ExternalCustomDelegateBool (bool result);
-	public ExternalCustomDelegateBool externalOnAPICallBoolDelegate;
 
-    // Delegate to store the callback from other scripts with a int parameter.
+    // Delegate for the callback from other scripts with a int parameter.
     public delegate void ExternalCustomDelegateInt (int result);
-	public ExternalCustomDelegateInt externalOnAPICallIntDelegate;
 
 	#endregion
 
@@ -30,18 +28,12 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     /// <param name="externalDelegate">External delegate.</param>
     public void CheckDBVerifiedUser(ExternalCustomDelegateBool externalDelegate, string email) {
 
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallBoolDelegate = externalDelegate;
-        }
-        
         // Start coroutine
-        StartCoroutine(CheckDBVerifiedUserAPICall(email));
+        StartCoroutine(CheckDBVerifiedUserAPICall(email, externalDelegate));
     }
     
     // Enumerator to check if the personal data are verified 
-    private IEnumerator CheckDBVerifiedUserAPICall(string email) {
+    private IEnumerator CheckDBVerifiedUserAPICall(string email, ExternalCustomDelegateBool callback) {
         
         UnityEngine.Debug.Log("Executing CheckUserAPICall");
 
@@ -62,17 +54,20 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			CheckDBVerifiedUserParser(download.text);
+			CheckDBVerifiedUserParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(false);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void CheckDBVerifiedUserParser(string response) {
+    private void CheckDBVerifiedUserParser(string response, ExternalCustomDelegateBool callback) {
 
         bool result;
 
@@ -96,8 +91,8 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
         }
 
         // Checking if null throws weird exception
-        if(externalOnAPICallBoolDelegate != null) {
-            externalOnAPICallBoolDelegate(result);
+        if(callback != null) {
+            callback(result);
         }
     }
     
@@ -107,19 +102,13 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     /// <param name="externalDelegate">External delegate.</param>
     public void CheckBRIBERIXVerifiedUser(ExternalCustomDelegateBool externalDelegate, string email, string password) {
         
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallBoolDelegate = externalDelegate;
-        }
-        
         // Start coroutine
-        StartCoroutine(CheckBRIBERIXVerifiedUserAPICall(email, password));
+        StartCoroutine(CheckBRIBERIXVerifiedUserAPICall(email, password, externalDelegate));
     }
     
     // Enumerator to check if the user and password are a verified 
     //  BRIBERIX user
-    private IEnumerator CheckBRIBERIXVerifiedUserAPICall(string email, string password) {
+    private IEnumerator CheckBRIBERIXVerifiedUserAPICall(string email, string password, ExternalCustomDelegateBool callback) {
         
         UnityEngine.Debug.Log("Executing CheckBRIBERIXVerifiedUserAPICall");
 
@@ -142,17 +131,20 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			CheckBRIBERIXVerifiedUserParser(download.text);
+			CheckBRIBERIXVerifiedUserParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(false);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void CheckBRIBERIXVerifiedUserParser(string response) {
+    private void CheckBRIBERIXVerifiedUserParser(string response, ExternalCustomDelegateBool callback) {
 
         bool result;
 
@@ -176,8 +168,8 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
         }
 
         // Checking if null throws weird exception
-        if(externalOnAPICallBoolDelegate != null) {
-            externalOnAPICallBoolDelegate(result);
+        if(callback != null) {
+            callback(result);
         }
     }
     
@@ -187,18 +179,12 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     /// <param name="externalDelegate">External delegate.</param>
     public void GetUserData(ExternalCustomDelegateBool externalDelegate, string email) {
         
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallBoolDelegate = externalDelegate;
-        }
-        
         // Start coroutine
-        StartCoroutine(GetUserDataAPICall(email));
+        StartCoroutine(GetUserDataAPICall(email, externalDelegate));
     }
     
     // Enumerator to request the user data
-    private IEnumerator GetUserDataAPICall(string email) {
+    private IEnumerator GetUserDataAPICall(string email, ExternalCustomDelegateBool callback) {
         
         UnityEngine.Debug.Log("Executing GetUserDataAPICall");
 
@@ -219,22 +205,25 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			GetUserDataParser(download.text);
+			GetUserDataParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(false);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void GetUserDataParser(string response) {
+    private void GetUserDataParser(string response, ExternalCustomDelegateBool callback) {
 
         // Request is successful
-        if(externalOnAPICallBoolDelegate != null) {
+        if(callback != null) {
 
-            externalOnAPICallBoolDelegate(true);
+            callback(true);
         }
     }
     
@@ -244,18 +233,12 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     /// <param name="externalDelegate">External delegate.</param>
     public void ChangeUserPassword(ExternalCustomDelegateBool externalDelegate, string email, string newPassword) {
         
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallBoolDelegate = externalDelegate;
-        }
-        
         // Start coroutine
-        StartCoroutine(ChangeUserPasswordAPICall(email, newPassword));
+        StartCoroutine(ChangeUserPasswordAPICall(email, newPassword, externalDelegate));
     }
     
     // Enumerator to change the user password
-    private IEnumerator ChangeUserPasswordAPICall(string email, string newPassword) {
+    private IEnumerator ChangeUserPasswordAPICall(string email, string newPassword, ExternalCustomDelegateBool callback) {
         
         UnityEngine.Debug.Log("Executing ChangeUserPasswordAPICall");
 
@@ -280,17 +263,20 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			ChangeUserPasswordParser(download.text);
+			ChangeUserPasswordParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(false);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void ChangeUserPasswordParser(string response) {
+    private void ChangeUserPasswordParser(string response, ExternalCustomDelegateBool callback) {
 
         bool result;
 
@@ -314,8 +300,8 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
         }
 
         // Checking if null throws weird exception
-        if(externalOnAPICallBoolDelegate != null) {
-            externalOnAPICallBoolDelegate(result);
+        if(callback != null) {
+            callback(result);
         }
     }
     
@@ -326,19 +312,13 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     public void RegisterUser(ExternalCustomDelegateBool externalDelegate, bool aceptaCondiciones, string password, string email, bool envioComun, 
         bool envioComunTerceros) {
         
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallBoolDelegate = externalDelegate;
-        }
-        
         // Start coroutine
         StartCoroutine(RegisterUserAPICall(aceptaCondiciones, password, email, 
-            envioComun, envioComunTerceros));
+            envioComun, envioComunTerceros, externalDelegate));
     }
     
     private IEnumerator RegisterUserAPICall(bool aceptaCondiciones, string password, string email, bool envioComun, 
-        bool envioComunTerceros) {
+        bool envioComunTerceros, ExternalCustomDelegateBool callback) {
         
         UnityEngine.Debug.Log("Executing RegisterUserAPICall");
 
@@ -379,17 +359,20 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			RegisterUserParser(download.text);
+			RegisterUserParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(false);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void RegisterUserParser(string response) {
+    private void RegisterUserParser(string response, ExternalCustomDelegateBool callback) {
 
         bool result;
 
@@ -408,8 +391,8 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
         }
 
         // Checking if null throws weird exception
-        if(externalOnAPICallBoolDelegate != null) {
-            externalOnAPICallBoolDelegate(result);
+        if(callback != null) {
+            callback(result);
         }
     }
     
@@ -419,18 +402,12 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     /// <param name="externalDelegate">External delegate.</param>
     public void RemindUserPassword(ExternalCustomDelegateBool externalDelegate, string email) {
         
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallBoolDelegate = externalDelegate;
-        }
-        
         // Start coroutine
-        StartCoroutine(RemindUserPasswordAPICall(email));
+        StartCoroutine(RemindUserPasswordAPICall(email, externalDelegate));
     }
     
     // Enumerator to send the password reminder email
-    private IEnumerator RemindUserPasswordAPICall(string email) {
+    private IEnumerator RemindUserPasswordAPICall(string email, ExternalCustomDelegateBool callback) {
         
         UnityEngine.Debug.Log("Executing RemindUserPasswordAPICall");
 
@@ -451,17 +428,20 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			RemindUserPasswordParser(download.text);
+			RemindUserPasswordParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(false);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void RemindUserPasswordParser(string response) {
+    private void RemindUserPasswordParser(string response, ExternalCustomDelegateBool callback) {
 
         bool result;
 
@@ -480,8 +460,8 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
         }
 
         // Checking if null throws weird exception
-        if(externalOnAPICallBoolDelegate != null) {
-            externalOnAPICallBoolDelegate(result);
+        if(callback != null) {
+            callback(result);
         }
     }
     
@@ -491,18 +471,12 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     /// <param name="externalDelegate">External delegate.</param>
     public void ResendActivationEmail(ExternalCustomDelegateBool externalDelegate, string email) {
         
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallBoolDelegate = externalDelegate;
-        }
-        
         // Start coroutine
-        StartCoroutine(ResendActivationEmailAPICall(email));
+        StartCoroutine(ResendActivationEmailAPICall(email, externalDelegate));
     }
     
     // Enumerator to resend the activation email
-    private IEnumerator ResendActivationEmailAPICall(string email) {
+    private IEnumerator ResendActivationEmailAPICall(string email, ExternalCustomDelegateBool callback) {
         
         UnityEngine.Debug.Log("Executing ResendActivationEmailAPICall");
 
@@ -523,17 +497,20 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			ResendActivationEmailParser(download.text);
+			ResendActivationEmailParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(false);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void ResendActivationEmailParser(string response) {
+    private void ResendActivationEmailParser(string response, ExternalCustomDelegateBool callback) {
 
         bool result;
 
@@ -552,8 +529,8 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
         }
 
         // Checking if null throws weird exception
-        if(externalOnAPICallBoolDelegate != null) {
-            externalOnAPICallBoolDelegate(result);
+        if(callback != null) {
+            callback(result);
         }
     }
 
@@ -564,19 +541,13 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
     public void FacebookLogin(ExternalCustomDelegateInt externalDelegate, string fb_id, string fb_link, string fb_username, 
         string fb_locale, string email, bool envioComun, bool envioComunTerceros, bool aceptaCondiciones) {
         
-        if(externalDelegate != null) {
-            
-            // Add a new callback each time
-            externalOnAPICallIntDelegate = externalDelegate;
-        }
-        
         // Start coroutine
         StartCoroutine(FacebookLoginAPICall(fb_id, fb_link, fb_username, fb_locale, email, envioComun,
-            envioComunTerceros, aceptaCondiciones));
+            envioComunTerceros, aceptaCondiciones, externalDelegate));
     }
     
     private IEnumerator FacebookLoginAPICall(string fb_id, string fb_link, string fb_username, string fb_locale, 
-        string email, bool envioComun, bool envioComunTerceros, bool aceptaCondiciones) {
+        string email, bool envioComun, bool envioComunTerceros, bool aceptaCondiciones, ExternalCustomDelegateInt callback) {
         
         UnityEngine.Debug.Log("AlleRoAPI: Executing FacebookLoginAPICall");
 
@@ -626,23 +597,26 @@ public class AlleRoAPI : Singleton<AlleRoAPI>
 		if(download.error == null) {
 			
 			// Parser
-			FacebookLoginParser(download.text);
+			FacebookLoginParser(download.text, callback);
 			
 		} else {
             UnityEngine.Debug.Log("Error downloading: " + download.error);
+            if(callback != null) {
+                callback(-1);
+            }
         }
         
 		yield return null;
     }
     
     // Parse the web service response
-    private void FacebookLoginParser(string response) {
+    private void FacebookLoginParser(string response, ExternalCustomDelegateInt callback) {
 
         int code = GetAlleRoResponseCode(response);
 
         // Checking if null throws weird exception
-        if(externalOnAPICallIntDelegate != null) {
-            externalOnAPICallIntDelegate(code);
+        if(callback != null) {
+            callback(code);
         }
     }
 

@@ -31,10 +31,14 @@ public class LoginScreen : MonoBehaviour {
         loginOptions.SetActive(false);
         autoLogin.SetActive(false);
         SelectAutologinOrLogin();
+        if (logMessages != null)
+        {
+            ChangeLogMessage();
+        }
     }
 
     /// <summary>
-    /// Stops the self-repeating message rotation while the panel is hidden.
+    /// Stops the self-repeating message rotation while the panel is hidden; OnEnable starts it again.
     /// </summary>
     void OnDisable()
     {
@@ -60,8 +64,7 @@ public class LoginScreen : MonoBehaviour {
         logMessages.Add(ScriptLocalization.Get("Preparando rueda de prensa"));
 
 
-        // Start runs only once, but OnDisable cancels the rotation, so after the panel is shown
-        // again the message stays fixed.
+        // Start runs only once; after the panel is shown again OnEnable restarts the rotation.
         ChangeLogMessage();
     }
 
@@ -142,6 +145,7 @@ public class LoginScreen : MonoBehaviour {
 
     void EnableLoginOptions()
     {
+        isMakingAutologin = false;
         loginOptions.SetActive(true);
         autoLogin.SetActive(false);
     }

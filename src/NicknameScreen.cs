@@ -76,7 +76,10 @@ public class NicknameScreen : MonoBehaviour {
 	}
 	private void OnNicknameChanged()
 	{
-		nickNameExists = false;
+		nickNameExists = true;
+		CheckIfCanAcceptNickName();
+		CancelInvoke("CheckIfNicknameExists");
+		Invoke("CheckIfNicknameExists",1f);
 	}
 	/// <summary>
 	/// Every typed character blocks accept and restarts a one-second debounce, so the server is
@@ -101,6 +104,10 @@ public class NicknameScreen : MonoBehaviour {
 			// for logged-in players.
 			SetNickname();	
 		}
+		else
+		{
+			MenuManager.instance.Back();
+		}
 	}
 	#endregion
 
@@ -120,8 +127,8 @@ public class NicknameScreen : MonoBehaviour {
 		{
 			yield return null;
 		}							
-		// Only an exact count of one marks the name as taken.
-		nickNameExists = (t.Result == 1);
+		// Any user holding the name marks it as taken.
+		nickNameExists = (t.Result > 0);
 		if(nickNameExists)
 		{
 			labelNickNameFeedback.gameObject.SetActive(true);

@@ -54,6 +54,7 @@ public class TeamCreationScreen : MonoBehaviour {
 		
 		else {
 			Debug.Log("Team creation failed");
+			MenuManager.instance.Back();
 		}
 	}
 

@@ -38,6 +38,7 @@ public class TermsAndConditionsPopup : MonoBehaviour {
 			termsAndConditionsLabelPage1.text = condiciones_en_page1.text;
 		}
         
+        currentPage = 0;
         termsPage0.SetActive(true);
         termsPage1.SetActive(false);
         

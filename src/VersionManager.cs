@@ -191,8 +191,8 @@ public class VersionManager : MonoBehaviour
     {
         bool faulted = Boolean.Parse(obj["faulted"].ToString());
 
-        // On a faulted result nothing is called, so onVersionCheckedEnd never runs and start-up
-        // waits.
+        // On a faulted result the version is not checked and start-up continues, as when the
+        // version file cannot be read.
         if (!faulted)
         {
             Dictionary<string, object> data = obj["data"] as Dictionary<string, object>;
@@ -223,8 +223,19 @@ public class VersionManager : MonoBehaviour
                 Debug.Log("OnClientVersionInfoChecked - BundleVersion: " + bundleVersion + " | hasToDownloadBundle: " + hasToDownloadBundle);
 
                 // Version de cliente correcto. Continuamos .
-                onVersionCheckedEnd();
+                if (isRecommended)
+                {
+                    versionPopup.SetRequiredUpdatePopup(false);
+                }
+                else
+                {
+                    onVersionCheckedEnd();
+                }
             }
+        }
+        else
+        {
+            onVersionCheckedEnd();
         }
     }
 

@@ -56,6 +56,14 @@ public class StartJobsTests
 		Run("call VersionManager.VersionManager.NotUpdateApplication");
 		Assert.True(Engine.QuitRequested);
 		Assert.False(Shown("2. Login"));
+
+		// A version check that faults lets the start go on.
+		data = Directory.CreateTempSubdirectory("game").FullName;
+		File.WriteAllText(Path.Combine(data, "parse.json"), File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Parse", "Server", "seed.json"))
+			.Replace("\"minClientVersion\":1.5,", ""));
+		TestHost.Boot(data);
+		Run("wait 8");
+		Assert.True(Shown("2. Login"));
 	}
 
 	[Fact]
@@ -87,6 +95,11 @@ public class StartJobsTests
 		Run("type inputNickname Pepe", "wait 2");
 		Assert.False(accept.isEnabled);
 		Assert.Equal("Nombre de mánager ya existente", Find<UILabel>("labelNickNameFeedback").text);
+		Run("type inputNickname Pepez", "wait 2");
+		Assert.True(accept.isEnabled);
+		Find<UIInput>("inputNickname").value = "Pepe";
+		Run("wait 2");
+		Assert.False(accept.isEnabled);
 		Run("type inputNickname Pepa", "wait 2");
 		Assert.True(accept.isEnabled);
 		Run("call buttonAcceptNickName.UIButton.OnClick", "wait 5");
@@ -94,9 +107,27 @@ public class StartJobsTests
 		Assert.False(teamAccept.isEnabled);
 		Run("call buttonAccept.UIButton.OnClick", "wait 2");
 		Assert.Empty(ServerStore.All("Team"));
+		Find<UIInput>("inputTeamName").value = " ";
+		Run("call buttonAccept.UIButton.OnClick", "wait 2");
+		Assert.True(Shown("Team Creation PopUp"));
+		Assert.False(Shown("11. Loading PopUp"));
 		Run("type inputTeamName Rayo FC");
 		Assert.True(teamAccept.isEnabled);
 		Assert.Equal(new[] { "Pepe", "Pepa" }, ServerStore.All("_User").Select(u => u["nickname"]));
+	}
+
+	[Fact]
+	public void AFailedGuestLoginAfterAFailedAutoLoginClosesItsLoadingPopup()
+	{
+		string data = TestHost.Boot();
+		Run(Nickname);
+		PlayerPrefs.SetString("guest_password", "wrong");
+		TestHost.Boot(data);
+		Run("wait 8", "call Message PopUp.MessagePopup.OnAcceptClicked", "call Button - Guest.UIButton.OnClick", "wait 2");
+		Assert.Equal("ERROR DE CONEXIÓN", Find<UILabel>("labelTitle").text);
+		Run("call Message PopUp.MessagePopup.OnAcceptClicked");
+		Assert.False(Shown("11. Loading PopUp"));
+		Assert.True(Shown("2. Login"));
 	}
 
 	[Fact]
@@ -117,6 +148,8 @@ public class StartJobsTests
 		Assert.Equal(new[] { "CheckBRIBERIXVerifiedUser answered: True", "ChangeUserPassword answered: True", "CheckBRIBERIXVerifiedUser answered: False",
 			"CheckBRIBERIXVerifiedUser answered: True", "RemindUserPassword answered: True", "RemindUserPassword answered: False",
 			"ResendActivationEmail answered: True", "GetUserData answered: True" }, answers.Split('\n').Where(l => l.Contains(" answered: ")).Select(l => l.Trim()));
+		WWW.Hosts.Remove("services.example");
+		Assert.Contains("RemindUserPassword answered: False", Output("call AlleRoAPI.AlleRoAPI.RemindUserPassword ana@example.com", "wait 1"));
 	}
 
 	[Fact]
