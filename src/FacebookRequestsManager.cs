@@ -71,8 +71,8 @@ public class FacebookRequestsManager : MonoBehaviour {
 	}
 
 	void OnFacebookRequestsRetrieved(FBResult result) {
-		JSONNode resultAsJson = JSON.Parse(result.Text);
-		int requestsAmount = resultAsJson["data"].Count;
+		JSONNode resultAsJson = string.IsNullOrEmpty(result.Text) ? null : JSON.Parse(result.Text);
+		int requestsAmount = resultAsJson == null ? 0 : resultAsJson["data"].Count;
 		facebookRequests = new List<PuzzleFacebookRequest>();
 		facebookReplies = new List<PuzzleFacebookRequest>();
 		Debug.Log("OnFacebookRequestsRetrieved - requestsAmount " + requestsAmount);

@@ -86,8 +86,8 @@ public class InviteFriendPopUp : MonoBehaviour
 		
 		yield return StartCoroutine(ParseManager.instance.CallTaskCoroutine("AddFriend", data, results));
 		
-		// On a fault the loading animation stays active. Back and refresh happen on a fault or a
-		// successful add, but not when the add is refused.
+		// Back and refresh happen only on a successful add; on a fault or a refused add the popup
+		// stays open.
 		if(!bool.Parse(results["faulted"].ToString())) {
 			loadingAnimation.gameObject.SetActive(false);
 			bool friendAdded = bool.Parse(results["friendAdded"].ToString());
@@ -98,8 +98,7 @@ public class InviteFriendPopUp : MonoBehaviour
                 MenuManager.instance.GetPanel("12. Play with Friends").GetComponent<PlayWithFriendsScreen>().OnEnable();
 			}
 		} else {
-			MenuManager.instance.Back();
-			MenuManager.instance.GetPanel("12. Play with Friends").GetComponent<PlayWithFriendsScreen>().OnEnable();
+			loadingAnimation.gameObject.SetActive(false);
 		}
 	}
 

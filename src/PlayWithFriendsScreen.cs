@@ -42,10 +42,11 @@ public class PlayWithFriendsScreen : MonoBehaviour {
 		int friendCount = friend_instances.Count;
 		
 			if(totalFriends < friendCount){
-				// When the list shrinks, surplus instances are only taken out of the list. Their
-				// GameObjects stay in the grid. With 10 instances and 7 friends, the range length
-				// is 10 - 7 - 1 = 2, so the list ends with 8 instances.
-				friend_instances.RemoveRange(totalFriends, friendCount - totalFriends - 1 );
+				// When the list shrinks, the surplus rows are destroyed and taken out of the list.
+				for(int i = totalFriends; i < friendCount; i++){
+					Destroy(friend_instances[i].gameObject);
+				}
+				friend_instances.RemoveRange(totalFriends, friendCount - totalFriends);
 			}else if(totalFriends > friendCount){
 				for(int i=0; i < totalFriends-friendCount; i++){
 					GameObject newFriend = NGUITools.AddChild(friend_grid, friend_prefab);
@@ -97,12 +98,12 @@ public class PlayWithFriendsScreen : MonoBehaviour {
 		
 		if(!FB.IsInitialized)
 		{
-			// CheckIfIsLogedInFacebook runs only after the first initialization. Later calls skip
-			// straight to the invite.
+			// The login check runs after the first initialization, or at once when the SDK is
+			// already initialized.
 			FB.Init(CheckIfIsLogedInFacebook);
 		}else
 		{
-			InviteFriendsThroughFacebook();
+			CheckIfIsLogedInFacebook();
 		}
 	}
 	
@@ -141,8 +142,9 @@ public class PlayWithFriendsScreen : MonoBehaviour {
 			result => {
 			if (result != null) {
 				// The response body is read as JSON. A "cancelled" key means the user dismissed
-				// the dialog, and a "request" key means invitations were sent.
-				var responseObject = Json.Deserialize(result.Text) as Dictionary<string, object>;
+				// the dialog, and a "request" key means invitations were sent; a body that is not
+				// an object has neither.
+				var responseObject = Json.Deserialize(result.Text) as Dictionary<string, object> ?? new Dictionary<string, object>();
 				object obj = 0;
 				if (responseObject.TryGetValue ("cancelled", out obj)) {
 					Debug.Log ("Request cancelled");

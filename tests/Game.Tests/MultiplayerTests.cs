@@ -123,7 +123,7 @@ public class MultiplayerTests
 	}
 
 	[Fact]
-	public void TheRankingTabsListTeamsByEloAndMarkMyRow()
+	public void TheRankingTabsListTeamsByEloAndMarkMyRowAndTheFriendsListFollowsTheFriendships()
 	{
 		NewGuest("ann");
 		NewGuest("cid");
@@ -149,6 +149,17 @@ public class MultiplayerTests
 		screen.showMyRankingList();
 		Engine.Run(3f);
 		Assert.Equal(new[] { "ann +200", "cid =", "bob TÚ" }, rows());
+
+		// The friends list drops the row of a friendship that is gone.
+		CustomPanel panel = MenuManager.instance.GetPanel("12. Play with Friends");
+		PlayWithFriendsScreen friends = panel.GetComponent<PlayWithFriendsScreen>();
+		MenuManager.instance.MoveToPanel(panel);
+		Engine.Run(3f);
+		Assert.Single(friends.friend_grid.GetComponentsInChildren<FriendItem>());
+		ServerStore.Delete(friendship);
+		friends.OnEnable();
+		Engine.Run(3f);
+		Assert.Empty(friends.friend_grid.GetComponentsInChildren<FriendItem>());
 	}
 
 	[Fact]
