@@ -112,13 +112,16 @@ public class AchievementManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Throws if the id is not in achievementsInfo, so definitions must be loaded before pushes
-    /// arrive.
+    /// A push that arrives before the definitions are downloaded changes nothing here; the unlock
+    /// is read from the server with them.
     /// </summary>
     void UnlockAchievementFromPush(Dictionary<string,object> d)
     {
         string achievementId = d["achievementId"].ToString();
-        achievementsInfo[achievementId].achieved = true;
+        if (achievementsInfo.ContainsKey(achievementId))
+        {
+            achievementsInfo[achievementId].achieved = true;
+        }
     }
     
     void OnAchievementUnlocked(Dictionary<string, object> result)

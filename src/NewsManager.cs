@@ -266,6 +266,10 @@ public class NewsManager : MonoBehaviour
 			if(updateNewsCallback != null)
 				updateNewsCallback();
 		}
+		else if(updateNewsCallback != null)
+		{
+			updateNewsCallback();
+		}
 	}
 
 	#endregion

@@ -34,8 +34,7 @@ public class PushManager : MonoBehaviour
 	PushNotificationsAndroid pushNotificationsAndroid;
 
 	/// <summary>
-	/// A duplicate destroys its game object but still subscribes below, so the static handler list
-	/// can gain one entry per duplicate.
+	/// A duplicate destroys its game object; OnDestroy takes its handler off the static event again.
 	/// </summary>
 	void Awake()
 	{
@@ -51,6 +50,11 @@ public class PushManager : MonoBehaviour
 		pushNotificationsAndroid = gameObject.GetComponent<PushNotificationsAndroid>();
 
 		PushNotificationsAndroid.OnPushNotificationReceived += ManagePushNotifications;
+	}
+
+	void OnDestroy()
+	{
+		PushNotificationsAndroid.OnPushNotificationReceived -= ManagePushNotifications;
 	}
 
 	public string GetPushToken()

@@ -113,6 +113,22 @@ public class RewardTests
 		Assert.Equal(new object[] { 210, 310 }, fired.Select(d => d["code"]).Distinct());
 		Assert.Equal("m0001", fired[0]["matchId"]);
 		Assert.True(AchievementManager.Instance.achievementsInfo["supershot"].achieved);
+
+		// The menu built again after a match hears a push as often as before.
+		fired.Clear();
+		PushManager.OnFriendPushReceived += heard;
+		try
+		{
+			Run(Push(310, "pushFriend2", "Eva added you", "Eva te ha añadido", ""));
+			int before = fired.Count;
+			Application.LoadLevel(1);
+			Run("wait 10", Push(310, "pushFriend3", "Leo added you", "Leo te ha añadido", ""));
+			Assert.Equal(2 * before, fired.Count);
+		}
+		finally
+		{
+			PushManager.OnFriendPushReceived -= heard;
+		}
 	}
 
 	[Fact]
