@@ -156,7 +156,7 @@ public class GlobalManager : MonoBehaviour {
 		PlayerPrefs.DeleteKey("guest_username");
 		PlayerPrefs.DeleteKey("guest_password");
 		PlayerPrefs.DeleteKey("email_username");
-		PlayerPrefs.DeleteKey("email_password");
+		PlayerPrefs.DeleteKey("email_session");
 		PlayerPrefs.DeleteKey("alignmentRed");
 		PlayerPrefs.DeleteKey("alignmentBlue");
 		PlayerPrefs.DeleteKey("alignmentPurple");

@@ -143,6 +143,19 @@ public class LoginManager : MonoBehaviour
 
 		ParseManager.instance.ParseLogin(email, password, OnParseEmailLogin);
 	}
+
+	public void EmailSessionLogin(string email, string sessionToken, ParseManager.ExternalCustomDelegateBool callback)
+	{
+		if(callback != null)
+		{
+			onParseLoginCallback = callback;
+		}
+
+		username = email;
+
+		// A stored session logs in as a sign-up does: no accounts-service check on failure.
+		ParseManager.instance.ParseLoginWithSession(sessionToken, OnEmailSignUp);
+	}
 	
 #endregion
 
@@ -319,7 +332,8 @@ public class LoginManager : MonoBehaviour
 			SavePushDeviceId();
 
 			PlayerPrefs.SetString("email_username", username);
-			PlayerPrefs.SetString("email_password", password);
+			PlayerPrefs.SetString("email_session", ParseManager.instance.parseUser.SessionToken);
+			PlayerPrefs.DeleteKey("email_password");
 
 			new UserParseClass(ParseManager.instance.parseUser);
 			CheckIfUserHasNickname();

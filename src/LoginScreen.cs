@@ -139,8 +139,8 @@ public class LoginScreen : MonoBehaviour {
 
     public void EmailAutoLogin()
     {
-        // Reads the stored e-mail credentials; a missing key gives PlayerPrefs' default string.
-        LoginManager.instance.EmailLogin(PlayerPrefs.GetString("email_username"), PlayerPrefs.GetString("email_password"), OnEmailAutoLogin);
+        // Reads the stored e-mail and session; a missing key gives PlayerPrefs' default string.
+        LoginManager.instance.EmailSessionLogin(PlayerPrefs.GetString("email_username"), PlayerPrefs.GetString("email_session"), OnEmailAutoLogin);
     }
 
     void EnableLoginOptions()

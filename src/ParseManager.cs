@@ -53,6 +53,11 @@ public class ParseManager : MonoBehaviour
 		StartCoroutine(_UserTask("LogIn", ParseUser.LogInAsync(username, password), callback));
 	}
 
+	public void ParseLoginWithSession(string sessionToken, ExternalCustomDelegateBool callback)
+	{
+		StartCoroutine(_UserTask("Become", ParseUser.BecomeAsync(sessionToken), callback));
+	}
+
 	public void ParseLoginWithFacebook(ExternalCustomDelegateBool callback)
 	{
 		StartCoroutine(_UserTask("FacebookLogIn", ParseFacebookUtils.LogInAsync(FB.UserId, FB.AccessToken, FB.AccessTokenExpiresAt), callback));

@@ -1,4 +1,4 @@
-// Stand-in for the Parse SDK's ParseUser and ParseFacebookUtils: sign-up, log-in with a checked password, the current user, Facebook log-in and link.
+// Stand-in for the Parse SDK's ParseUser and ParseFacebookUtils: sign-up, log-in with a checked password or a session token, the current user, Facebook log-in and link.
 using System;
 using System.Threading.Tasks;
 using Parse.Server;
@@ -26,11 +26,26 @@ namespace Parse
 			set { this["email"] = value; }
 		}
 
-		public Task SignUpAsync() { return ParseTasks.Later(() => ServerStore.SignUp(this), u => CurrentUser = this); }
+		/// The session a log-in or sign-up gave; BecomeAsync logs in with it.
+		public string SessionToken { get; internal set; }
+
+		public Task SignUpAsync() { return ParseTasks.Later(() => { ParseUser s = ServerStore.SignUp(this); SessionToken = ServerStore.SessionOf(s); return s; }, u => CurrentUser = this); }
 
 		public static Task<ParseUser> LogInAsync(string username, string password)
 		{
-			return ParseTasks.Later(() => (ParseUser)ServerStore.Pull(ServerStore.LogIn(username, password), null), u => CurrentUser = u);
+			return ParseTasks.Later(() => LoggedIn(ServerStore.LogIn(username, password)), u => CurrentUser = u);
+		}
+
+		public static Task<ParseUser> BecomeAsync(string sessionToken)
+		{
+			return ParseTasks.Later(() => LoggedIn(ServerStore.Become(sessionToken)), u => CurrentUser = u);
+		}
+
+		internal static ParseUser LoggedIn(ParseUser s)
+		{
+			ParseUser c = (ParseUser)ServerStore.Pull(s, null);
+			c.SessionToken = ServerStore.SessionOf(s);
+			return c;
 		}
 	}
 
@@ -38,7 +53,7 @@ namespace Parse
 	{
 		public static Task<ParseUser> LogInAsync(string userId, string accessToken, DateTime expiration)
 		{
-			return ParseTasks.Later(() => (ParseUser)ServerStore.Pull(ServerStore.FacebookLogIn(null, userId, accessToken, expiration), null), u => ParseUser.CurrentUser = u);
+			return ParseTasks.Later(() => ParseUser.LoggedIn(ServerStore.FacebookLogIn(null, userId, accessToken, expiration)), u => ParseUser.CurrentUser = u);
 		}
 
 		public static Task LinkAsync(ParseUser user, string userId, string accessToken, DateTime expiration)

@@ -158,7 +158,7 @@ public class StartJobsTests
 		string data = TestHost.Boot();
 		Run(Register);
 		Run(SignUp, "wait 5");
-		foreach (string key in new[] { "login_type", "email_username", "email_password" }) PlayerPrefs.DeleteKey(key);
+		foreach (string key in new[] { "login_type", "email_username", "email_session" }) PlayerPrefs.DeleteKey(key);
 		TestHost.Boot(data);
 		Run("wait 6", "call Button - Email.UIButton.OnClick", "type inputUsername ANA@example.com", "type inputPassword wrong",
 			"call Email Login PopUp.EmailLoginPopup.EmailLogin", "wait 3");
@@ -166,6 +166,10 @@ public class StartJobsTests
 		Run("type inputPassword secret1", "call Email Login PopUp.EmailLoginPopup.EmailLogin", "wait 5");
 		Assert.Equal("ana@example.com", PlayerPrefs.GetString("email_username"));
 		Assert.Equal(LoginManager.LoginType.Email, LoginManager.instance.currentLoginType);
+		Assert.True(Shown("Manager Creation PopUp"));
+		Assert.DoesNotContain("secret1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+		TestHost.Boot(data);
+		Run("wait 8");
 		Assert.True(Shown("Manager Creation PopUp"));
 	}
 

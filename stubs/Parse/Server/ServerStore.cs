@@ -102,7 +102,7 @@ namespace Parse.Server
 			return c;
 		}
 
-		static IEnumerable<KeyValuePair<string, object>> Public(ParseObject s) { return s.fields.Where(f => !(s is ParseUser && f.Key == "password")); }
+		static IEnumerable<KeyValuePair<string, object>> Public(ParseObject s) { return s.fields.Where(f => !(s is ParseUser && (f.Key == "password" || f.Key == "sessionToken"))); }
 
 		/// A value copied across the client/server boundary: fresh dictionaries and lists, ParseObjects mapped.
 		internal static object Copy(object v, Func<ParseObject, ParseObject> map)
@@ -220,6 +220,21 @@ namespace Parse.Server
 			ParseUser s = ByName(username);
 			if (s == null || !s.fields.ContainsKey("password") || (string)s.fields["password"] != Hash(password ?? ""))
 				throw new ParseException("invalid login parameters");
+			return s;
+		}
+
+		/// The user's session token, one a user as Parse's legacy sessions gave, made at its first log-in.
+		internal static string SessionOf(ParseUser s)
+		{
+			if (!s.fields.ContainsKey("sessionToken")) { s.fields["sessionToken"] = "r:" + Guid.NewGuid().ToString("N"); Save(s); }
+			return (string)s.fields["sessionToken"];
+		}
+
+		internal static ParseUser Become(string sessionToken)
+		{
+			Open();
+			ParseUser s = Rows("_User").Cast<ParseUser>().FirstOrDefault(u => u.fields.ContainsKey("sessionToken") && (string)u.fields["sessionToken"] == sessionToken);
+			if (s == null) throw new ParseException("invalid session token");
 			return s;
 		}
 
