@@ -31,10 +31,14 @@ public class LoginScreen : MonoBehaviour {
         loginOptions.SetActive(false);
         autoLogin.SetActive(false);
         SelectAutologinOrLogin();
+        if (logMessages != null)
+        {
+            ChangeLogMessage();
+        }
     }
 
     /// <summary>
-    /// Stops the self-repeating message rotation while the panel is hidden.
+    /// Stops the self-repeating message rotation while the panel is hidden; OnEnable starts it again.
     /// </summary>
     void OnDisable()
     {
@@ -60,8 +64,7 @@ public class LoginScreen : MonoBehaviour {
         logMessages.Add(ScriptLocalization.Get("Preparando rueda de prensa"));
 
 
-        // Start runs only once, but OnDisable cancels the rotation, so after the panel is shown
-        // again the message stays fixed.
+        // Start runs only once; after the panel is shown again OnEnable restarts the rotation.
         ChangeLogMessage();
     }
 
@@ -136,12 +139,13 @@ public class LoginScreen : MonoBehaviour {
 
     public void EmailAutoLogin()
     {
-        // Reads the stored e-mail credentials; a missing key gives PlayerPrefs' default string.
-        LoginManager.instance.EmailLogin(PlayerPrefs.GetString("email_username"), PlayerPrefs.GetString("email_password"), OnEmailAutoLogin);
+        // Reads the stored e-mail and session; a missing key gives PlayerPrefs' default string.
+        LoginManager.instance.EmailSessionLogin(PlayerPrefs.GetString("email_username"), PlayerPrefs.GetString("email_session"), OnEmailAutoLogin);
     }
 
     void EnableLoginOptions()
     {
+        isMakingAutologin = false;
         loginOptions.SetActive(true);
         autoLogin.SetActive(false);
     }
