@@ -340,7 +340,7 @@ public class ShopScreen : MonoBehaviour
 	{
 		CloseAllStorePanels();
 
-        int codesRedeemed = int.Parse(ParseManager.instance.parseUser["codesRedeemed"].ToString()) + 1;
+        int codesRedeemed = (ParseManager.instance.parseUser.ContainsKey("codesRedeemed") ? int.Parse(ParseManager.instance.parseUser["codesRedeemed"].ToString()) : 0) + 1;
         float cellHeight = gridRedeemCode.GetComponent<UIGrid>().cellHeight;
 
         if (codesRedeemed > 4 && codesRedeemed < 16)

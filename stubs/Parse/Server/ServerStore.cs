@@ -207,7 +207,6 @@ namespace Parse.Server
 			if (c.ObjectId != null) throw new ParseException("Cannot sign up a user that already exists.");
 			c.dirty.Add("username");
 			ParseUser s = new ParseUser();
-			s.fields["codesRedeemed"] = 0;
 			Write(c, s);
 			foreach (KeyValuePair<string, object> f in Pull(s, null).fields) c.fields[f.Key] = f.Value;
 			Checkpoint(c);
@@ -240,7 +239,6 @@ namespace Parse.Server
 			{
 				s = new ParseUser();
 				s.fields["username"] = NewId() + NewId();
-				s.fields["codesRedeemed"] = 0;
 			}
 			s.fields["authData"] = new Dictionary<string, object> { { "facebook", new Dictionary<string, object> { { "id", id }, { "access_token", token }, { "expiration_date", expiration } } } };
 			Save(s);

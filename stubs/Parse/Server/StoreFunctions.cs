@@ -136,7 +136,7 @@ namespace Parse.Server
 			code["redeemed"] = true;
 			code["user"] = me;
 			ServerStore.Save(code);
-			me["codesRedeemed"] = me.Get<int>("codesRedeemed") + 1;
+			me.Increment("codesRedeemed", 1);
 			ServerStore.Save(me);
 			return new Dictionary<string, object> { { "completed", true } };
 		}
