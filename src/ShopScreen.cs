@@ -670,6 +670,8 @@ public class ShopScreen : MonoBehaviour
 			{
 				child.GetComponent<RedeemCodeItem>().OnEnable();
 			}
+		}else{
+			ShowError(5);
 		}
 
 		MenuManager.instance.Back();

@@ -129,6 +129,14 @@ public class ShopTests
 		Assert.Equal(2, CloudFunctions.Me().Get<int>("codesRedeemed"));
 		Assert.Equal(new Dictionary<string, object> { { "bronze_isotonic", 1 }, { "silver_isotonic", 1 } }, Team()["inventory"]);
 		Assert.Same(CloudFunctions.Me(), ServerStore.All("RewardCodes").First(c => c["code"] as string == "CAMPEON4X8RT")["user"]);
+
+		// A code used elsewhere between its check and its redeem gets the server's message.
+		Assert.Null(Try("TIKITAKA5N3W"));
+		ParseObject taken = ServerStore.All("RewardCodes").First(c => c["code"] as string == "TIKITAKA5N3W");
+		taken["redeemed"] = true;
+		ServerStore.Save(taken);
+		Run("call 8. Shop.ShopScreen.RedeemCode", "wait 3");
+		Assert.Equal("EL SERVIDOR DE CÓDIGOS NO ESTA DIPONIBLE INTENTALO DE NUEVO", ShopScreen.instance.panelError.activeSelf ? ShopScreen.instance.labelError.text : null);
 	}
 
 	[Fact]
