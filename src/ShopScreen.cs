@@ -206,6 +206,10 @@ public class ShopScreen : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            ShowError(5);
+        }
     }
 
 	public void OpenEnvelop(Dictionary<string, object> envelopPlayers, int envelopType)
