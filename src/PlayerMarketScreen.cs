@@ -301,6 +301,10 @@ public class PlayerMarketScreen : MonoBehaviour {
 				GoogleAnalyticsManager.Instance.LogEvent("PlayerMarket","AcceptOffer","Failed",0);
 			}
 		}
+		else
+		{
+			MenuManager.instance.Back();
+		}
 		
 	}
 	

@@ -140,6 +140,19 @@ public class AlbumTests
 	}
 
 	[Fact]
+	public void AnOfferThatRanOutBeforeItsAcceptClosesTheLoadingPopUp()
+	{
+		OpenAlbum(() => GivePlatinum());
+		Run("call Album Card Item.UIButton.OnClick", "wait 1", "call Album Player Detail PopUp.AlbumPlayerDetailScreen.OnCheckPlayerMarketClicked", "wait 5");
+		ParseObject offer = ServerStore.Get("PlayerOffer", Screen<PlayerMarketScreen>("22. Player Market").offerID);
+		offer["expirationDate"] = DateTime.UtcNow.AddSeconds(-1);
+		ServerStore.Save(offer);
+		Run("call 22. Player Market.PlayerMarketScreen.OnAcceptClicked", "wait 5");
+		Assert.False(Shown("11. Loading PopUp"));
+		Assert.True(Shown("22. Player Market"));
+	}
+
+	[Fact]
 	public void TheMarketKeepsTheOnlyGoalkeeperAndAReRollWantsItsFee()
 	{
 		OpenAlbum(() => { });
