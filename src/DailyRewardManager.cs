@@ -65,10 +65,8 @@ public class DailyRewardManager : MonoBehaviour
 
 	public void CheckDailyReward( Dictionary<string,object> serverResponse )
 	{
-		// Parses at most once per calendar day. Comparing only DayOfYear means the same day number
-		// in a later year counts as already handled. The default DateTime, day 1, blocks parsing
-		// on 1 January.
-		if ( lastTimeRequested.DayOfYear != System.DateTime.Now.DayOfYear )
+		// Parses at most once per calendar day.
+		if ( lastTimeRequested.Date != System.DateTime.Now.Date )
 		{
 			lastTimeRequested = System.DateTime.Now;
 			hasDailyRewardToCollect = bool.Parse( serverResponse[ "hasDailyRewardToCollect" ].ToString() );
