@@ -710,7 +710,7 @@ public class AlbumScreen : MonoBehaviour
 	private IEnumerator CheckIfPlayersHaveRested ()
 	{
 		float timeToPause = 0.1f;
-		float time1 = Time.time;
+		float time1 = Time.realtimeSinceStartup;
 		List<PlayerTeamParseClass> players = new List<PlayerTeamParseClass>();
 		List<string> playerIdRecovered = new List<string>();
 		var player_master_ids_in_my_team = PlayerManager.instance.GetPlayerMasterIDsInPlayerTeam();
@@ -718,13 +718,13 @@ public class AlbumScreen : MonoBehaviour
 
 		for (int i = 0; i < players.Count; i++)
 		{
-			float time2 = Time.time;
+			float time2 = Time.realtimeSinceStartup;
 			float lapsed = time2-time1;
 			if (lapsed > timeToPause)
 			{
 				Debug.Log("Waiting");
 				yield return null;
-				time1 = Time.time;
+				time1 = Time.realtimeSinceStartup;
 			}
 			// Only fully tired players (fatigue 0) are checked; those whose recovery time has run
 			// out are sent to the server in one call.
@@ -750,13 +750,13 @@ public class AlbumScreen : MonoBehaviour
 			List<object> recoverResults = result["players"] as List<object>;
 			foreach (object recoverResult in recoverResults)
 			{
-				float time2 = Time.time;
+				float time2 = Time.realtimeSinceStartup;
 				float lapsed = time2-time1;
 				if (lapsed > timeToPause)
 				{
 					Debug.Log("Waiting");
 					yield return null;
-					time1 = Time.time;
+					time1 = Time.realtimeSinceStartup;
 				}
 				// The returned ParseObject replaces the one held by the cached wrapper, so every
 				// holder of that wrapper sees the new fatigue.
