@@ -41,6 +41,7 @@ public class SeasonCompensationPopUp : MonoBehaviour {
 			endCallback = callback;	
 		}
 
+		background.gameObject.SetActive(true);
 		gameObject.SetActive(true);
 	}
 	
