@@ -41,8 +41,7 @@ public class StickerShopManager : MonoBehaviour {
 
 	private void OnEnable() {
 		// Both calls are delayed a little so the grid and its UICenterOnChild have run their own
-		// setup first; subscribing here adds another handler on every enable, because OnDisable
-		// never removes it.
+		// setup first; OnDisable removes the handler again.
 		Invoke( "SubscribeScrollViewEvents", 0.01f );
 		Invoke( "InitStickerStore", 0.01f );
 	}
@@ -52,6 +51,7 @@ public class StickerShopManager : MonoBehaviour {
 	}
 
 	private void OnDisable() {
+		grid.GetComponent< UICenterOnChild >().onCenter -= OnStickerPackCentered;
 	}
 
 	/// <summary>
