@@ -28,6 +28,10 @@ public class DailyRewardItem : MonoBehaviour
 	{
 		this.reward = reward;
 
+		spriteBills1.alpha = 1f;
+		spriteBills2.alpha = 1f;
+		labelAmount.alpha = 1f;
+
 		switch (reward.status)
 		{
 		case DailyReward.Status.Collected:
@@ -98,9 +102,6 @@ public class DailyRewardItem : MonoBehaviour
 		labelAmount.alpha = 0.3921568f;
 	}
 
-	/// <summary>
-	/// Sets no alpha, so a reused item keeps any dimming set before.
-	/// </summary>
 	private void InitCollectedToday()
 	{
 		labelCollectTomorrow.gameObject.SetActive(false);
