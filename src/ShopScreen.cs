@@ -206,6 +206,10 @@ public class ShopScreen : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            ShowError(5);
+        }
     }
 
 	public void OpenEnvelop(Dictionary<string, object> envelopPlayers, int envelopType)
@@ -340,7 +344,7 @@ public class ShopScreen : MonoBehaviour
 	{
 		CloseAllStorePanels();
 
-        int codesRedeemed = int.Parse(ParseManager.instance.parseUser["codesRedeemed"].ToString()) + 1;
+        int codesRedeemed = (ParseManager.instance.parseUser.ContainsKey("codesRedeemed") ? int.Parse(ParseManager.instance.parseUser["codesRedeemed"].ToString()) : 0) + 1;
         float cellHeight = gridRedeemCode.GetComponent<UIGrid>().cellHeight;
 
         if (codesRedeemed > 4 && codesRedeemed < 16)
@@ -670,6 +674,8 @@ public class ShopScreen : MonoBehaviour
 			{
 				child.GetComponent<RedeemCodeItem>().OnEnable();
 			}
+		}else{
+			ShowError(5);
 		}
 
 		MenuManager.instance.Back();
