@@ -207,6 +207,12 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
                 {
                     yield return null;
                 }
+                // A failed delete ends the loop after this pass, as the same rows would come back.
+                if (t2.IsFaulted)
+                {
+                    Debug.LogError("Delete failed: " + t2.Exception);
+                    completed = true;
+                }
             }    
 
             Debug.Log("Removed " + removed + " player offers");
@@ -226,7 +232,7 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
         Debug.Log("Resting playerTeams");
         
         // Saved teams get inUse false and drop out of the query, so repeated passes walk through
-        // every used team. If a save fails the same teams come back and the loop does not end.
+        // every used team. A failed save ends the loop, as the same teams would come back.
         do
         {
             removed = 0;
@@ -257,6 +263,11 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
                 while(t2.IsCompleted == false)
                 {
                     yield return null;
+                }
+                if (t2.IsFaulted)
+                {
+                    Debug.LogError("Save failed: " + t2.Exception);
+                    completed = true;
                 }
             }    
 
@@ -298,6 +309,11 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
                 {
                     yield return null;
                 }
+                if (t2.IsFaulted)
+                {
+                    Debug.LogError("Delete failed: " + t2.Exception);
+                    completed = true;
+                }
             }    
 
             Debug.Log("Removed " + removed + " match requests");
@@ -334,6 +350,11 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
                 while(t2.IsCompleted == false)
                 {
                     yield return null;
+                }
+                if (t2.IsFaulted)
+                {
+                    Debug.LogError("Delete failed: " + t2.Exception);
+                    completed = true;
                 }
             }    
 
@@ -386,6 +407,11 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
             {
                 yield return null;
             }
+            if (t2.IsFaulted)
+            {
+                Debug.LogError("Save failed: " + t2.Exception);
+                completed = true;
+            }
 
             Debug.Log("Finished " + removed + " pvp matches");
         }
@@ -429,10 +455,9 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
             foreach (ParseObject league in leagues)
             {
                 
-                // Leagues from the second branch may lack a reward; both casts assume reward and
-                // its data list exist.
-                Dictionary<string, object> reward = league["reward"] as Dictionary<string, object>; 
-                List<object> data = reward["data"] as List<object>;
+                // Leagues from the second branch may lack a reward; they have no player to replace.
+                Dictionary<string, object> reward = league.ContainsKey("reward") ? league["reward"] as Dictionary<string, object> : null; 
+                List<object> data = reward != null ? reward["data"] as List<object> : new List<object>();
 
                 for( int i =0; i < data.Count; i++ )
                 {
@@ -480,8 +505,8 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
             do
             {
                 List<ParseObject> results = new List<ParseObject>();
-                // The query always asks for the first page of this master's teams;
-                // RemovePlayerTeams deletes them, so the loop repeats until none remain.
+                // The query asks for this master's teams; RemovePlayerTeams deletes them, so the
+                // loop repeats until none remain.
                 ParseQuery<ParseObject> query = ParseObject.GetQuery("PlayerTeam").Limit(1000).WhereEqualTo("player", ParseObject.CreateWithoutData("PlayerMaster", discharged.ObjectId) ).Include("team").Include("player");
                 yield return StartCoroutine( ExecuteQuery(query, results) );
                 completed = results.Count == 0;
@@ -489,6 +514,8 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
                 // master.
                 Debug.Log("Checking Player Teams for master " + discharged.Get<string>("nickname"));
                 yield return StartCoroutine( RemovePlayerTeams(results) );
+                // RemovePlayerTeams empties results when a delete fails, which ends the loop.
+                completed = results.Count == 0;
             }
             while (completed == false);             
         }
@@ -721,6 +748,13 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
             {
                 yield return null;
             }
+            // The rows left are not counted again in a later pass.
+            if( t.IsFaulted )
+            {
+                Debug.LogError("Delete failed: " + t.Exception);
+                playerTeams.Clear();
+                yield break;
+            }
 
         }
     }
@@ -778,24 +812,34 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
     private System.Collections.IEnumerator ExecuteQuery( ParseQuery<ParseObject> query, List<ParseObject> results, System.Action<List<ParseObject>> callback = null )
     {           
         // The results list is cleared in place, so callers holding it, such as playerMasters, see
-        // the new contents.
+        // the new contents. Pages of 1000 rows are read until a shorter one comes.
         results.Clear();
-        Task<IEnumerable<ParseObject>> t = query.FindAsync();
-
-        while (t.IsCompleted == false)
+        int count = 0;
+        do
         {
-            yield return null;
-        }
+            count = results.Count;
+            Task<IEnumerable<ParseObject>> t = query.Skip(count).FindAsync();
 
-        // A faulted query leaves results empty instead of throwing; callers cannot tell failure
-        // from no rows.
-        if (t.IsFaulted == false)
-        {
-            foreach (ParseObject p in t.Result)
+            while (t.IsCompleted == false)
             {
-                results.Add(p);
+                yield return null;
             }
-        }    
+
+            // A faulted query is logged as an error and leaves results empty.
+            if (t.IsFaulted == false)
+            {
+                foreach (ParseObject p in t.Result)
+                {
+                    results.Add(p);
+                }
+            }
+            else
+            {
+                Debug.LogError("Query failed: " + t.Exception);
+                results.Clear();
+            }
+        }
+        while (results.Count == count + 1000);
 
         if( callback != null )
         {

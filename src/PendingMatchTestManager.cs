@@ -92,9 +92,10 @@ public class PendingMatchTestManager : MonoBehaviour {
 	public void AcceptButton()
 	{
 		string index = goPetitionNumberInput.GetComponent<UILabel>().text;
-		// Rejects an empty team or index, and any index outside the listed matches; int.Parse
-		// throws on non-numeric input.
-		if( teamId == string.Empty | index == string.Empty || int.Parse(index) < 0 || int.Parse(index) >= _lPendingMatchList.Count)
+		// Rejects an empty team, an empty or non-numeric index, and any index outside the listed
+		// matches.
+		int number;
+		if( teamId == string.Empty | index == string.Empty || !int.TryParse(index, out number) || int.Parse(index) < 0 || int.Parse(index) >= _lPendingMatchList.Count)
 			return;
 		// Get matchId
 		ParseObject matchId = (_lPendingMatchList[int.Parse(index)] as Dictionary<string,object>)["match"] as ParseObject;
@@ -110,7 +111,8 @@ public class PendingMatchTestManager : MonoBehaviour {
 	public void RejectButton()
 	{
 		string index = goPetitionNumberInput.GetComponent<UILabel>().text;
-		if( teamId == string.Empty | index == string.Empty || int.Parse(index) < 0 || int.Parse(index) >= _lPendingMatchList.Count)
+		int number;
+		if( teamId == string.Empty | index == string.Empty || !int.TryParse(index, out number) || int.Parse(index) < 0 || int.Parse(index) >= _lPendingMatchList.Count)
 			return;
 		// Get matchId
 		ParseObject matchId = (_lPendingMatchList[int.Parse(index)] as Dictionary<string,object>)["match"] as ParseObject;

@@ -107,6 +107,11 @@ public class ROW
 		{
 			yield return null;
 		}
+		if (task.IsFaulted)
+		{
+			Debug.Log(task.Exception);
+			yield break;
+		}
 		
 		foreach (var parse_obj in task.Result)
 		{
@@ -123,6 +128,11 @@ public class ROW
 		{
 			yield return null;
 		}
+		if (task.IsFaulted)
+		{
+			Debug.Log(task.Exception);
+			yield break;
+		}
 		
 		foreach (var parse_obj in task.Result)
 		{
@@ -138,6 +148,11 @@ public class ROW
 		{
 			yield return null;
 		}
+		if (task.IsFaulted)
+		{
+			Debug.Log(task.Exception);
+			yield break;
+		}
 		
 		foreach (ParseObject parse_obj in task.Result)
 		{
@@ -147,8 +162,12 @@ public class ROW
 			List<ParseObject> affinities = new List<ParseObject>();
 			affinities.Add(ParseObject.CreateWithoutData("PlayerMaster","odBfFQPEMC"));
 			parse_obj["affinity"] = affinities;
-			yield return parse_obj.SaveAsync();
-			Debug.Log(parse_obj.Get<ParseRelation<ParseObject>>("affinity"));
+			Task save = parse_obj.SaveAsync();
+			while(!save.IsCompleted)
+			{
+				yield return null;
+			}
+			Debug.Log(parse_obj.Get<List<ParseObject>>("affinity"));
 			playerMasters.Add(new PlayerMasterParseClass(parse_obj));
 			// Find throws nothing on a miss but returns null, so the next line fails if no team
 			// has this idequipo.
@@ -311,8 +330,8 @@ public class ROW
 		if (!string.IsNullOrEmpty (row.altura))
 		{
 			// Height text like "1,85 m" keeps the first word and swaps the comma for a dot, giving
-			// 1.85; float.Parse follows the current culture.
-			temp ["altura"] = float.Parse (row.altura.Split (' ') [0].Replace (',', '.').Replace ('m',' '));
+			// 1.85 in any culture.
+			temp ["altura"] = float.Parse (row.altura.Split (' ') [0].Replace (',', '.').Replace ('m',' '), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (!string.IsNullOrEmpty (row.peso))
 		{
@@ -372,15 +391,16 @@ public class ROW
 		temp.Set<string>("birthplace", row.lugar_nacimiento);
 		if (!string.IsNullOrEmpty (row.altura))
 		{
-			temp.Set<float>("altura", float.Parse (row.altura.Split (' ') [0].Replace (',', '.').Replace ('m',' ')));
+			temp.Set<float>("altura", float.Parse (row.altura.Split (' ') [0].Replace (',', '.').Replace ('m',' '), System.Globalization.CultureInfo.InvariantCulture));
 		}
 		if (!string.IsNullOrEmpty (row.peso))
 		{
 			temp.Set<int>("peso", int.Parse (row.peso.Split (' ') [0].Replace ("kg", " ")));
 		}
-		// Unlike the insert path, dorsal is parsed without an empty check, so an empty dorsal
-		// throws here.
-		temp.Set<int>("dorsal", int.Parse (row.dorsal));
+		if (!string.IsNullOrEmpty (row.dorsal))
+		{
+			temp.Set<int>("dorsal", int.Parse (row.dorsal));
+		}
 		temp.Set<int>("position", int.Parse (row.id_posicion) - 1);
 		temp.Set<string>("positionName", row.slug_posicion);
 		temp.Set<ParseFile>("picture", file);
@@ -415,7 +435,7 @@ public class ROW
 		temp.Set<string>("nickname", row.nickname);
 		temp.Set<string>("birthdate", row.fecha_nacimiento);
 		temp.Set<string>("birthplace", row.lugar_nacimiento);
-		temp.Set<float>("altura", float.Parse (row.altura.Split (' ') [0].Replace (',', '.')));
+		temp.Set<float>("altura", float.Parse (row.altura.Split (' ') [0].Replace (',', '.'), System.Globalization.CultureInfo.InvariantCulture));
 		Debug.Log(row.peso.Split (' ') [0]);
 		temp.Set<int>("peso", int.Parse (row.peso.Split (' ') [0]));
 		temp.Set<int>("dorsal", int.Parse (row.dorsal));

@@ -1,4 +1,4 @@
-// Stand-in for the Parse SDK's ParseQuery<T>: the filters, Include, Limit and Or the game uses, run over the in-process server's rows.
+// Stand-in for the Parse SDK's ParseQuery<T>: the filters, Include, Limit, Skip and Or the game uses, run over the in-process server's rows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,12 +13,13 @@ namespace Parse
 		List<Func<ParseObject, bool>> conditions = new List<Func<ParseObject, bool>>();
 		internal List<string> includes = new List<string>();
 		int limit = 100;
+		int skip = 0;
 
 		public ParseQuery(string className) { this.className = className; }
 
 		ParseQuery<T> With(Func<ParseObject, bool> condition)
 		{
-			ParseQuery<T> q = new ParseQuery<T>(className) { limit = limit };
+			ParseQuery<T> q = new ParseQuery<T>(className) { limit = limit, skip = skip };
 			q.conditions.AddRange(conditions);
 			q.includes.AddRange(includes);
 			if (condition != null) q.conditions.Add(condition);
@@ -58,6 +59,7 @@ namespace Parse
 		public ParseQuery<T> Where(Func<T, bool> predicate) { return With(o => predicate((T)o)); }
 		public ParseQuery<T> Include(string key) { ParseQuery<T> q = With(null); q.includes.Add(key); return q; }
 		public ParseQuery<T> Limit(int count) { ParseQuery<T> q = With(null); q.limit = Math.Min(count, 1000); return q; }
+		public ParseQuery<T> Skip(int count) { ParseQuery<T> q = With(null); q.skip = count; return q; }
 
 		public ParseQuery<T> Or(params ParseQuery<T>[] queries)
 		{
@@ -74,7 +76,7 @@ namespace Parse
 
 		public Task<IEnumerable<T>> FindAsync()
 		{
-			return ParseTasks.Later(() => (IEnumerable<T>)Rows().Take(limit).Select(o => (T)ServerStore.Pull(o, includes)).ToList());
+			return ParseTasks.Later(() => (IEnumerable<T>)Rows().Skip(skip).Take(limit).Select(o => (T)ServerStore.Pull(o, includes)).ToList());
 		}
 
 		public Task<int> CountAsync() { return ParseTasks.Later(() => Rows().Count()); }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Parse;
 using Parse.Server;
 using UnityEngine;
@@ -124,24 +126,33 @@ public class ToolTests : IDisposable
 	[Fact]
 	public void ATeamIsUploadedFromTheXmlFileAndTheComputersTeamShown()
 	{
-		string data = Start("PlayerMasterDataManager"), root = Resources.Root;
-		File.WriteAllText(Path.Combine(data, "players.xml"), "<DATA><ROW><id>x101</id><id_equipo>1</id_equipo><nombre>Íker Núñez</nombre><nickname>Iker</nickname>"
+		string data = Start("PlayerMasterDataManager"), root = Resources.Root, xml = Path.Combine(data, "players.xml");
+		File.WriteAllText(xml, "<DATA><ROW><id>x101</id><id_equipo>1</id_equipo><nombre>Íker Núñez</nombre><nickname>Iker</nickname>"
 			+ "<altura>1,85 m</altura><peso>78 kg</peso><dorsal>9</dorsal><id_posicion>4</id_posicion><slug_posicion>delantero</slug_posicion></ROW>"
 			+ "<ROW><id>x102</id><id_equipo>1</id_equipo><nombre>Sin Foto</nombre><id_posicion>1</id_posicion></ROW></DATA>");
-		Resources.Root = Directory.CreateTempSubdirectory("res").FullName;
+		string pictures = Resources.Root = Directory.CreateTempSubdirectory("res").FullName;
 		Directory.CreateDirectory(Path.Combine(Resources.Root, "Cromos", "1"));
 		File.WriteAllBytes(Path.Combine(Resources.Root, "Cromos", "1", "x101_iker.png"), new Texture2D(2, 2).EncodeToPNG());
-		try { Run("wait 0.2", "set PlayerMasterDataManager.PlayerMasterDataManager.file_path " + Path.Combine(data, "players.xml"), "type Team id 1", "press Save team", "wait 0.5"); }
-		finally { Resources.Root = root; }
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+		try { Run("wait 0.2", "set PlayerMasterDataManager.PlayerMasterDataManager.file_path " + xml, "type Team id 1", "press Save team", "wait 0.5"); }
+		finally { Resources.Root = root; CultureInfo.CurrentCulture = culture; }
 
 		ParseObject player = ServerStore.All("PlayerMaster").Single(p => p["playerID"] as string == "x101");
 		Assert.Equal("Iker", player["nickname"]);
 		Assert.Equal(3, player["position"]);
+		Assert.Equal(1.85, player.Get<double>("altura"), 3);
 		Assert.Equal("x101_iker.png", ((ParseFile)player["picture"]).Name);
 		Assert.DoesNotContain(ServerStore.All("PlayerMaster"), p => p["playerID"] as string == "x102");
 
 		Run("type IA team division 2", "press Get IA Team", "wait 0.2");
 		Assert.Contains(GUI.Drawn, d => d.Value.StartsWith("label \"red ") && d.Value.Contains("Team value: "));
+
+		File.WriteAllText(xml, "<DATA><ROW><id>x101</id><id_equipo>1</id_equipo><nombre>Íker Núñez</nombre><nickname>Iker N</nickname><id_posicion>4</id_posicion></ROW></DATA>");
+		Resources.Root = pictures;
+		try { Run("set PlayerMasterDataManager.PlayerMasterDataManager.force_update true", "press Save team", "wait 0.5"); }
+		finally { Resources.Root = root; }
+		Assert.Equal("Iker N", player["nickname"]);
 	}
 
 	[Fact]
@@ -154,6 +165,7 @@ public class ToolTests : IDisposable
 		Row("PlayerTeam", "team", ana, "player", gone, "units", 2);
 		foreach (ParseObject m in masters.Skip(1)) Row("PlayerMasterTemp", "playerID", m["playerID"], "playerName", m["playerName"], "marketValue", m["marketValue"], "type", m["type"]);
 		ParseObject league = Row("PvE_League", "completed", false, "reward", new Dictionary<string, object> { { "data", new List<object> { gone.ObjectId } } });
+		ParseObject unrewarded = Row("PvE_League", "completed", false, "processed", 0);
 		foreach (string button in new[] { "GetPlayerMasters", "GetPlayerMasterTemp", "CheckDifferences", "Merge", "CheckPvELeagues", "RemovePlayerTeams", "SaveSeasonCompensations" })
 			Run("press " + button, "wait 1");
 
@@ -162,10 +174,24 @@ public class ToolTests : IDisposable
 		Func<ParseObject, double> gap = m => Math.Abs(m.Get<double>("marketValue") - gone.Get<double>("marketValue"));
 		Assert.Equal(ServerStore.All("PlayerMaster").Where(m => !m.Get<bool>("discharged")).Min(gap), gap(replacement));
 		Assert.Equal(2, league["processed"]);
+		Assert.Equal(2, unrewarded["processed"]);
 		ParseObject compensation = ServerStore.All("SeasonCompensation").Single();
 		Assert.Equal(500000.0, compensation.Get<double>("money"));
 		Assert.Equal(compensation.ObjectId, ana.Get<ParseObject>("pendingSeasonCompensation").ObjectId);
 		Assert.Contains("Checking Player Teams for master " + gone["nickname"], log);
+	}
+
+	[Fact]
+	public void TempRowsPastTheFirstThousandAreReadBeforeTheDifferences()
+	{
+		string data = Start("MergePlayerMasterTempIntoPlayerMaster"), file = Path.Combine(data, "parse.json");
+		JObject store = JObject.Parse(File.ReadAllText(file));
+		store["PlayerMasterTemp"] = new JArray(Enumerable.Range(0, 1000).Select(i => "new" + i).Concat(ServerStore.All("PlayerMaster").Select(m => m["playerID"] as string))
+			.Select(id => new JObject { { "playerID", id } }));
+		File.WriteAllText(file, store.ToString());
+		Start("MergePlayerMasterTempIntoPlayerMaster", data);
+		Run("press GetPlayerMasters", "wait 1", "press GetPlayerMasterTemp", "wait 1", "press CheckDifferences", "wait 1");
+		Assert.Contains(GUI.Drawn, d => d.Value == "label \"DischargedPlayers count  : 0\"");
 	}
 
 	[Fact]
