@@ -181,8 +181,6 @@ public class MatchManager : MonoBehaviour {
 	public void GetPvPMatches(string teamId, Action callback) {
 		if(callback != null) {
 			// As in GetMatchUninitialized, a null callback leaves the earlier one in place.
-			// OnPvPMatchesReceived appends to pvpMatches, so pvpMatches must already be non-null
-			// here.
 			pvpMatchesReceivedCallback = callback;
 		}
 
@@ -358,7 +356,7 @@ public class MatchManager : MonoBehaviour {
 		{
 			List<string> playerTeamsToRetrieve = new List<string>();
 
-			// pvpMatches is replaced here, not appended to, unlike in OnPvPMatchesReceived.
+			// pvpMatches is replaced here, not appended to, as in OnPvPMatchesReceived.
 			var matches = results["matches"] as List<object>;
 			pvpMatches = new List<ParseObject>();
 
@@ -556,7 +554,7 @@ public class MatchManager : MonoBehaviour {
 		ParseQuery<ParseObject> query = ParseObject.GetQuery("Match")
 			.WhereGreaterThan ("status", 0)
 			.WhereLessThan ("status", 3)
-			.WhereEqualTo ("league", "{\"reference\":{\"__type\":\"Pointer\",\"className\":\"PvE_League\",\"objectId\":\"h0WNSm4C2x\"}}");
+			.WhereEqualTo ("league", ParseObject.CreateWithoutData("PvE_League", "h0WNSm4C2x"));
 		// The count task is polled once per frame until it completes. A faulted task throws when
 		// Result is read. A null callback throws as well.
 		Task<int> t = query.CountAsync ();
@@ -623,6 +621,7 @@ public class MatchManager : MonoBehaviour {
 
 		if(!bool.Parse(t["faulted"].ToString())) {
 			var matches = t["matches"] as List<object>;
+			pvpMatches = new List<ParseObject>();
 			foreach(var match in matches) {
 				var match_po = match as ParseObject;
 				pvpMatches.Add(match_po);

@@ -120,8 +120,7 @@ public class MatchParseClass : ParseClass
             wL.weightedList.Add(new WeightedList.WeightedListElement(3, float.Parse(b["probComboSize_x3"].ToString())));
             wL.weightedList.Add(new WeightedList.WeightedListElement(4, float.Parse(b["probComboSize_x4"].ToString())));
             wL.weightedList.Add(new WeightedList.WeightedListElement(5, float.Parse(b["probComboSize_x5"].ToString())));
-            // Size 6 reads its weight from "probComboSize_x5", the same key as size 5.
-            wL.weightedList.Add(new WeightedList.WeightedListElement(6, float.Parse(b["probComboSize_x5"].ToString())));
+            wL.weightedList.Add(new WeightedList.WeightedListElement(6, float.Parse(b["probComboSize_x6"].ToString())));
             wL.weightedList.Add(new WeightedList.WeightedListElement(7, float.Parse(b["probComboSize_x7"].ToString())));
             wL.weightedList.Add(new WeightedList.WeightedListElement(10, float.Parse(b["probComboSize_x10"].ToString())));
             wL.weightedList.Add(new WeightedList.WeightedListElement(15, float.Parse(b["probComboSize_x15"].ToString())));

@@ -190,8 +190,11 @@ public class PlayerManager : MonoBehaviour {
 			yield return StartCoroutine( _RetrievePlayerMasters() );
 			
 			// Stored only after both catalogues are fetched; HasMasterLocalSave needs this key, so
-			// an interrupted first load is retried from scratch.
-			PlayerPrefs.SetString("LastMasterUpdate", lastMasterUpdate.ToString());
+			// an interrupted or failed first load is retried from scratch.
+			if( _playerMastersLoaded )
+			{
+				PlayerPrefs.SetString("LastMasterUpdate", lastMasterUpdate.ToString());
+			}
 		}	
 
 		if( callback != null ) callback();
@@ -264,7 +267,8 @@ public class PlayerManager : MonoBehaviour {
 
 	/// <summary>
 	/// Fetches only records changed since lastMasterUpdate, capped at 1000, and replaces or adds
-	/// each one by ObjectId. The player info file is rewritten with just these changed records.
+	/// each one by ObjectId. The player info file is rewritten with the whole catalogue, in the order
+	/// of the rebuilt index.
 	/// </summary>
 	public IEnumerator _CheckPlayerMastersUpdated()
 	{
@@ -291,8 +295,11 @@ public class PlayerManager : MonoBehaviour {
 				playerMasters[index] = player_master;
 			}
 
-			PlayerMasterParseClass.SaveLocally( player_master, writer );
 			yield return null;
+		}
+		foreach( PlayerMasterParseClass pmpc in playerMasters )
+		{
+			PlayerMasterParseClass.SaveLocally( pmpc, writer );
 		}
 		writer.Save(false);
 		writer.Dispose();
@@ -301,16 +308,20 @@ public class PlayerManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Clears the list first, so after a failed or empty query the catalogue and its rebuilt index
-	/// are both empty.
+	/// A failed query leaves results empty; then the catalogue, its saved files and the loaded flag
+	/// are kept as they were.
 	/// </summary>
 	public IEnumerator _RetrievePlayerMasters()
 	{
-		playerMasters.Clear();
 		ParseQuery<ParseObject> query = ParseManager.instance.GetQueryForClass("PlayerMaster");
 		query = query.Limit( 1000 );
 		List<ParseObject> results = new List<ParseObject>();
 		yield return StartCoroutine( ParseManager.instance.DoFindQueryCoroutine( query, results, false ));
+		if( results.Count == 0 )
+		{
+			yield break;
+		}
+		playerMasters.Clear();
 		ES2Writer writer = ES2Writer.Create("players_info");
 		foreach( ParseObject parse_obj in results )
 		{
@@ -614,8 +625,8 @@ public class PlayerManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// When the call is faulted, neither callback runs. Success and fail callbacks are held in
-	/// fields, so a second RecoverPlayer call before the reply replaces the first call's callbacks.
+	/// A faulted call runs the fail callback. Success and fail callbacks are held in fields, so a
+	/// second RecoverPlayer call before the reply replaces the first call's callbacks.
 	/// </summary>
 	private void OnRecoverPlayerCallback( Dictionary<string, object> dic )
 	{
@@ -648,6 +659,10 @@ public class PlayerManager : MonoBehaviour {
 			{
 				if( FailCallback != null ) FailCallback();
 			}
+		}
+		else
+		{
+			if( FailCallback != null ) FailCallback();
 		}
 	}
 

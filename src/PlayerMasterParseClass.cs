@@ -79,8 +79,8 @@ public class PlayerMasterParseClass : ParseClass {
         PlayerMasterParseClass p = new PlayerMasterParseClass(ParseObject.CreateWithoutData("PlayerMaster", ObjectId));
         p.Set<string>("playerID", players_info[ObjectId + "id"].ToString());
         p.Set<string>("teamID", players_info[ObjectId + "teamID"].ToString());
-        // The name is stored under "name", which playerName does not read.
-        p.Set<string>("name", players_info[ObjectId + "playerName"].ToString());
+        p.Set<string>("teamName", players_info[ObjectId + "teamName"].ToString());
+        p.Set<string>("playerName", players_info[ObjectId + "playerName"].ToString());
         p.Set<string>("nickname", players_info[ObjectId + "nickname"].ToString());
         p.Set<int>("position", Int32.Parse(players_info[ObjectId + "position"].ToString()));
         p.Set<string>("positionName", players_info[ObjectId + "positionName"].ToString());

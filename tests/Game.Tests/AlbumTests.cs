@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Parse;
@@ -25,6 +26,17 @@ public class AlbumTests
 	}
 
 	static void Run(params string[] lines) { foreach (string line in lines) Assert.Equal("", HostProgram.Execute(line)); }
+
+	/// What the game prints while the lines run.
+	static string Output(params string[] lines)
+	{
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try { Run(lines); }
+		finally { Console.SetOut(console); }
+		return output.ToString();
+	}
 
 	static ParseObject Master(ParseObject row) { return ServerStore.Get("PlayerMaster", row.Get<ParseObject>("player").ObjectId); }
 
@@ -62,6 +74,9 @@ public class AlbumTests
 		Run("wait 3");
 		Assert.Equal(CloudFunctions.MaxFatigue, card.Get<int>("fatigue"));
 		Assert.False(detail.labelRecovery.gameObject.activeSelf);
+
+		// The manager's own recovery call fails here (the server wants a list of players): its caller still gets an answer.
+		Assert.Contains("RecoverPlayer answered: ", Output("call PlayerManager.PlayerManager.RecoverPlayer " + card.ObjectId, "wait 1"));
 	}
 
 	[Fact]

@@ -140,7 +140,18 @@ public class LeagueTests
 		Restart();
 		Assert.Equal("playerRed", PlayerPrefs.GetString("alignmentRed"));
 
+		// A renamed master is fetched at the next start; the start after reads the whole catalogue from the local save.
+		ParseObject master = ServerStore.All("PlayerMaster").First();
+		master["playerName"] = "Renamed";
+		ServerStore.Save(master);
 		ParseObject parameters = ServerStore.All("Parameters").Single();
+		parameters["updatePlayerMaster"] = DateTime.UtcNow;
+		ServerStore.Save(parameters);
+		Restart();
+		Restart();
+		Assert.False(PlayerManager.instance.playerMasterLoadFailed);
+		Assert.Equal("Renamed", PlayerManager.instance.GetPlayerMaster(master.ObjectId).playerName);
+
 		parameters["dumpPlayerMaster"] = DateTime.UtcNow.AddMinutes(1);
 		ServerStore.Save(parameters);
 		Restart();

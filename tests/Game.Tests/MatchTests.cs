@@ -60,6 +60,8 @@ public class MatchTests
 		Assert.Equal(game.currentMatch.myTeamPoints, match.Get<int>("pointsTeam1"));
 		Assert.True(match.Get<int>("reward") > 0);
 		Assert.Equal(500000 + match.Get<int>("reward"), CloudFunctions.FindMyTeam().Get<int>("money"));
+		Dictionary<string, object> balance = match.Get<Dictionary<string, object>>("balanceValues");
+		Assert.Equal(Convert.ToSingle(balance["probComboSize_x6"]), game.AIComboSizeProbabilities.weightedList.Single(e => e.value == 6).weight);
 	}
 
 	[Fact]

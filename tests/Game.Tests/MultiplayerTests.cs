@@ -202,6 +202,8 @@ public class MultiplayerTests
 		string[] bob = NewGuest("bob");
 		ParseObject match = NewMatch(TeamOf("ann"), TeamOf("bob"), 1, 4, 2);
 		LogIn(bob);
+		Assert.Equal("", HostProgram.Execute("call MatchManager.MatchManager.GetPvPMatches " + TeamOf("bob").ObjectId));
+		Engine.Run(1f);
 		GameManager game = Enter(match);
 		Play(() => Row(match).Get<int>("status") == 1);
 		ParseObject row = Row(match);

@@ -33,7 +33,7 @@ namespace Parse.Server
 				match["balanceValues"] = new Dictionary<string, object> {
 					{ "probComboAmount_0", 15 - 3 * s }, { "probComboAmount_1", 45 }, { "probComboAmount_2", 25 + 2 * s }, { "probComboAmount_3", 10 + s },
 					{ "probComboAmount_4", 4 }, { "probComboAmount_5", 1 }, { "probComboSize_x3", 60 - 2 * s }, { "probComboSize_x4", 20 }, { "probComboSize_x5", 10 + s },
-					{ "probComboSize_x7", 6 + s }, { "probComboSize_x10", 3 }, { "probComboSize_x15", 1 }, { "probComboBonus", 0.05 + 0.03 * s } };
+					{ "probComboSize_x6", 4 + s }, { "probComboSize_x7", 6 + s }, { "probComboSize_x10", 3 }, { "probComboSize_x15", 1 }, { "probComboBonus", 0.05 + 0.03 * s } };
 				ServerStore.Save(match);
 			}
 			return new Dictionary<string, object> { { "ongoingMatch", match } };
