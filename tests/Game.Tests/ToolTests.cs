@@ -156,6 +156,21 @@ public class ToolTests : IDisposable
 	}
 
 	[Fact]
+	public void TheTestPlayerPastTheFirstThousandMastersIsSavedWithItsAffinity()
+	{
+		string data = Start("PlayerMasterDataManager"), file = Path.Combine(data, "parse.json");
+		JObject store = JObject.Parse(File.ReadAllText(file));
+		JArray masters = (JArray)store["PlayerMaster"];
+		for (int i = masters.Count; i < 1000; i++) masters.Add(new JObject { { "playerID", "filler" + i } });
+		masters.Add(new JObject { { "playerID", "sample-player" }, { "idequipo", 1 } });
+		File.WriteAllText(file, store.ToString());
+		Start("PlayerMasterDataManager", data);
+		Run("wait 0.5");
+		Assert.Contains(PlayerMasterDataManager.instance.playerMasters, p => p.id == "sample-player");
+		Assert.Single(ServerStore.All("PlayerMaster").Single(p => p["playerID"] as string == "sample-player").Get<List<ParseObject>>("affinity"));
+	}
+
+	[Fact]
 	public void ASeasonChangeIsMergedWithItsCompensation()
 	{
 		Start("MergePlayerMasterTempIntoPlayerMaster");
