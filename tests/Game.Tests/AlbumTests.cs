@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Parse;
@@ -26,17 +25,6 @@ public class AlbumTests
 	}
 
 	static void Run(params string[] lines) { foreach (string line in lines) Assert.Equal("", HostProgram.Execute(line)); }
-
-	/// What the game prints while the lines run.
-	static string Output(params string[] lines)
-	{
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try { Run(lines); }
-		finally { Console.SetOut(console); }
-		return output.ToString();
-	}
 
 	static ParseObject Master(ParseObject row) { return ServerStore.Get("PlayerMaster", row.Get<ParseObject>("player").ObjectId); }
 
@@ -76,7 +64,7 @@ public class AlbumTests
 		Assert.False(detail.labelRecovery.gameObject.activeSelf);
 
 		// The manager's own recovery call fails here (the server wants a list of players): its caller still gets an answer.
-		Assert.Contains("RecoverPlayer answered: ", Output("call PlayerManager.PlayerManager.RecoverPlayer " + card.ObjectId, "wait 1"));
+		Assert.Contains("RecoverPlayer answered: ", StartJobsTests.Output("call PlayerManager.PlayerManager.RecoverPlayer " + card.ObjectId, "wait 1"));
 	}
 
 	[Fact]

@@ -21,7 +21,7 @@ public class StartJobsTests
 	}
 
 	/// What the game prints while the lines run.
-	static string Output(params string[] lines)
+	internal static string Output(params string[] lines)
 	{
 		TextWriter console = Console.Out;
 		StringWriter output = new StringWriter();
