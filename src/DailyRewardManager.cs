@@ -65,8 +65,10 @@ public class DailyRewardManager : MonoBehaviour
 
 	public void CheckDailyReward( Dictionary<string,object> serverResponse )
 	{
-		// Parses at most once per calendar day.
-		if ( lastTimeRequested.Date != System.DateTime.Now.Date )
+		// Parses at most once per calendar day. Comparing only DayOfYear means the same day number
+		// in a later year counts as already handled. The default DateTime, day 1, blocks parsing
+		// on 1 January.
+		if ( lastTimeRequested.DayOfYear != System.DateTime.Now.DayOfYear )
 		{
 			lastTimeRequested = System.DateTime.Now;
 			hasDailyRewardToCollect = bool.Parse( serverResponse[ "hasDailyRewardToCollect" ].ToString() );
