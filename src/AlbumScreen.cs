@@ -731,7 +731,8 @@ public class AlbumScreen : MonoBehaviour
 			if (players[i].fatigue == 0)
 			{
 				players[i].CheckFatigue();
-				if (players[i].timeToRecover.TotalSeconds <= 0)
+				// Only the Seconds component of the TimeSpan is tested, not its total duration.
+				if (players[i].timeToRecover.Seconds <= 0)
 				{
 					playerIdRecovered.Add(players[i].ObjectId);
 					Debug.Log("Player "+players[i].player.nickname+" recovered");
