@@ -64,7 +64,7 @@ public class AlbumTests
 		Assert.False(detail.labelRecovery.gameObject.activeSelf);
 
 		// The manager's own recovery call fails here (the server wants a list of players): its caller still gets an answer.
-		Assert.Contains("RecoverPlayer answered: ", StartJobsTests.Output("call PlayerManager.PlayerManager.RecoverPlayer " + card.ObjectId, "wait 1"));
+		Assert.Contains("RecoverPlayer answered: ", AccountAndHomeTests.Output("call PlayerManager.PlayerManager.RecoverPlayer " + card.ObjectId, "wait 1"));
 	}
 
 	[Fact]

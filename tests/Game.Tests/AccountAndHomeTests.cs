@@ -6,8 +6,8 @@ using Parse;
 using Parse.Server;
 using UnityEngine;
 
-// The start-up, account, home and crest jobs, driven with the host's commands from a fresh data folder.
-public class StartJobsTests
+// The start-up, the accounts, home and the crest, driven with the host's commands from a fresh data folder.
+public class AccountAndHomeTests
 {
 	static readonly string[] Nickname = { "wait 6", "call Button - Guest.UIButton.OnClick", "type inputNickname Pepe", "wait 2", "call buttonAcceptNickName.UIButton.OnClick", "wait 5" };
 	static readonly string[] TeamAndCrest = { "type inputTeamName Rayo FC", "call buttonAccept.UIButton.OnClick", "wait 10", "call 18. Customize Shield.CustomizeShieldScreen.SaveShield", "wait 5" };
