@@ -429,7 +429,6 @@ public static class MenuScene
 		return go;
 	}
 
-	/// A manager on its own root, kept across loads as the game's persistent services are.
 	/// The sounds' manager with a named clip in each of its sound fields.
 	public static AudioManager Sounds(AudioManager audio)
 	{
@@ -439,6 +438,7 @@ public static class MenuScene
 		return audio;
 	}
 
+	/// A manager on its own root, kept across loads as the game's persistent services are.
 	static T Keep<T>(string name = null) where T : Component
 	{
 		T c = Root(name ?? typeof(T).Name).AddComponent<T>();
