@@ -90,7 +90,7 @@ public class FriendProfileScreen : MonoBehaviour {
 
 			// The stats hold player ids; they are turned into strings for a single containedIn
 			// query on PlayerTeam.
-			List<object> mostUsedPlayers = (List<object>)stat_parse_object_.Get<List<object>>("mostUsedPlayers");
+			List<object> mostUsedPlayers = stat_parse_object_.Get<List<object>>("mostUsedPlayers");
 			List<string> playersToRetrieve = new List<string>();
 			foreach(object player in mostUsedPlayers) {
 				playersToRetrieve.Add(player.ToString());

@@ -190,7 +190,7 @@ public class GlobalManager : MonoBehaviour {
 	public bool IsMainMenuTutorialCompleted() {
 		bool masterFound = false;
 		Dictionary<string, object> d;
-		if (!masterFound && ((ParseObject)ParseManager.instance.parseUser).TryGetValue("tutorialFlags", out d)) {
+		if (!masterFound && ParseManager.instance.parseUser.TryGetValue("tutorialFlags", out d)) {
 			return d.ContainsKey("mainMenuTutorialMade") && bool.Parse(d["mainMenuTutorialMade"].ToString());
 		}
 		return masterFound;
@@ -199,7 +199,7 @@ public class GlobalManager : MonoBehaviour {
 	public bool IsAlbumTutorialCompleted() {
 		bool masterFound = PlayerPrefs.HasKey("albumTutorialMade") && PlayerPrefs.GetInt("albumTutorialMade") > 0;
 		Dictionary<string, object> d;
-		if (!masterFound && ((ParseObject)ParseManager.instance.parseUser).TryGetValue("tutorialFlags", out d)) {
+		if (!masterFound && ParseManager.instance.parseUser.TryGetValue("tutorialFlags", out d)) {
 			return d.ContainsKey("albumTutorialMade") && bool.Parse(d["albumTutorialMade"].ToString());
 		}
 		return masterFound;
@@ -208,7 +208,7 @@ public class GlobalManager : MonoBehaviour {
 	public bool IsAlignmentTutorialCompleted() {
 		bool masterFound = PlayerPrefs.HasKey("alignmentTutorialMade") && PlayerPrefs.GetInt("alignmentTutorialMade") > 0;
 		Dictionary<string, object> d;
-		if (!masterFound && ((ParseObject)ParseManager.instance.parseUser).TryGetValue("tutorialFlags", out d)) {
+		if (!masterFound && ParseManager.instance.parseUser.TryGetValue("tutorialFlags", out d)) {
 			return d.ContainsKey("alignmentTutorialMade") && bool.Parse(d["alignmentTutorialMade"].ToString());
 		}
 		return masterFound;

@@ -279,7 +279,7 @@ public class NewsManager : MonoBehaviour
 
 		// Integer division keeps the hundreds: code 412 gives 4 (Achievement), 215 gives 2
 		// (Championship); anything below 200 or above 599 maps to Other.
-		int categoryCode = (int)code / 100;
+		int categoryCode = code / 100;
 
 		switch (categoryCode)
 		{
