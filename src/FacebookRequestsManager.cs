@@ -126,12 +126,12 @@ public class FacebookRequestsManager : MonoBehaviour {
 
 	IEnumerator GetFriendAvatar(string friendId) {
 		var url = new WWW("https://graph.facebook.com/" + friendId + "/picture?type=large");
-		Texture2D textFb2 = new Texture2D(128, 128, TextureFormat.RGB24, false);
+		Texture2D avatar = new Texture2D(128, 128, TextureFormat.RGB24, false);
 
 		yield return url;
 
-		url.LoadImageIntoTexture(textFb2);
-		friendsAvatar[friendId] = textFb2;
+		url.LoadImageIntoTexture(avatar);
+		friendsAvatar[friendId] = avatar;
 
 		GetFriendAvatarCallback();
 	}

@@ -25,11 +25,11 @@ public class TermsAndConditionsPopup : MonoBehaviour {
 		// "terms_en_page0".
 		if ( I2.Loc.LocalizationManager.CurrentLanguage == "Spanish" ){
 			
-			TextAsset condiciones_en_page0 = (TextAsset)Resources.Load(termsFilename + spanishLang + "_page0", typeof(TextAsset));
-			TextAsset condiciones_en_page1 = (TextAsset)Resources.Load(termsFilename + spanishLang + "_page1", typeof(TextAsset));
+			TextAsset condiciones_es_page0 = (TextAsset)Resources.Load(termsFilename + spanishLang + "_page0", typeof(TextAsset));
+			TextAsset condiciones_es_page1 = (TextAsset)Resources.Load(termsFilename + spanishLang + "_page1", typeof(TextAsset));
 			// Throws if the resource is missing, since Load then returns null.
-			termsAndConditionsLabelPage0.text = condiciones_en_page0.text;
-			termsAndConditionsLabelPage1.text = condiciones_en_page1.text;
+			termsAndConditionsLabelPage0.text = condiciones_es_page0.text;
+			termsAndConditionsLabelPage1.text = condiciones_es_page1.text;
 		}
 		else {
 			TextAsset condiciones_en_page0 = (TextAsset)Resources.Load(termsFilename + englishLang + "_page0", typeof(TextAsset));

@@ -19,16 +19,16 @@ public class TopBarDivisionCircle : MonoBehaviour {
 
 	public void Init(){
 		if (multiplayerLeague) {
-			int temp = PlayerManager.instance.userTeam.PvP_CurrentDivision;
+			int division = PlayerManager.instance.userTeam.PvP_CurrentDivision;
 			// Divisions 1 and 2 switch to the best leagues layout, which shows only a shield.
-			if (temp > 2) {
+			if (division > 2) {
 				SetActiveBestLeaguesComponents(false);
-				divisionNumberLabel.text = temp.ToString();
+				divisionNumberLabel.text = division.ToString();
 				divisionLevelNumberLabel.gameObject.SetActive(false);
-				shieldSprite.spriteName = "division" + temp.ToString();
+				shieldSprite.spriteName = "division" + division.ToString();
 			} else {
 				SetActiveBestLeaguesComponents(true);
-				bestLeaguesShield.spriteName = "division" + temp.ToString();
+				bestLeaguesShield.spriteName = "division" + division.ToString();
 			}
 		} else {
 			// After a league ends the finished league is still shown until the new one takes over.
