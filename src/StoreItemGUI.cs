@@ -81,13 +81,13 @@ public class StoreItemGUI : MonoBehaviour
             // Bill and AlleRoPoints share the money formatter and differ only in which currency
             // sprite shows.
             case VirtualStoreElement.CurrencyType.Bill:
-                price.text = CyvoTix.Instance.GetStringFormatedForMoneyES((float)storeItem.GetPackPrice());
+                price.text = BZLocalization.Instance.GetStringFormatedForMoneyES((float)storeItem.GetPackPrice());
                 realMoneyLabelGO.SetActive(false);
                 ligaPointsSpriteGO.SetActive(false);
                 billsSpriteGO.SetActive(true);
                 break;
             case VirtualStoreElement.CurrencyType.AlleRoPoints:
-                price.text = CyvoTix.Instance.GetStringFormatedForMoneyES((float)storeItem.GetPackPrice());
+                price.text = BZLocalization.Instance.GetStringFormatedForMoneyES((float)storeItem.GetPackPrice());
                 realMoneyLabelGO.SetActive(false);
                 ligaPointsSpriteGO.SetActive(true);
                 billsSpriteGO.SetActive(false);
