@@ -44,9 +44,7 @@ public class AlbumPlayerDetailScreen : MonoBehaviour {
     /// </summary>
     bool isPlayerCard{
         get{
-            Type a = card.GetType();
-            Type b = typeof(PlayerAlbumCard);
-            return a == b;
+            return card.GetType() == typeof(PlayerAlbumCard);
         }
     }
 	
@@ -140,11 +138,11 @@ public class AlbumPlayerDetailScreen : MonoBehaviour {
 
     void CheckFatigue()
     {
-        int a = playerCard.player.fatigue;
+        int fatigue = playerCard.player.fatigue;
 
         // Fatigue 5 and above shows perfect, 3-4 run, 1-2 walk, 0 or below tired; energy can only
         // be restored when fully tired.
-        if(a > 4)
+        if(fatigue > 4)
         {
             spritePerfect.gameObject.SetActive(true);
             spriteRun.gameObject.SetActive(false);
@@ -158,7 +156,7 @@ public class AlbumPlayerDetailScreen : MonoBehaviour {
 			buttonEnergy.isEnabled = false;
             
         }
-        else if(a > 2)
+        else if(fatigue > 2)
         {
             spritePerfect.gameObject.SetActive(false);
             spriteRun.gameObject.SetActive(true);
@@ -172,7 +170,7 @@ public class AlbumPlayerDetailScreen : MonoBehaviour {
 			buttonEnergy.isEnabled = false;
             
         }
-        else if(a > 0)
+        else if(fatigue > 0)
         {
             spritePerfect.gameObject.SetActive(false);
             spriteRun.gameObject.SetActive(false);

@@ -24,7 +24,7 @@ public class DailyRewardManager : MonoBehaviour
 		}
 		else
 		{
-			instance = this as DailyRewardManager;
+			instance = this;
 		}
 	}
 	
