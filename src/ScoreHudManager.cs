@@ -48,7 +48,7 @@ public class ScoreHudManager : MonoBehaviour {
 	public void UpdateAllGenericLabels() {
 		UpdateGoalLabels();
 		UpdatePoints();
-		UpdateBallBarPosition(false,GameManager.Instance.currentMatch.ballPosition,(int)GameManager.Instance.currentMatch.fieldLength);
+		UpdateBallBarPosition(false,GameManager.Instance.currentMatch.ballPosition,GameManager.Instance.currentMatch.fieldLength);
 		UpdatePendingTurns(GameManager.Instance.currentMatch.myLeftMatchTurns, GameManager.Instance.currentMatch.opponentLeftMatchTurns);
 	}
 
@@ -68,7 +68,7 @@ public class ScoreHudManager : MonoBehaviour {
 			// The label on the side away from the ball is shown: at or below half the field the
 			// right label shows, otherwise the left one. With fieldLength 10 and ballPosition 5,
 			// the right label is visible.
-			if (GameManager.Instance.currentMatch.ballPosition <= (int)GameManager.Instance.currentMatch.fieldLength/2) {
+			if (GameManager.Instance.currentMatch.ballPosition <= GameManager.Instance.currentMatch.fieldLength/2) {
 				BallPositionL.enabled = false;
 				BallPositionR.enabled = true;
 			} else {
@@ -325,8 +325,8 @@ public class ScoreHudManager : MonoBehaviour {
 	public void UpdatePendingTurns(int myLeftTurns, int opponentLeftTurns) {
 		// Multiplying by 0.5f gives a float, so an odd MAX_MATCH_TURNS shows a fraction such as
 		// "/7.5".
-		pendingMyTurnsLabel.text = myLeftTurns.ToString() + "/" + ((float)GenericMatch.MAX_MATCH_TURNS * 0.5f);
-		pendingOtherTurnsLabel.text = opponentLeftTurns.ToString() + "/" + ((float)GenericMatch.MAX_MATCH_TURNS * 0.5f);
+		pendingMyTurnsLabel.text = myLeftTurns.ToString() + "/" + (GenericMatch.MAX_MATCH_TURNS * 0.5f);
+		pendingOtherTurnsLabel.text = opponentLeftTurns.ToString() + "/" + (GenericMatch.MAX_MATCH_TURNS * 0.5f);
 	}
 
 	public void SetMyTimer(TimeSpan myTimeRemaining, float totalTurnSeconds) {

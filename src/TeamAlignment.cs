@@ -42,11 +42,11 @@ public class TeamAlignment {
 			{
 				// The "as" cast yields null if the loaded object is not a PlayerTeamParseClass;
 				// the lookup itself throws if the id was never loaded.
-				positions.Add(ItemColor.red ,new Player(ParseClass.loadedParseObjects[(string)players["red"].ToString()] as PlayerTeamParseClass));
-				positions.Add(ItemColor.blue ,new Player(ParseClass.loadedParseObjects[(string)players["blue"].ToString()] as PlayerTeamParseClass));
-				positions.Add(ItemColor.green ,new Player(ParseClass.loadedParseObjects[(string)players["green"].ToString()] as PlayerTeamParseClass));
-				positions.Add(ItemColor.yellow ,new Player(ParseClass.loadedParseObjects[(string)players["yellow"].ToString()] as PlayerTeamParseClass));
-				positions.Add(ItemColor.purple ,new Player(ParseClass.loadedParseObjects[(string)players["purple"].ToString()] as PlayerTeamParseClass));
+				positions.Add(ItemColor.red ,new Player(ParseClass.loadedParseObjects[players["red"].ToString()] as PlayerTeamParseClass));
+				positions.Add(ItemColor.blue ,new Player(ParseClass.loadedParseObjects[players["blue"].ToString()] as PlayerTeamParseClass));
+				positions.Add(ItemColor.green ,new Player(ParseClass.loadedParseObjects[players["green"].ToString()] as PlayerTeamParseClass));
+				positions.Add(ItemColor.yellow ,new Player(ParseClass.loadedParseObjects[players["yellow"].ToString()] as PlayerTeamParseClass));
+				positions.Add(ItemColor.purple ,new Player(ParseClass.loadedParseObjects[players["purple"].ToString()] as PlayerTeamParseClass));
 			}
 			
 
