@@ -23,9 +23,7 @@ public class CampaignProgressionMapScreen : MonoBehaviour
 	private void Init()
 	{
 		//first deactivate all chunks
-		int pvE_CurrentDivision = PlayerManager.instance.userTeam.PvE_CurrentDivision;
-		int pvE_CurrentDivisionLevel = PlayerManager.instance.userTeam.PvE_CurrentDivisionLevel;
-		int currentDivisionCode = pvE_CurrentDivision * 10 + pvE_CurrentDivisionLevel;
+		int currentDivisionCode = PlayerManager.instance.userTeam.PvE_CurrentDivision * 10 + PlayerManager.instance.userTeam.PvE_CurrentDivisionLevel;
 		MapPlace currentPlace = null;
 
 		MapChunk[] mapChunks = GetComponentsInChildren<MapChunk>();
@@ -53,7 +51,7 @@ public class CampaignProgressionMapScreen : MonoBehaviour
 	private IEnumerator PaintMapChunksUntilCurrent(int chunkOrder)
 	{
 		MapChunk[] mapChunks = GetComponentsInChildren<MapChunk> ();
-		IComparer sortByOrder = (IComparer)new orderPaintMapChunks ();
+		IComparer sortByOrder = new orderPaintMapChunks ();
 
 		System.Array.Sort (mapChunks, sortByOrder);
 		
@@ -73,7 +71,7 @@ public class CampaignProgressionMapScreen : MonoBehaviour
 	private IEnumerator PaintMapChunksFromTo(int fromChunkOrder, int toChunkOrder)
 	{
 		MapChunk[] mapChunks = GetComponentsInChildren<MapChunk> ();
-		IComparer sortByOrder = (IComparer)new orderPaintMapChunks ();
+		IComparer sortByOrder = new orderPaintMapChunks ();
 
 		System.Array.Sort (mapChunks, sortByOrder);
 
