@@ -49,16 +49,16 @@ public class TeamItem : MonoBehaviour
 	{
 		labelPosition.text = position;
 
-		int temp = int.Parse(position.ToString());
+		int positionNumber = int.Parse(position);
 
-		if (temp > 3) {
+		if (positionNumber > 3) {
 			reward.gameObject.SetActive (false);
-		} else if (temp > 2) {
+		} else if (positionNumber > 2) {
 			reward.gameObject.SetActive (true);
 			reward.spriteName = "Bill";
 			reward.height = 49;
 			reward.width = 61;
-		} else if (temp > 1) {
+		} else if (positionNumber > 1) {
 			reward.gameObject.SetActive (true);
 			reward.spriteName = "Icon_Sticker";
 			reward.height = 51;
