@@ -22,13 +22,13 @@ public class BotManager : Singleton<BotManager> {
 		}
 
 		Dictionary<string, object> players = new Dictionary<string, object>();
-		PlayerMasterParseClass goalkeeper = pool.Find(p => (int)p.position == 0);
+		PlayerMasterParseClass goalkeeper = pool.Find(p => p.position == PlayerMasterParseClass.Position.Portero);
 		if(goalkeeper != null)
 		{
 			players["green"] = goalkeeper.ObjectId;
 		}
 
-		List<PlayerMasterParseClass> squad = pool.FindAll(p => (int)p.position != 0);
+		List<PlayerMasterParseClass> squad = pool.FindAll(p => p.position != PlayerMasterParseClass.Position.Portero);
 		if(squad.Count > squadSize - 1)
 		{
 			squad.RemoveRange(squadSize - 1, squad.Count - squadSize + 1);
