@@ -126,7 +126,7 @@ public class AudioManager : MonoBehaviour
 		}
 		else
 		{
-			instance = this as AudioManager;
+			instance = this;
 		}
 	}
 

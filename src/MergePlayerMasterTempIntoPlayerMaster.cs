@@ -529,7 +529,7 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
 
         // The compensations are saved first so each gets an ObjectId; the team pointer set on line
         // 473 needs it.
-        Task t = ParseObject.SaveAllAsync( seasonCompensations.Values as IEnumerable<ParseObject> );
+        Task t = ParseObject.SaveAllAsync( seasonCompensations.Values );
         while( t.IsCompleted == false )
         {
             yield return null;
@@ -585,7 +585,7 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
         Debug.Log("Saving Team Pointers in SeasonCompensations Masters");
         // A second save writes the team pointers and the money and llp increments added in the
         // loop.
-        t = ParseObject.SaveAllAsync( seasonCompensations.Values as IEnumerable<ParseObject> );
+        t = ParseObject.SaveAllAsync( seasonCompensations.Values );
 
         while( t.IsCompleted == false )
         {

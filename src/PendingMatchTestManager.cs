@@ -21,7 +21,7 @@ public class PendingMatchTestManager : MonoBehaviour {
 // Button select teamId
 	public void SelectButton()
 	{
-		UILabel lb = goTeamIdInput.GetComponent<UILabel>() as UILabel;
+		UILabel lb = goTeamIdInput.GetComponent<UILabel>();
 		teamId = lb.text;
 		// Empty list of pending matches.
 		_lPendingMatchList = new List<object>();

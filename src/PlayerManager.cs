@@ -451,7 +451,7 @@ public class PlayerManager : MonoBehaviour {
 	public IEnumerator _RetrieveUserTeam()
 	{
 		ParseQuery<ParseObject> query = ParseManager.instance.GetQueryForClass("Team");
-		query = query.WhereEqualTo( "user", ParseObject.CreateWithoutData("_User", (ParseManager.instance.parseUser as ParseObject).ObjectId )).Include( "pendingSeasonCompensation" ) ;
+		query = query.WhereEqualTo( "user", ParseObject.CreateWithoutData("_User", ParseManager.instance.parseUser.ObjectId )).Include( "pendingSeasonCompensation" ) ;
 
 		List<ParseObject> results = new List<ParseObject>();
 		yield return StartCoroutine( ParseManager.instance.DoFindQueryCoroutine( query, results, false ));
