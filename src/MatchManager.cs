@@ -394,7 +394,7 @@ public class MatchManager : MonoBehaviour {
 					// instance itself is discarded.
 					foreach(var pt_po in results2)
 					{
-						var player_team_pc = new PlayerTeamParseClass(pt_po);
+						new PlayerTeamParseClass(pt_po);
 					}
 			}
 		}
@@ -493,7 +493,7 @@ public class MatchManager : MonoBehaviour {
 
 				foreach(var pt_po in results2)
 				{
-					var player_team_pc = new PlayerTeamParseClass(pt_po);
+					new PlayerTeamParseClass(pt_po);
 				}
 			}
 

@@ -372,9 +372,9 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
         int removed = 0;
 
         // The combined query picks matches whose status is not 3, or whose status is 3 but still
-        // carry a teamToRead value. After line 322 and 323 a match fits neither branch, so each
+        // carry a teamToRead value. Once the loop below resets both, a match fits neither branch, so each
         // pass shrinks the set until it is empty.
-        ParseQuery<ParseObject> query1 = ParseObject.GetQuery("PvP_Match").WhereEqualTo("status", 3).WhereNotEqualTo("teamToRead", string.Empty);;
+        ParseQuery<ParseObject> query1 = ParseObject.GetQuery("PvP_Match").WhereEqualTo("status", 3).WhereNotEqualTo("teamToRead", string.Empty);
         ParseQuery<ParseObject> query = ParseObject.GetQuery("PvP_Match").WhereNotEqualTo("status", 3).Or( query1 ).Limit(1000); 
         Debug.Log("Removing pending pvp matches");
         
@@ -426,13 +426,11 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
         bool completed = false;
         int removed = 0;
 
-        List<Task> t3 = new List<Task>();
-
         ParseQuery<ParseObject> query = ParseObject.GetQuery("PvE_League").WhereDoesNotExist("reward").Limit(1000);
         ParseQuery<ParseObject> query1 = ParseObject.GetQuery("PvE_League").WhereLessThan("processed", 2).WhereEqualTo("completed", false);
-        // The query built on line 350 is replaced here and never used. Leagues are picked when
+        // The query built above is replaced here and never used. Leagues are picked when
         // they are unfinished and either have a reward and were never processed, or have a
-        // processed value below 2. Setting processed to 2 on line 386 removes a league from both
+        // processed value below 2. Setting processed to 2 below removes a league from both
         // branches.
         query = ParseObject.GetQuery("PvE_League").WhereDoesNotExist("processed").WhereEqualTo("completed", false).WhereExists("reward").  Or( query1 ).Limit(1000);
         
@@ -527,8 +525,8 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
         working = true;
         Debug.Log("Saving SeasonCompensations Masters");
 
-        // The compensations are saved first so each gets an ObjectId; the team pointer set on line
-        // 473 needs it.
+        // The compensations are saved first so each gets an ObjectId; the team pointer set below
+        // needs it.
         Task t = ParseObject.SaveAllAsync( seasonCompensations.Values );
         while( t.IsCompleted == false )
         {
@@ -541,7 +539,7 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
             seasonCompensations[str]["team"] = team;
 
 
-            float bronzeMoneyValue = 250000f;            ;
+            float bronzeMoneyValue = 250000f;
             float silverMoneyValue = 1250000f;
             float goldMoneyValue = 0f;
             float platinumMoneyValue = 0f;

@@ -87,8 +87,7 @@ public class PvPFastMatchParseClass : ParseClass
 
     /// <summary>
     /// Counts every combine of every turn into size buckets, e.g. two horizontal3 and one square2
-    /// give x3=2 and x4=1. Types that match no case are ignored, and returnDic is the same instance
-    /// as dic.
+    /// give x3=2 and x4=1. Types that match no case are ignored.
     /// </summary>
     public Dictionary<string, int> combinesTeam1 {
         get {
@@ -102,7 +101,7 @@ public class PvPFastMatchParseClass : ParseClass
                 {"x7", 0},
                 {"x10", 0},
                 {"x15", 0}
-            }, returnDic = dic;
+            };
 
             for (int i = 0; i < listCombines.Count; i++)
             {
@@ -143,7 +142,7 @@ public class PvPFastMatchParseClass : ParseClass
                 }
             }
 
-            return returnDic;
+            return dic;
         }
         set {; } }
     /// <summary>
@@ -162,7 +161,7 @@ public class PvPFastMatchParseClass : ParseClass
                 {"x7", 0},
                 {"x10", 0},
                 {"x15", 0}
-            }, returnDic = dic;
+            };
 
             for (int i = 0; i < listCombines.Count; i++)
             {
@@ -201,7 +200,7 @@ public class PvPFastMatchParseClass : ParseClass
                 }
             }
 
-            return returnDic;
+            return dic;
         }
         set {; }
     }

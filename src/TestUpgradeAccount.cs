@@ -55,8 +55,7 @@ public class TestUpgradeAccount : MonoBehaviour {
         }
         else
         {
-            FacebookDelegate fbCallback = OnFBLoginComplete;
-            FB.Login(string.Empty, fbCallback);
+            FB.Login(string.Empty, OnFBLoginComplete);
         }
     }
 
