@@ -22,8 +22,7 @@ public class TestAddFriends : MonoBehaviour
     public void AddFriendButton()
     {
         Debug.Log("AddFriend button pressed");
-        // Despite its name, this flag turns true when a check fails and makes the method return.
-        bool withoutErrors = false;
+        bool hasErrors = false;
 
         // GET TEXT INPUTS VALUE
         string currentUserId = inputUserId.value;
@@ -33,18 +32,18 @@ public class TestAddFriends : MonoBehaviour
         if (currentUserId.Length == 0)
         {
             Debug.LogError("User Id should not be empty");
-            withoutErrors = true;
+            hasErrors = true;
         }
 
         // CHECK FRIEND NAME TEXT
         if (currentFriendName.Length == 0)
         {
             Debug.LogError("Friend Name should not be empty");
-            withoutErrors = true;
+            hasErrors = true;
         }
 
         // CHECK SI NO HAY ERROR QUE IMPRIMA POR CONSOLA Y FINALIZE
-        if (withoutErrors)
+        if (hasErrors)
         {
             return;
         }
@@ -88,7 +87,7 @@ public class TestAddFriends : MonoBehaviour
     public void GetFriendInfo()
     {
         Debug.Log("GetFriendInfo button pressed");
-        bool withoutErrors = false;
+        bool hasErrors = false;
 
         // GET TEXT INPUTS VALUE
         string currentUserId = inputUserId.value;
@@ -98,18 +97,18 @@ public class TestAddFriends : MonoBehaviour
         if (currentUserId.Length == 0)
         {
             Debug.LogError("User Id should not be empty");
-            withoutErrors = true;
+            hasErrors = true;
         }
 
         // CHECK FRIEND NAME TEXT
         if (currentFriendName.Length == 0)
         {
             Debug.LogError("Friend Name should not be empty");
-            withoutErrors = true;
+            hasErrors = true;
         }
 
         // CHECK SI NO HAY ERROR QUE IMPRIMA POR CONSOLA Y FINALIZE
-        if (withoutErrors)
+        if (hasErrors)
         {
             return;
         }
@@ -128,7 +127,7 @@ public class TestAddFriends : MonoBehaviour
     public void DeleteFriend()
     {
         Debug.Log("DeleteFriend button pressed");
-        bool withoutErrors = false;
+        bool hasErrors = false;
 
         // GET TEXT INPUTS VALUE
         string currentUserId = inputUserId.value;
@@ -138,18 +137,18 @@ public class TestAddFriends : MonoBehaviour
         if (currentUserId.Length == 0)
         {
             Debug.LogError("User Id should not be empty");
-            withoutErrors = true;
+            hasErrors = true;
         }
 
         // CHECK FRIEND NAME TEXT
         if (currentFriendName.Length == 0)
         {
             Debug.LogError("Friend Name should not be empty");
-            withoutErrors = true;
+            hasErrors = true;
         }
 
         // CHECK SI NO HAY ERROR QUE IMPRIMA POR CONSOLA Y FINALIZE
-        if (withoutErrors)
+        if (hasErrors)
         {
             return;
         }
