@@ -600,20 +600,20 @@ public partial class MergePlayerMasterTempIntoPlayerMaster : MonoBehaviour
     {
         string finalMaster = string.Empty;
         float previousMarketValue = master.Get<float>("marketValue"); 
-        float minValue = float.MaxValue;
-        float maxValue = float.MaxValue;
+        float minDiff = float.MaxValue;
+        float candidateMarketValue = float.MaxValue;
         float diff = float.MaxValue;
 
         List<ParseObject> candidates = finalPlayerMasters.FindAll( x => x.Get<bool>("discharged") == false && others.Find( y => y.ToString() == x.ObjectId ) == null ); 
 
         foreach( ParseObject candidate in candidates )
         {
-            maxValue = candidate.Get<float>("marketValue");
-            diff = Mathf.Abs( previousMarketValue - maxValue );
+            candidateMarketValue = candidate.Get<float>("marketValue");
+            diff = Mathf.Abs( previousMarketValue - candidateMarketValue );
 
-            if( diff < minValue )
+            if( diff < minDiff )
             {
-                minValue = diff;
+                minDiff = diff;
                 finalMaster = candidate.ObjectId;
             }
         }
